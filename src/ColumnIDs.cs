@@ -1,0 +1,8 @@
+namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
+{
+    internal enum ColumnIDs
+    {
+        Key,
+        Value
+    }
+}

@@ -1,0 +1,4 @@
+namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
+{
+    public delegate void ErrorProviderValueChanged(object source, ErrorProviderValueChangedEventArgs eventArgs);
+}

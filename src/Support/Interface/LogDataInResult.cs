@@ -1,0 +1,9 @@
+namespace NationalInstruments.TestStand.PropertyLoader
+{
+    enum LogDataInResult
+    {
+        All,
+        SourceInformationOnly,
+        None
+    }
+}
