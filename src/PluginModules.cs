@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using NationalInstruments.TestStand.TSUtils;
-using NationalInstruments.TestStand.Utility;
-using Win32Interop = Win32Interop.TEFwk;
+using TEFwk = Win32Interop.TEFwk;
 using API = NationalInstruments.TestStand.Interop.API;
 
 namespace NationalInstruments.TestStand.PropertyLoader
@@ -374,7 +373,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 			// The PublicComponentsAbsolutePath would be of the form
 			// C:\ApplicationDataFolder\...\TestStand\Components\PropertyLoader
 			var testStandPublicPath = engine.GetTestStandPath(Interop.API.TestStandPaths.TestStandPath_PublicComponent);
-			if (Environment.Is64BitProcess && Win32Interop.IsDevBuild())
+			if (Environment.Is64BitProcess && TEFwk.IsDevBuild())
 			{
 				testStandPublicPath += "_x64";
 			}

@@ -304,7 +304,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                             pluginContext.TargetSequenceFile = targetSequenceFile;
 
                             PropertyObject itemsToExport = usePropertyLoaderAdapter.GetPropertyObject("Options.CommonOptions.SequenceFile.PropertyLoaderGroups", (int)PropOptions.kPropOptions_NoOptions);
-                            IntermediateStructureCreator structureCreator = new IntermediateStructureCreator(itemsToExport, pluginContext, pluginModule, null, null, "<All Sequences>", targetSequenceFile, false);
+                            IntermediateStructureCreator structureCreator = new IntermediateStructureCreator(itemsToExport, pluginContext, pluginModule, new CImportPropertyItems(pluginContext), new CPropertySourceGroups(pluginContext), "<All Sequences>", targetSequenceFile, false);
                             CSequenceFileLoader intermediateStructure = structureCreator.IntermediateStructure;
 
                             pluginContext.InsidePlugin = true;

@@ -3,8 +3,6 @@ using System.Data.Common;
 using System.Data.SqlClient;
 using System.Security;
 using NationalInstruments.TestStand.Interop.API;
-using NationalInstruments.TestStand.PropertyLoader.AldeLor.Oracle;
-using NationalInstruments.TestStand.PropertyLoader.AldeLor.Sql;
 
 namespace NationalInstruments.TestStand.PropertyLoader.AldeLor
 {

@@ -108,7 +108,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             foreach (CImportPropertyItem importPropertyItem in mListOfImportPropertyItem)
             {
                 if (importPropertyItem.Category == Category.FileGlobals || importPropertyItem.InternalCategory == Category.FileGlobals ||              
-                   importPropertyItem.Category == Category.StationGlobal || importPropertyItem.InternalCategory == Category.StationGlobal || 
+                   importPropertyItem.Category == Category.StationGlobals || importPropertyItem.InternalCategory == Category.StationGlobals || 
                    importPropertyItem.Category == Category.SequenceFileAttributes || importPropertyItem.InternalCategory == Category.SequenceFileAttributes)
                 {
                     importPropertyItem.InternalSequenceName = "";

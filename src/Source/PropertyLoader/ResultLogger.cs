@@ -296,7 +296,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 								result.NewValue = loaderObject.NewValue;
 							}
 							break;
-						case PropertyValueTypes.PropValType_Container:
+						case PropertyValueTypes.PropValType_Array:
 							if(propertyObject.Type.ElementType.ValueType == PropertyValueTypes.PropValType_Number ||
 								propertyObject.Type.ElementType.ValueType == PropertyValueTypes.PropValType_String || 
 								propertyObject.Type.ElementType.ValueType == PropertyValueTypes.PropValType_Boolean)

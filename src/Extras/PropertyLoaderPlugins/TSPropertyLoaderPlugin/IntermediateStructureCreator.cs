@@ -247,7 +247,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                         else
                         {
                             ImportOptions options = mPropertyLoaderContext.Options as ImportOptions;
-                            if (options != null && options.PropertyNotPresentInSourceAction == PropertyNotPresentInSource.Throw)
+                            if (options != null && options.PropertyNotPresentInSourceAction == PropertyNotPresentInSource.Error)
                             {
                                 // The group not found and options are specified to throw errors, then throw an exception.         
                                 string errorMessage;
@@ -394,7 +394,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             {
                 // The property lookup has not been found in the group. Action specified is to throw the error.
                 ImportOptions options = mPropertyLoaderContext.Options as ImportOptions;
-                if (options != null && options.PropertyNotPresentInSourceAction == PropertyNotPresentInSource.Throw)
+                if (options != null && options.PropertyNotPresentInSourceAction == PropertyNotPresentInSource.Error)
                 {
                     string categoryPrefix = GetPrefixForCategory(propertyLoaderCategory, sequenceName, stepId);
                     string errorMessage = mPropertyLoaderContext.GetErrorDescription("PROP_LOOKUP_NOT_FOUND_IN_GROUP", categoryPrefix + propertyLookup, propertyLoaderGroup.ID, propertyLoaderGroup.Name);
@@ -612,7 +612,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 
                                         if (uniqueId != null)
                                         {
-                                            StepLoader stepLoader = stepLoaders.Insert(propertyLoaderStepId, false);
+                                            StepLoader stepLoader = stepLoaders.Insert(uniqueId, false);
                                             if (stepLoader != null)
                                             {
                                                 matchingLoaderObjects.Add(stepLoader.LoaderObjects);

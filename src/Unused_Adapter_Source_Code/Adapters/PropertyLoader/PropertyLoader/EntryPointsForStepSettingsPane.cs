@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using NationalInstruments.CCleanup;
 using NationalInstruments.TestStand.TSUtils;
 using TSAP = NationalInstruments.TestStand.Interop.API;
-using Controls = NationalInstruments.TestStand.Interop.Controls;
 
 namespace NationalInstruments.TestStand.PropertyLoader
 {
@@ -187,6 +185,10 @@ namespace NationalInstruments.TestStand.PropertyLoader
 
             using (new DisposableStaticProperties(sequenceContext))
             {
+                if (!PluginModules.Instance.AllPluginModuleDiscovered)
+                {
+                    PluginModules.Instance.RePopulatePlugins();
+                }
                 return PluginModules.Instance;
             }
         }

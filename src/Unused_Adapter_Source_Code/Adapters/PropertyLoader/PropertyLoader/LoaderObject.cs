@@ -4,7 +4,6 @@ using TSAP = NationalInstruments.TestStand.Interop.API;
 using TSUI = NationalInstruments.TestStand.Interop.UI;
 using System.IO;
 using System.Text.RegularExpressions;
-using NationalInstruments.CCleanup;
 using NationalInstruments.TestStand.TSUtils;
 
 namespace NationalInstruments.TestStand.PropertyLoader

@@ -303,7 +303,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                         1,
                         0, destinationObject);
                 }
-                else if (action == PropertyNotPresentInDestination.Cancel)
+                else if (action == PropertyNotPresentInDestination.Error)
                 {
                     string lookupString = (sourcePropertyLoaderObject as CLoaderObject).CompleteLookupWithLocation;
                     string errmsg = mPropertyLoaderContext.GetErrorDescription("UNABLE_TO_CREATE_PROP_OBJ", lookupString);

@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using NationalInstruments.TestStand.Interop.API;
+
+namespace NationalInstruments.TestStand.PropertyLoader.Tests
+{
+    /// <summary>
+    /// Does the host's part for the tests: writes a sequence file in the stand-in's format into a folder of its own,
+    /// opens it and runs its Property Loader step as TestStand runs a step's code module.
+    /// </summary>
+    internal sealed class TestHost : IDisposable
+    {
+        internal readonly Engine Engine = new Engine();
+        internal readonly string Folder = Path.Combine(Path.GetTempPath(), "PropertyLoaderTests", Guid.NewGuid().ToString("N"));
+
+        internal TestHost()
+        {
+            Directory.CreateDirectory(Folder);
+        }
+
+        /// <summary>A sequence file with file globals, locals and one Property Loader step whose sources are given.</summary>
+        internal SequenceFile OpenSequenceFile(string sourcesXml, string localsXml = "", string fileGlobalsXml = "")
+        {
+            string path = Path.Combine(Folder, "Test.seq.xml");
+            File.WriteAllText(path,
+                "<SequenceFile><FileGlobals>" + fileGlobalsXml + "</FileGlobals><Sequence Name=\"MainSequence\"><Locals>" + localsXml + "</Locals><Main>" +
+                "<Step Name=\"Load\" Type=\"NI_PropertyLoader\" Id=\"ID#:Load\">" + sourcesXml + "</Step>" +
+                "<Step Name=\"Measure\" Type=\"Action\" Id=\"ID#:Measure\"><Prop Name=\"Limit\" Type=\"Number\" Value=\"1\"/></Step>" +
+                "</Main></Sequence></SequenceFile>");
+            return Engine.GetSequenceFileEx(path);
+        }
+
+        /// <summary>One source element of the step's PropertyLoaderSources array.</summary>
+        internal static string Source(bool enabled, string pluginId, string pluginName, string location, int missingInSourceAction = 0, int missingInDestinationAction = 0, string groupXml = "")
+        {
+            return "<Prop><Prop Name=\"Enabled\" Value=\"" + enabled + "\"/><Prop Name=\"PluginId\" Value=\"" + pluginId + "\"/>" +
+                "<Prop Name=\"PluginName\" Value=\"" + pluginName + "\"/><Prop Name=\"Format\" Value=\"" + pluginName + "\"/>" +
+                "<Prop Name=\"Options\"><Prop Name=\"CommonOptions\"><Prop Name=\"Source\"><Prop Name=\"Location\" Value=\"&quot;" + location + "&quot;\"/></Prop>" +
+                "<Prop Name=\"PropertiesMissingInSourceAction\" Value=\"" + missingInSourceAction + "\"/>" +
+                "<Prop Name=\"PropertiesMissingInDestinationAction\" Value=\"" + missingInDestinationAction + "\"/>" + groupXml + "</Prop></Prop></Prop>";
+        }
+
+        /// <summary>The source's one property loader group, with its selected property lookups.</summary>
+        internal static string Group(string groupId, params string[] selectedProperties)
+        {
+            string selected = "";
+            foreach (string lookup in selectedProperties)
+            {
+                selected += "<Prop Value=\"" + lookup.Replace("\"", "&quot;") + "\"/>";
+            }
+            return "<Prop Name=\"SequenceFile\"><Prop Name=\"PropertyLoaderGroups\" Upper=\"[0]\"><Prop><Prop Name=\"GroupId\" Value=\"" + groupId + "\"/>" +
+                "<Prop Name=\"SelectedProperties\" Upper=\"[" + (selectedProperties.Length - 1) + "]\">" + selected + "</Prop></Prop></Prop></Prop>";
+        }
+
+        /// <summary>Writes a file beside the sequence file.</summary>
+        internal string WriteFile(string name, string text)
+        {
+            string path = Path.Combine(Folder, name);
+            File.WriteAllText(path, text);
+            return path;
+        }
+
+        internal static string Sources(params string[] sources)
+        {
+            return "<Prop Name=\"PropertyLoaderSources\" Upper=\"[" + (sources.Length - 1) + "]\">" + string.Concat(sources) + "</Prop>";
+        }
+
+        /// <summary>Runs the file's Property Loader step in a new execution and returns the step's run-time context.</summary>
+        internal SequenceContext RunStep(SequenceFile sequenceFile)
+        {
+            SequenceContext context = Engine.NewExecution(sequenceFile, "MainSequence").NewSequenceContext(LoadStep(sequenceFile));
+            EntryPoints.Import(context);
+            return context;
+        }
+
+        /// <summary>Exports through the file's Property Loader step at edit time, as the step's settings pane does.</summary>
+        internal void ExportStep(SequenceFile sequenceFile)
+        {
+            object editArgs;
+            EntryPoints.Export(Engine.NewEditContext(LoadStep(sequenceFile).AsPropertyObject(), null, out editArgs), true, null);
+        }
+
+        internal static Step LoadStep(SequenceFile sequenceFile)
+        {
+            return sequenceFile.GetSequenceByName("MainSequence").GetStepByName("Load", StepGroups.StepGroup_Main);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(Folder, true);
+        }
+    }
+}
