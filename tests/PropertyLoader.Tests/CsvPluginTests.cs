@@ -9,7 +9,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
     public class CsvPluginTests
     {
         private const string kCsvId = "41DC9DED-3DD3-4F46-89E2-BA08B660973B";
-        private const string kLocals = "<Prop Name=\"Limit\" Type=\"Number\" Value=\"0\"/><Prop Name=\"Points\" Type=\"Number\" Upper=\"[1]\"><Prop Value=\"0\"/><Prop Value=\"0\"/></Prop>";
+        private const string kLocals = "<Prop Name=\"Limit\" Type=\"Number\" Value=\"0\"/><Prop Name=\"Points\" Type=\"Number\" Upper=\"[1]\"><Prop Value=\"0\"/><Prop Value=\"0\"/></Prop>" +
+            "<Prop Name=\"Settings\" Type=\"Container\"><Prop Name=\"Name\" Type=\"String\" Value=\"a\"/></Prop>";
         private const string kFileGlobals = "<Prop Name=\"Mode\" Type=\"String\" Value=\"Slow\"/>";
 
         [Fact]
@@ -77,17 +78,19 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
             using (var host = new TestHost())
             {
                 string group = TestHost.Group("G", "FileGlobals.Mode", "Sequence[\"MainSequence\"].Locals.Limit", "Sequence[\"MainSequence\"].Locals.Points",
-                    "Sequence[\"MainSequence\"].Step[\"Measure\"].Limit");
+                    "Sequence[\"MainSequence\"].Locals.Settings", "Sequence[\"MainSequence\"].Step[\"Measure\"].Limit");
                 SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, kCsvId, "CSV", "exported.csv", 0, 0, group)), kLocals, kFileGlobals);
                 Sequence sequence = file.GetSequenceByName("MainSequence");
                 sequence.Locals.SetValNumber("Limit", 0, 4.25);
                 sequence.Locals.SetValVariant("Points", 0, new double[] { 5, 6 });
+                sequence.Locals.SetValString("Settings.Name", 0, "b");
                 sequence.GetStepByName("Measure", StepGroups.StepGroup_Main).AsPropertyObject().SetValNumber("Limit", 0, -3);
 
                 host.ExportStep(file);
                 Assert.True(File.Exists(Path.Combine(host.Folder, "exported.csv")));
                 sequence.Locals.SetValNumber("Limit", 0, 0);
                 sequence.Locals.SetValVariant("Points", 0, new double[] { 0, 0 });
+                sequence.Locals.SetValString("Settings.Name", 0, "a");
                 sequence.GetStepByName("Measure", StepGroups.StepGroup_Main).AsPropertyObject().SetValNumber("Limit", 0, 0);
                 SequenceContext context = host.RunStep(file);
 
@@ -95,6 +98,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                 Assert.Equal("Slow", context.FileGlobals.GetValString("Mode", 0));
                 Assert.Equal(4.25, context.Locals.GetValNumber("Limit", 0));
                 Assert.Equal(new double[] { 5, 6 }, (double[])context.Locals.GetValVariant("Points", 0));
+                Assert.Equal("b", context.Locals.GetValString("Settings.Name", 0));
                 Assert.Equal(-3, context.Sequence.GetStepByName("Measure", StepGroups.StepGroup_Main).AsPropertyObject().GetValNumber("Limit", 0));
             }
         }
