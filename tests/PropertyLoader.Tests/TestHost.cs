@@ -90,4 +90,72 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
             Directory.Delete(Folder, true);
         }
     }
+
+    /// <summary>
+    /// A TestStand root of the test's own (TESTSTAND_STANDIN_ROOT) holding the installed strings and types and the given
+    /// plug-in files; on Dispose the previous root is set back and its plug-ins discovered again.
+    /// </summary>
+    internal sealed class PluginRoot : IDisposable
+    {
+        private readonly TestHost mHost;
+        private readonly string mPreviousRoot = Environment.GetEnvironmentVariable("TESTSTAND_STANDIN_ROOT");
+
+        /// <summary>Lays out the root and makes it the engine's root.</summary>
+        /// <param name="host">The test's host.</param>
+        /// <param name="pluginFileNames">Names of the plug-in files to put in Components/PropertyLoader.</param>
+        /// <param name="copyOf">File to copy under each name, or null for a file that is not an assembly.</param>
+        internal PluginRoot(TestHost host, string pluginFileNames, string copyOf)
+        {
+            mHost = host;
+            string root = Path.Combine(host.Folder, "TestStand");
+            foreach (string folder in new[] { Path.Combine("Components", "Language", "English"), Path.Combine("Components", "TypePalettes") })
+            {
+                Directory.CreateDirectory(Path.Combine(root, folder));
+                foreach (string file in Directory.GetFiles(Path.Combine(Engine.RootFolder, folder)))
+                {
+                    File.Copy(file, Path.Combine(root, folder, Path.GetFileName(file)));
+                }
+            }
+            Directory.CreateDirectory(Path.Combine(root, "Components", "PropertyLoader"));
+            foreach (string pluginFileName in pluginFileNames.Split(','))
+            {
+                string path = Path.Combine(root, "Components", "PropertyLoader", pluginFileName);
+                if (copyOf == null)
+                {
+                    File.WriteAllText(path, "fake plug-in");
+                }
+                else
+                {
+                    File.Copy(copyOf, path);
+                }
+                PluginPath = root + "\\Components\\PropertyLoader\\" + pluginFileName;
+            }
+            Environment.SetEnvironmentVariable("TESTSTAND_STANDIN_ROOT", root);
+        }
+
+        /// <summary>The (last) plug-in file as TestStand names it.</summary>
+        internal string PluginPath { get; }
+
+        /// <summary>Sets the engine and an edit context of the test's host as the static properties, as an entry point does.</summary>
+        internal IDisposable SetStaticProperties()
+        {
+            object editArgs;
+            return new DisposableStaticProperties(mHost.Engine.NewEditContext(mHost.Engine.NewPropertyObject(PropertyValueTypes.PropValType_Container, false, "", 0), null, out editArgs));
+        }
+
+        /// <summary>Discovers the plug-ins of the current root.</summary>
+        internal void Discover()
+        {
+            using (SetStaticProperties())
+            {
+                PluginModules.Instance.RePopulatePlugins();
+            }
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("TESTSTAND_STANDIN_ROOT", mPreviousRoot);
+            Discover();
+        }
+    }
 }
