@@ -51,28 +51,42 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         }
 
         /// <summary>
-        /// Imports the source through the Property Loader's own import path, then undoes what it changed, so that only the
-        /// returned intermediate structure keeps the current (OldValue) and the imported values.
+        /// Does what the Import step does for the source up to the plug-in's import, which sets the source's values into the
+        /// returned intermediate structure only: its loader objects hold copies of the properties, so nothing is written.
         /// </summary>
-        /// <returns>The intermediate structure with the current and the imported values.</returns>
+        /// <returns>The intermediate structure with the current (OldValue) and the imported values.</returns>
         internal CSequenceFileLoader ImportIntoIntermediateStructure()
         {
-            UndoStack sequenceFileUndoStack;
-            UndoStack stationGlobalsUndoStack;
-            string importSummary;
-            CSequenceFileLoader intermediateStructure = EntryPoints.Import(mPropertyLoaderContext.SequenceContext, mPropertyLoaderContext.SourceLocation,
-                mPropertyLoaderContext.AliasLocation, mSource.GetValString("PluginId", 0), mSource.GetValString("PluginName", 0), mSource.GetValString("Format", 0),
-                mImportOptions, mPluginSpecificOptions, mSequenceFileLoadHelper.SequenceFile, mTargetSequenceName,
-                mSource.GetPropertyObject("Options.CommonOptions.SequenceFile.PropertyLoaderGroups", 0), mPropertyLoaderContext.UseAlias,
-                out sequenceFileUndoStack, out stationGlobalsUndoStack, out importSummary);
-            foreach (UndoStack undoStack in new[] { sequenceFileUndoStack, stationGlobalsUndoStack })
+            IPropertyLoaderPlugin plugin = PluginModules.Instance.GetPropertyLoaderPluginForPluginId(mSource.GetValString("PluginId", 0), mSource.GetValString("PluginName", 0));
+            if (plugin == null)
             {
-                if (undoStack.UndoItems.Count > 0)
-                {
-                    undoStack.AggregateTopUndoItems(undoStack.UndoItems.Count, "");
-                    undoStack.Undo();
-                }
+                throw new InvalidOperationException(PropertyLoaderHelper.GetErrorStringForPluginAbsent(mPropertyLoaderContext.Engine, mSource));
             }
+
+            mPropertyLoaderContext.InsidePlugin = true;
+            CImportPropertyItems importItems = new CImportPropertyItems(mPropertyLoaderContext);
+            CPropertySourceGroups propertySourceGroups = new CPropertySourceGroups(mPropertyLoaderContext);
+            COverrideOptions overrideOption = new COverrideOptions();
+            plugin.GetOverrideOption(mPropertyLoaderContext, overrideOption);
+            if (overrideOption.SupportsImportAllData)
+            {
+                plugin.GetImportPropertyItems(mPropertyLoaderContext, importItems, propertySourceGroups, mImportOptions, mPluginSpecificOptions);
+                importItems.RemoveSequenceForGlobals();
+            }
+            mPropertyLoaderContext.InsidePlugin = false;
+
+            PropertyObject groups = mSource.GetPropertyObject("Options.CommonOptions.SequenceFile.PropertyLoaderGroups", 0);
+            CSequenceFileLoader intermediateStructure = new IntermediateStructureCreator(groups, mPropertyLoaderContext, plugin, importItems,
+                propertySourceGroups, mTargetSequenceName, mSequenceFileLoadHelper.SequenceFile, overrideOption.SupportsImportAllData).IntermediateStructure;
+            if (mImportOptions.PropertyNotPresentInDestinationAction == PropertyNotPresentInDestination.Skip)
+            {
+                IntermediateStructureHelper.RemoveLoaderObjectWithNoDestinationObject(intermediateStructure);
+            }
+
+            mPropertyLoaderContext.InsidePlugin = true;
+            string importSummary;
+            plugin.Import(mPropertyLoaderContext, intermediateStructure, mImportOptions, mPluginSpecificOptions, out importSummary);
+            mPropertyLoaderContext.InsidePlugin = false;
             return intermediateStructure;
         }
 

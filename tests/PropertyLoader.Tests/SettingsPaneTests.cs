@@ -15,10 +15,11 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
     {
         private const string CsvId = "41DC9DED-3DD3-4F46-89E2-BA08B660973B";
         private const string TxtId = "28EE5C36-0A80-4E4D-BFB9-19FE8A294614";
-        private const string Locals = "<Prop Name=\"Limit\" Type=\"Number\" Value=\"10\"/>";
+        private const string Locals = "<Prop Name=\"Limit\" Type=\"Number\" Value=\"10\"/><Prop Name=\"Points\" Type=\"Number\" Upper=\"[1]\"><Prop Value=\"0\"/><Prop Value=\"0\"/></Prop>";
         private const string FileGlobals = "<Prop Name=\"Mode\" Type=\"String\" Value=\"Fast\"/>";
         private const string Table = "Group,Sequence,StepId,Category,Lookup,Type,Dimensions,Value\n" +
-            "Limits,MainSequence,,Locals,Limit,Number,,5\n,,,FileGlobals,Mode,String,,Slow\n,MainSequence,Measure,Step,Limit,Number,,2\n";
+            "Limits,MainSequence,,Locals,Limit,Number,,5\n,,,FileGlobals,Mode,String,,Slow\n,MainSequence,Measure,Step,Limit,Number,,2\n" +
+            ",MainSequence,,Locals,Points,Number[],[0..1],[1; 2]\n";
 
         [Fact]
         public void GetPluginsInformationListsTheCsvAndTxtPlugins()
@@ -52,8 +53,9 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                 EntryPointsForStepSettingsPane.GetImportPropertyItems(CsvId, loaderContext, source.GetPropertyObject("Options.PluginSpecific", 0),
                     source, out items, out groups);
 
-                Assert.Equal(new[] { "Limit", "Mode", "Limit" }, items.Select(item => item.PropertyLookupOrAlias));
-                Assert.Equal(new[] { "Locals", "FileGlobals", "Step" }, items.Select(item => item.Category.ToString()));
+                Assert.Equal(new[] { "Limit", "Mode", "Limit", "Points" }, items.Select(item => item.PropertyLookupOrAlias));
+                Assert.Equal(new[] { "Locals", "FileGlobals", "Step", "Locals" }, items.Select(item => item.Category.ToString()));
+                Assert.Equal("[0]", items[3].LowerDimension);
                 Assert.Equal("Number", items[0].TypeName);
                 Assert.Equal("Limits", items[0].GroupId);
                 Assert.Equal("Measure", items[2].StepId);
@@ -90,7 +92,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                     rows = ImportPreviewDialog.GetPreviewRows(new[] { source }, context);
                 }
 
-                Assert.Equal(new[] { "FileGlobals.Mode|Fast|Slow", "Sequence[MainSequence].Locals.Limit|10|5", "Sequence[MainSequence].Step[Measure].Limit|1|2" },
+                Assert.Equal(new[] { "FileGlobals.Mode|Fast|Slow", "Sequence[MainSequence].Locals.Limit|10|5", "Sequence[MainSequence].Locals.Points|[0, 0]|[1, 2]",
+                    "Sequence[MainSequence].Step[Measure].Limit|1|2" },
                     rows.Select(row => row.Lookup + "|" + row.CurrentValue + "|" + row.NewValue).OrderBy(row => row, StringComparer.Ordinal));
                 Assert.Equal(10, file.GetSequenceByName("MainSequence").Locals.GetValNumber("Limit", 0));
                 Assert.Equal("Fast", file.FileGlobalsDefaultValues.GetValString("Mode", 0));
