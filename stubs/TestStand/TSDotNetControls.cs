@@ -1,0 +1,110 @@
+// Stand-in for NI's NationalInstruments.TestStand.TSDotNetControls (TestStand's .NET edit controls): ExprTextBoxEx, an
+// editable text box for an expression with a drop-down of suggested expressions, and the style argument types.
+using System.Drawing;
+using System.Windows.Forms;
+using NationalInstruments.TestStand.Interop.API;
+using NationalInstruments.TestStand.Interop.UI;
+
+namespace NationalInstruments.TestStand.TSDotNetControls
+{
+    /// <summary>Styles of an expression edit box.</summary>
+    public enum ExpressionEditStyles
+    {
+        /// <summary>A text box only.</summary>
+        ExpressionEditStyle_Edit = 0,
+        /// <summary>A text box with a drop-down of suggested expressions.</summary>
+        ExpressionEditStyle_EditCombo = 1
+    }
+
+    /// <summary>How an input window edits an expression.</summary>
+    public class TIWExpressionEditArgs
+    {
+        /// <summary>Creates the arguments.</summary>
+        /// <param name="context">Object the expression is evaluated against.</param>
+        /// <param name="style">Edit box style.</param>
+        /// <param name="readOnly">True to show the expression without letting it be edited.</param>
+        /// <param name="checkSyntax">True to check the expression's syntax while typing (not done by this stand-in; callers pass false).</param>
+        public TIWExpressionEditArgs(PropertyObject context, ExpressionEditStyles style, bool readOnly, bool checkSyntax)
+        {
+            Context = context;
+            Style = style;
+            ReadOnly = readOnly;
+            CheckSyntax = checkSyntax;
+        }
+
+        /// <summary>Object the expression is evaluated against.</summary>
+        public PropertyObject Context { get; }
+
+        /// <summary>Edit box style.</summary>
+        public ExpressionEditStyles Style { get; }
+
+        /// <summary>True when the expression can't be edited.</summary>
+        public bool ReadOnly { get; }
+
+        /// <summary>True to check the syntax while typing.</summary>
+        public bool CheckSyntax { get; }
+    }
+
+    /// <summary>Editable text box for an expression; with the EditCombo style, a drop-down lists suggested expressions
+    /// (their descriptions shown), and picking one puts the expression in the box.</summary>
+    public class ExprTextBoxEx : ComboBox
+    {
+        /// <summary>Creates the box in the style.</summary>
+        public ExprTextBoxEx(ExpressionEditStyles style)
+        {
+            DropDownStyle = style == ExpressionEditStyles.ExpressionEditStyle_EditCombo ? ComboBoxStyle.DropDown : ComboBoxStyle.Simple;
+            DrawMode = DrawMode.OwnerDrawFixed;
+            ComboBoxItems = new ComboBoxItemCollection(this);
+        }
+
+        /// <summary>Kind of text edited.</summary>
+        public TextTypes TextType { get; set; }
+
+        /// <summary>Suggested expressions of the drop-down.</summary>
+        public ComboBoxItemCollection ComboBoxItems { get; }
+
+        /// <summary>Draws a drop-down entry as its description.</summary>
+        protected override void OnDrawItem(DrawItemEventArgs e)
+        {
+            e.DrawBackground();
+            if (e.Index >= 0)
+                TextRenderer.DrawText(e.Graphics, ((Suggestion)Items[e.Index]).Description, Font, e.Bounds, (e.State & DrawItemState.Selected) != 0 ? SystemColors.HighlightText : ForeColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
+            e.DrawFocusRectangle();
+        }
+
+        /// <summary>Suggested expressions of an ExprTextBoxEx.</summary>
+        public class ComboBoxItemCollection
+        {
+            private readonly ExprTextBoxEx mBox;
+
+            internal ComboBoxItemCollection(ExprTextBoxEx box)
+            {
+                mBox = box;
+            }
+
+            /// <summary>Inserts a suggestion at the index (at the end when the index is past it).</summary>
+            /// <param name="index">Position in the drop-down.</param>
+            /// <param name="expression">Expression put in the box when the suggestion is picked.</param>
+            /// <param name="description">Text shown in the drop-down.</param>
+            /// <param name="image">Image of the entry (not shown by this stand-in).</param>
+            public void Insert(int index, string expression, string description, Image image) =>
+                mBox.Items.Insert(System.Math.Min(System.Math.Max(index, 0), mBox.Items.Count), new Suggestion(expression, description));
+        }
+
+        // The item's text (what ComboBox puts in the box) is the expression.
+        private sealed class Suggestion
+        {
+            internal Suggestion(string expression, string description)
+            {
+                Expression = expression;
+                Description = description;
+            }
+
+            internal string Expression { get; }
+
+            internal string Description { get; }
+
+            public override string ToString() => Expression;
+        }
+    }
+}
