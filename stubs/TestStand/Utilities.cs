@@ -75,8 +75,8 @@ namespace NationalInstruments.TestStand.Interop.UI
 
 namespace NationalInstruments.TestStand.Interop.UI.Ax
 {
-    /// <summary>Ids of UI control elements.</summary>
-    public enum ElementId { ElementId_None = 0 }
+    /// <summary>Keeps the namespace, which the code only imports (DragonNet.ElementId is the element id).</summary>
+    internal enum AxPlaceholder { None = 0 }
 }
 
 namespace NationalInstruments.TestStand.Interop.SequenceAnalyzer
