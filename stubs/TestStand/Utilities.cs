@@ -210,8 +210,8 @@ namespace NationalInstruments.TestStand.Interop.UI
 
 namespace NationalInstruments.TestStand.Interop.UI.Ax
 {
-    /// <summary>Marks the namespace, which the Property Loader only imports (ElementId is DragonNet's).</summary>
-    internal static class NamespaceMarker { }
+    /// <summary>Keeps the namespace, which the code only imports (DragonNet.ElementId is the element id).</summary>
+    internal enum AxPlaceholder { None = 0 }
 }
 
 namespace NationalInstruments.TestStand.Interop.SequenceAnalyzer
