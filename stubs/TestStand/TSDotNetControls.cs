@@ -1,9 +1,12 @@
 // Stand-in for NI's NationalInstruments.TestStand.TSDotNetControls (TestStand's .NET edit controls): ExprTextBoxEx, an
-// editable text box for an expression with a drop-down of suggested expressions, and the style argument types.
+// editable text box for an expression with a drop-down of suggested expressions, its style argument types, and the
+// property panel input windows VariableTextInputWindowEx, VariableComboBoxInputWindowEx (DragonNet's windows) and
+// VariableExpressionTextInputWindowEx (DragonNet's expression window editing in an ExprTextBoxEx).
 using System.Drawing;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.Interop.UI;
+using DragonNet;
 
 namespace NationalInstruments.TestStand.TSDotNetControls
 {
@@ -105,6 +108,45 @@ namespace NationalInstruments.TestStand.TSDotNetControls
             internal string Description { get; }
 
             public override string ToString() => Expression;
+        }
+    }
+
+    /// <summary>TestStand's text input window of the property panel: DragonNet's VariableTextInputWindow.</summary>
+    public class VariableTextInputWindowEx : VariableTextInputWindow
+    {
+        /// <summary>Creates the window with a text box.</summary>
+        public VariableTextInputWindowEx(TIWCreate createStruct, TIWEditorArgs editorArgs, TIWElementArgs elementArgs)
+            : base(createStruct, editorArgs, elementArgs)
+        {
+        }
+
+        /// <summary>Creates the window with a text box whose text is selected.</summary>
+        public VariableTextInputWindowEx(TIWCreate createStruct, TIWElementArgs elementArgs)
+            : base(createStruct, elementArgs)
+        {
+        }
+    }
+
+    /// <summary>TestStand's combo box input window of the property panel: DragonNet's VariableComboBoxInputWindow.</summary>
+    public class VariableComboBoxInputWindowEx : VariableComboBoxInputWindow
+    {
+        /// <summary>Creates the window with an editable combo box of the drop list.</summary>
+        public VariableComboBoxInputWindowEx(TIWCreate createStruct, TIWDropListArgs dropListArgs, TIWElementArgs elementArgs)
+            : base(createStruct, dropListArgs, elementArgs)
+        {
+        }
+    }
+
+    /// <summary>Expression input window of the property panel: edits the cell in an ExprTextBoxEx (its ActiveControl).</summary>
+    public class VariableExpressionTextInputWindowEx : VariableExpressionTextInputWindow
+    {
+        /// <summary>Creates the window with an ExprTextBoxEx holding the cell's text; picking a suggestion ends the editing.</summary>
+        public VariableExpressionTextInputWindowEx(TIWCreate createStruct, TIWExpressionEditArgs expressionEditArgs, TIWElementArgs elementArgs)
+            : base(createStruct, elementArgs)
+        {
+            var box = new ExprTextBoxEx(expressionEditArgs.Style) { Text = InitialText, Enabled = !expressionEditArgs.ReadOnly };
+            box.SelectionChangeCommitted += (sender, e) => createStruct.Panel.EndEditLater(this, true);
+            EditControl = box;
         }
     }
 }
