@@ -1,8 +1,12 @@
+using NationalInstruments.TestStand.PropertyLoader.AldeLor;
+
 namespace NationalInstruments.TestStand.PropertyLoader
 {
     /// <summary>
     /// Gets and stores the aliases of a Property Loader source. A plug-in that overrides aliases
     /// (<see cref="OverrideOptions.OverrideAlias"/> set to <see cref="OverrideAlias.Override"/>) reads and writes them itself.
+    /// Otherwise the aliases are in the alias table that the source's alias location names, in the database that the
+    /// source location (a connection string) names.
     /// </summary>
     internal class AliasHelper
     {
@@ -25,6 +29,11 @@ namespace NationalInstruments.TestStand.PropertyLoader
             {
                 mPropertyLoaderPlugin.ImportAlias(mPropertyLoaderContext, aliasNames);
             }
+            else if (HasAliasTable())
+            {
+                new DBAliasProcessor(mPropertyLoaderContext.SourceLocation, mPropertyLoaderContext)
+                    .ReadAliasFromDB(mPropertyLoaderContext.AliasLocation, aliasNames);
+            }
         }
 
         /// <summary>
@@ -37,6 +46,24 @@ namespace NationalInstruments.TestStand.PropertyLoader
             {
                 mPropertyLoaderPlugin.ExportAlias(mPropertyLoaderContext, aliasNames);
             }
+            else if (HasAliasTable())
+            {
+                AliasItemsList aliasItemsList = new AliasItemsList();
+                foreach (AliasName aliasName in aliasNames)
+                {
+                    aliasItemsList.AliasItems.Add(new AliasItem(aliasName.Alias, aliasName.Lookup));
+                }
+                new DBAliasProcessor(mPropertyLoaderContext.SourceLocation, mPropertyLoaderContext)
+                    .ExportAliasInformationToDB(aliasItemsList, mPropertyLoaderContext.AliasLocation);
+            }
+        }
+
+        /// <summary>
+        /// Whether the source names an alias table (its alias location).
+        /// </summary>
+        private bool HasAliasTable()
+        {
+            return !string.IsNullOrEmpty(mPropertyLoaderContext.AliasLocation);
         }
 
         private bool PluginOverridesAlias()

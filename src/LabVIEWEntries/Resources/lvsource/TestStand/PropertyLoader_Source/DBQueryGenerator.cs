@@ -71,7 +71,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 SQLStatement += EncapsulateName(columnNames[columnIndex]) + "\t";
                 SQLStatement += CreateColumnTypeDefinition(columnIndex) + "," + Environment.NewLine;
             }
-            SQLStatement = SQLStatement.Remove(SQLStatement.Length - 3);    // remove the "," from the end of the column
+            SQLStatement = SQLStatement.Remove(SQLStatement.Length - 1 - Environment.NewLine.Length);    // remove the "," from the end of the column
             SQLStatement = SQLStatement + Environment.NewLine + ")";        // close the parenthesis of the columns part of the table creation SQL statement
             return SQLStatement;
         }
@@ -111,6 +111,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                         columnType = " VARCHAR(8000)";
                         break;
                     case DBMSTypes.DBMSTypes_SQLServer:
+                    default:
                         columnType = " VARCHAR(8000)";
                         break;
                     case DBMSTypes.DBMSTypes_Sybase:
@@ -140,6 +141,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 
                 case DBMSTypes.DBMSTypes_Oracle:
                 case DBMSTypes.DBMSTypes_Sybase:
+                default:
                     encapsulatedString = EncapsulateOracleSybase + EscapeName(columnName, EncapsulateOracleSybase) + EncapsulateOracleSybase;
                     break;
             }
