@@ -12,7 +12,8 @@ namespace PropertyLoaderExample
     {
         private const string kUsage =
             "usage: PropertyLoaderExample run FILE [SEQUENCE]     run the sequence's Property Loader steps\n" +
-            "       PropertyLoaderExample export FILE [SEQUENCE]  export from the Property Loader steps' sources\n" +
+            "       PropertyLoaderExample export FILE [SEQUENCE [ALIAS=LOOKUP...]]  export from the Property Loader steps' sources,\n" +
+            "                                                     storing the aliases typed as ALIAS=LOOKUP\n" +
             "       PropertyLoaderExample plugins FILE            list the plug-ins, as the step settings pane does\n" +
             "       PropertyLoaderExample items FILE [SEQUENCE]   list the groups and items in the steps' sources\n" +
             "       PropertyLoaderExample preview FILE [SEQUENCE] open the Import Preview dialog for the steps";
@@ -25,6 +26,8 @@ namespace PropertyLoaderExample
                 return 2;
             }
 
+            // TestStand's process has .NET's ODBC provider, schema collections included: here Mono's, with the stand-in's.
+            OdbcMetadata.OdbcMetadataFactory.Register();
             var engine = new Engine();
             SequenceFile sequenceFile = engine.GetSequenceFileEx(Path.GetFullPath(args[1]));
             Sequence sequence = sequenceFile.GetSequenceByName(args.Length > 2 ? args[2] : "MainSequence");
@@ -44,7 +47,7 @@ namespace PropertyLoaderExample
                         PrintVariables(context);
                         break;
                     case "export":
-                        EntryPoints.Export(editContext, true, null);
+                        EntryPoints.Export(editContext, true, Aliases(editContext, args));
                         PrintExportLocations(step, editContext);
                         break;
                     case "plugins":
@@ -62,6 +65,28 @@ namespace PropertyLoaderExample
                 }
             }
             return 0;
+        }
+
+        /// <summary>
+        /// The aliases typed for an export (the ALIAS=LOOKUP arguments after the sequence), in the Property Loader's own
+        /// alias collection, which the settings pane gets from a sequence file loader; null when none is typed.
+        /// </summary>
+        private static AliasNames Aliases(SequenceContext editContext, string[] args)
+        {
+            if (args.Length < 4)
+            {
+                return null;
+            }
+            PropertyLoaderContext loaderContext = EntryPointsForStepSettingsPane.CreatePropertyLoaderContext(editContext, "", "", Operation.Export,
+                EntryPointsForStepSettingsPane.GetImportOptions("", false, false, 0, 0, ""), editContext.SequenceFile, false, true);
+            AliasNames aliasNames = EntryPointsForStepSettingsPane.GetSequenceFileLoader(editContext.SequenceFile, loaderContext,
+                editContext.Engine.NewPropertyObject(PropertyValueTypes.PropValType_Container, false, "", 0)).AliasNames;
+            for (int i = 3; i < args.Length; i++)
+            {
+                string[] aliasAndLookup = args[i].Split(new[] { '=' }, 2);
+                aliasNames.Insert(aliasAndLookup[1], aliasAndLookup[0]);
+            }
+            return aliasNames;
         }
 
         private static System.Collections.Generic.IEnumerable<Step> PropertyLoaderSteps(Sequence sequence)
