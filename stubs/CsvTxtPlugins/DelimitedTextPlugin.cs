@@ -32,8 +32,13 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.Interop.API;
+
+// The Excel and Database stand-ins (stubs/ExcelPlugin, stubs/DatabasePlugin) are plug-ins of this kind with a table of their own.
+[assembly: InternalsVisibleTo("NI_Excel")]
+[assembly: InternalsVisibleTo("AldeLor")]
 
 namespace NationalInstruments.TestStand.PropertyLoader.CsvTxtPlugins
 {
@@ -182,7 +187,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.CsvTxtPlugins
         {
             List<string> columns;
             string path = ResolvePath(propertyLoaderContext, propertyLoaderContext.AliasLocation, true);
-            foreach (Func<string, string> cell in PropertyTable.ReadRows(path, mDelimiter, new[] { PropertyTable.LookupColumn, AliasColumn }, out columns))
+            foreach (Func<string, string> cell in PropertyTable.ReadRows(path, ReadTable(propertyLoaderContext, path, null), new[] { PropertyTable.LookupColumn, AliasColumn }, out columns))
             {
                 aliasNames.Insert(cell(PropertyTable.LookupColumn), cell(AliasColumn));
             }
@@ -198,8 +203,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.CsvTxtPlugins
             {
                 rows.Add(new Dictionary<string, string> { { PropertyTable.LookupColumn, aliasName.Lookup }, { AliasColumn, aliasName.Alias } });
             }
-            PropertyTable.WriteRows(ResolvePath(propertyLoaderContext, propertyLoaderContext.AliasLocation, false), mDelimiter,
-                new[] { PropertyTable.LookupColumn, AliasColumn }, rows);
+            WriteTable(propertyLoaderContext, ResolvePath(propertyLoaderContext, propertyLoaderContext.AliasLocation, false), null,
+                PropertyTable.ToCells(new[] { PropertyTable.LookupColumn, AliasColumn }, rows));
         }
 
         #endregion
@@ -214,7 +219,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.CsvTxtPlugins
                                            PropertySourceGroups propertySourceGroups, Options options, PropertyObject pluginSpecificOptions)
         {
             HashSet<string> groupIds = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-            foreach (PropertyEntry entry in PropertyTable.ReadEntries(ResolvePath(propertyLoaderContext, propertyLoaderContext.SourceLocation, true), mDelimiter))
+            string path = ResolvePath(propertyLoaderContext, propertyLoaderContext.SourceLocation, true);
+            foreach (PropertyEntry entry in PropertyTable.ReadEntries(path, ReadTable(propertyLoaderContext, path, pluginSpecificOptions)))
             {
                 ImportPropertyItem item = importPropertyItems.Create();
                 item.GroupId = entry.GroupId;
@@ -244,7 +250,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.CsvTxtPlugins
                            PropertyObject pluginSpecificOptions, out string importSummary)
         {
             string path = ResolvePath(propertyLoaderContext, propertyLoaderContext.SourceLocation, true);
-            int count = Load(path, sequenceFileLoader, importOptions, pluginSpecificOptions, true);
+            int count = Load(propertyLoaderContext, path, sequenceFileLoader, importOptions, pluginSpecificOptions, true);
             importSummary = string.Format(CultureInfo.InvariantCulture, "{0} properties imported from '{1}'.", count, path);
         }
 
@@ -255,7 +261,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.CsvTxtPlugins
         public void ValidateImport(PropertyLoaderContext propertyLoaderContext, SequenceFileLoader sequenceFileLoader, ImportOptions importOptions,
                                    PropertyObject pluginSpecificOptions)
         {
-            Load(ResolvePath(propertyLoaderContext, propertyLoaderContext.SourceLocation, true), sequenceFileLoader, importOptions, pluginSpecificOptions, false);
+            Load(propertyLoaderContext, ResolvePath(propertyLoaderContext, propertyLoaderContext.SourceLocation, true), sequenceFileLoader, importOptions, pluginSpecificOptions, false);
         }
 
         /// <summary>
@@ -268,6 +274,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.CsvTxtPlugins
             bool oneRowPerElement = GetNumberOption(pluginSpecificOptions, FileFormatTypeOption, 0) == 1;
             int optionalColumns = GetNumberOption(pluginSpecificOptions, OptionalColumnsOption, SequenceColumnFlag | CategoryColumnFlag | TypeColumnFlag);
             List<IDictionary<string, string>> rows = new List<IDictionary<string, string>>();
+            List<string> columns = GetColumns(optionalColumns);
             int count = 0;
             foreach (KeyValuePair<PropertyEntry, LoaderObject> pair in GetLoaderObjects(sequenceFileLoader))
             {
@@ -277,7 +284,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.CsvTxtPlugins
                     continue;
                 }
                 PropertyEntry entry = pair.Key;
-                string lookup = (optionalColumns & CategoryColumnFlag) != 0 ? entry.LookupOrAlias : entry.LookupWithCategory;
+                string lookup = columns.Contains(PropertyTable.CategoryColumn) ? entry.LookupOrAlias : entry.LookupWithCategory;
                 Dictionary<string, string> row = new Dictionary<string, string>
                 {
                     { PropertyTable.GroupColumn, entry.GroupId }, { PropertyTable.SequenceColumn, entry.SequenceName }, { PropertyTable.StepIdColumn, entry.StepId },
@@ -311,7 +318,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.CsvTxtPlugins
                 }
             }
             string path = ResolvePath(propertyLoaderContext, propertyLoaderContext.SourceLocation, false);
-            PropertyTable.WriteRows(path, mDelimiter, GetColumns(optionalColumns), rows);
+            WriteTable(propertyLoaderContext, path, pluginSpecificOptions, PropertyTable.ToCells(columns, rows));
             exportSummary = string.Format(CultureInfo.InvariantCulture, "{0} properties exported to '{1}'.", count, path);
         }
 
@@ -345,11 +352,11 @@ namespace NationalInstruments.TestStand.PropertyLoader.CsvTxtPlugins
         /// With the Error action for properties not in the source, throws if a loader object of a simple type got no value.
         /// </summary>
         /// <returns>The number of properties in the source.</returns>
-        private int Load(string path, SequenceFileLoader sequenceFileLoader, ImportOptions importOptions, PropertyObject pluginSpecificOptions, bool apply)
+        private int Load(PropertyLoaderContext propertyLoaderContext, string path, SequenceFileLoader sequenceFileLoader, ImportOptions importOptions, PropertyObject pluginSpecificOptions, bool apply)
         {
             string decimalPoint = GetDecimalPoint(pluginSpecificOptions);
             HashSet<LoaderObject> loaded = new HashSet<LoaderObject>();
-            List<PropertyEntry> entries = PropertyTable.ReadEntries(path, mDelimiter);
+            List<PropertyEntry> entries = PropertyTable.ReadEntries(path, ReadTable(propertyLoaderContext, path, pluginSpecificOptions));
             foreach (PropertyEntry entry in entries)
             {
                 foreach (LoaderObject loaderObject in sequenceFileLoader.GetLoaderObjects(entry.GroupId, entry.Category, entry.LookupOrAlias, entry.SequenceName, entry.StepId))
@@ -558,7 +565,10 @@ namespace NationalInstruments.TestStand.PropertyLoader.CsvTxtPlugins
             }
         }
 
-        private static List<string> GetColumns(int optionalColumns)
+        /// <summary>
+        /// Returns the columns that Export writes with the optional columns of the options.
+        /// </summary>
+        internal virtual List<string> GetColumns(int optionalColumns)
         {
             List<string> columns = new List<string> { PropertyTable.GroupColumn };
             if ((optionalColumns & SequenceColumnFlag) != 0)
@@ -580,14 +590,30 @@ namespace NationalInstruments.TestStand.PropertyLoader.CsvTxtPlugins
             return columns;
         }
 
-        private static string GetDecimalPoint(PropertyObject pluginSpecificOptions)
+        /// <summary>
+        /// Returns the rows of cells of the table at the path, the first row naming the columns.
+        /// </summary>
+        internal virtual List<List<string>> ReadTable(PropertyLoaderContext propertyLoaderContext, string path, PropertyObject pluginSpecificOptions)
+        {
+            return PropertyTable.ReadCells(File.ReadAllText(path), mDelimiter);
+        }
+
+        /// <summary>
+        /// Writes the rows of cells as the table at the path.
+        /// </summary>
+        internal virtual void WriteTable(PropertyLoaderContext propertyLoaderContext, string path, PropertyObject pluginSpecificOptions, List<List<string>> cells)
+        {
+            PropertyTable.WriteCells(path, mDelimiter, cells);
+        }
+
+        internal static string GetDecimalPoint(PropertyObject pluginSpecificOptions)
         {
             string decimalPoint = pluginSpecificOptions != null && pluginSpecificOptions.Exists(DecimalPointOption, 0)
                 ? pluginSpecificOptions.GetValString(DecimalPointOption, 0) : ".";
             return decimalPoint == "<StationOptionsDecimalPoint>" ? CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator : decimalPoint;
         }
 
-        private static int GetNumberOption(PropertyObject pluginSpecificOptions, string name, int defaultValue)
+        internal static int GetNumberOption(PropertyObject pluginSpecificOptions, string name, int defaultValue)
         {
             return pluginSpecificOptions != null && pluginSpecificOptions.Exists(name, 0) ? (int)pluginSpecificOptions.GetValNumber(name, 0) : defaultValue;
         }
@@ -597,7 +623,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.CsvTxtPlugins
         /// directories, then the folder of the sequence file of the context); a file to write that is not found yet goes to the
         /// folder of that sequence file.
         /// </summary>
-        private static string ResolvePath(PropertyLoaderContext propertyLoaderContext, string location, bool mustExist)
+        internal virtual string ResolvePath(PropertyLoaderContext propertyLoaderContext, string location, bool mustExist)
         {
             if (string.IsNullOrEmpty(location))
             {

@@ -74,15 +74,15 @@ namespace NationalInstruments.TestStand.PropertyLoader.CsvTxtPlugins
         /// <summary>
         /// Reads the property entries of a table file. The rows of a flattened array are gathered into one entry.
         /// </summary>
-        /// <param name="path">The file.</param>
-        /// <param name="delimiter">The cell delimiter.</param>
+        /// <param name="path">The file (for messages).</param>
+        /// <param name="cells">The rows of cells of the file, the first naming the columns.</param>
         /// <returns>The entries in the order of the file.</returns>
-        internal static List<PropertyEntry> ReadEntries(string path, char delimiter)
+        internal static List<PropertyEntry> ReadEntries(string path, List<List<string>> cells)
         {
             List<PropertyEntry> entries = new List<PropertyEntry>();
             Dictionary<string, PropertyEntry> arrays = new Dictionary<string, PropertyEntry>(StringComparer.OrdinalIgnoreCase);
             List<string> columns;
-            foreach (Func<string, string> cell in ReadRows(path, delimiter, new[] { LookupColumn, ValueColumn }, out columns))
+            foreach (Func<string, string> cell in ReadRows(path, cells, new[] { LookupColumn, ValueColumn }, out columns))
             {
                 PropertyEntry entry = new PropertyEntry
                 {
@@ -134,14 +134,13 @@ namespace NationalInstruments.TestStand.PropertyLoader.CsvTxtPlugins
         /// Reads the rows of a table file after its header row. Each row is given as a function from a column name
         /// to the cell text ("" if the file has no such column).
         /// </summary>
-        /// <param name="path">The file.</param>
-        /// <param name="delimiter">The cell delimiter.</param>
+        /// <param name="path">The file (for messages).</param>
+        /// <param name="rows">The rows of cells of the file, the first naming the columns.</param>
         /// <param name="requiredColumns">The columns the header must name.</param>
         /// <param name="columns">The column names of the header.</param>
         /// <returns>The rows, empty lines left out.</returns>
-        internal static List<Func<string, string>> ReadRows(string path, char delimiter, string[] requiredColumns, out List<string> columns)
+        internal static List<Func<string, string>> ReadRows(string path, List<List<string>> rows, string[] requiredColumns, out List<string> columns)
         {
-            List<List<string>> rows = ReadCells(File.ReadAllText(path), delimiter);
             rows.RemoveAll(row => row.Count == 1 && row[0].Trim().Length == 0);
             List<string> header = rows.Count > 0 ? rows[0].Select(name => name.Trim()).ToList() : new List<string>();
             foreach (string required in requiredColumns)
@@ -288,19 +287,29 @@ namespace NationalInstruments.TestStand.PropertyLoader.CsvTxtPlugins
         #region Writing
 
         /// <summary>
-        /// Writes a table file: the header row of the column names, then the rows.
+        /// Returns the rows of cells of a table: the header row of the column names, then the rows.
+        /// </summary>
+        /// <param name="columns">The column names.</param>
+        /// <param name="rows">The rows: the cell of each column by column name.</param>
+        internal static List<List<string>> ToCells(IList<string> columns, IEnumerable<IDictionary<string, string>> rows)
+        {
+            List<List<string>> cells = new List<List<string>> { columns.ToList() };
+            cells.AddRange(rows.Select(row => columns.Select(name => row.ContainsKey(name) ? row[name] : "").ToList()));
+            return cells;
+        }
+
+        /// <summary>
+        /// Writes rows of cells as a delimited table file.
         /// </summary>
         /// <param name="path">The file.</param>
         /// <param name="delimiter">The cell delimiter.</param>
-        /// <param name="columns">The column names.</param>
-        /// <param name="rows">The rows: the cell of each column by column name.</param>
-        internal static void WriteRows(string path, char delimiter, IList<string> columns, IEnumerable<IDictionary<string, string>> rows)
+        /// <param name="cells">The rows of cells.</param>
+        internal static void WriteCells(string path, char delimiter, List<List<string>> cells)
         {
             StringBuilder text = new StringBuilder();
-            text.AppendLine(string.Join(delimiter.ToString(), columns.Select(name => Quote(name, delimiter))));
-            foreach (IDictionary<string, string> row in rows)
+            foreach (List<string> row in cells)
             {
-                text.AppendLine(string.Join(delimiter.ToString(), columns.Select(name => Quote(row.ContainsKey(name) ? row[name] : "", delimiter))));
+                text.AppendLine(string.Join(delimiter.ToString(), row.Select(cell => Quote(cell, delimiter))));
             }
             File.WriteAllText(path, text.ToString(), new UTF8Encoding(false));
         }
