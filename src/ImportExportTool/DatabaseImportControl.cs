@@ -178,7 +178,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 /// </summary>
                 private void GetTableNamesFromDatabase()
                 {
-                        var connectionString = EvaluateString(mPluginSpecificObject.Parent.Parent.GetValString("Options.CommonOptions.Source.Location", 0), mSequenceContext);
+                        var connectionString = StringUtility.EvaluateString(mPluginSpecificObject.Parent.Parent.GetValString("Options.CommonOptions.Source.Location", 0), mSequenceContext);
 
                         if (mTableNames == null || !NationalInstruments.TestStand.TSUtils.MiscUtil.StringEqualsIgnoreCase(mPreviousConnectionString, connectionString))
                         {
