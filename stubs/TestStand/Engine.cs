@@ -251,6 +251,9 @@ namespace NationalInstruments.TestStand.Interop.API
         /// <summary>Window handle of the host application's main window: the stand-in has none (0).</summary>
         public int AppMainHwnd => 0;
 
+        /// <summary>String helpers of the engine.</summary>
+        public EngineUtility Utility { get; } = new EngineUtility();
+
         /// <summary>A new empty sequence file with a MainSequence.</summary>
         public SequenceFile NewSequenceFile() => new SequenceFile(this);
 
@@ -361,10 +364,20 @@ namespace NationalInstruments.TestStand.Interop.API
         public void WriteFile(WriteFileFormat format)
         {
             if (mSequenceFile != null) { mSequenceFile.Save(Path); return; }
+            Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(Path)));
             var root = new XElement("PropertyObjectFile");
             PropertyXml.WriteChildren(Data, root);
             root.Save(Path);
         }
+    }
+
+    /// <summary>String helpers of the engine (Engine.Utility).</summary>
+    public class EngineUtility
+    {
+        /// <summary>Escapes backslashes, double quotes and line breaks so that the text can stand in a string literal expression.</summary>
+        public string Escape(string text, int options) => (text ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n").Replace("\r", "\\r").Replace("\t", "\\t");
+        /// <summary>Same, with the options as an enum.</summary>
+        public string Escape(string text, TSEngineEscapeOptions options) => Escape(text, (int)options);
     }
 
     /// <summary>An undoable edit.</summary>

@@ -1,7 +1,8 @@
 // Stand-in for TestStand's engine API (NationalInstruments.TestStand.Interop.API): PropertyObject, the named, typed
 // tree of values (numbers with representation, strings, booleans, references, containers, named types, arrays with
 // bounds), its lookups ("A.B", "A[2].B", "A[1][0]", "A[\"name\"]"), flags, attributes and expression evaluation.
-// Options: only InsertIfMissing (0x1) changes what a call does; the coercion/evaluation flags are accepted and ignored.
+// Options: only InsertIfMissing (0x1; on SetPropertyObjectByOffset: insert the element) and SetOnlyIfDoesNotExist (0x4: a
+// Set call leaves an existing property as it is) change what a call does; the coercion/evaluation flags are accepted and ignored.
 // Clone copies values (PropOption_NoValue is not honoured).
 using System;
 using System.Collections.Generic;
@@ -34,6 +35,7 @@ namespace NationalInstruments.TestStand.Interop.API
         internal Dictionary<string, PropertyObject> mAliases;
 
         internal const int InsertIfMissing = 0x1;
+        internal const int SetOnlyIfDoesNotExist = 0x4;
         static readonly CultureInfo sInv = CultureInfo.InvariantCulture;
 
         internal PropertyObject(PropertyValueTypes valueType, string name = "")
@@ -236,7 +238,8 @@ namespace NationalInstruments.TestStand.Interop.API
         }
 
         PropertyObject GetForSet(string lookup, int options, PropertyValueTypes leafType) =>
-            (options & InsertIfMissing) != 0 ? Find(lookup, true, leafType) : Get(lookup);
+            (options & SetOnlyIfDoesNotExist) != 0 && Find(lookup, false) != null ? new PropertyObject(leafType)
+            : (options & InsertIfMissing) != 0 ? Find(lookup, true, leafType) : Get(lookup);
 
         /// <summary>True when the lookup names an existing property.</summary>
         public bool Exists(string lookupString, int options)
@@ -485,8 +488,14 @@ namespace NationalInstruments.TestStand.Interop.API
 
         /// <summary>Element at the flat offset.</summary>
         public PropertyObject GetPropertyObjectByOffset(int arrayOffset, int options = 0) => IsArray ? mSubs[arrayOffset] : throw Error("'" + mName + "' is not an array.");
-        /// <summary>Replaces the element at the flat offset.</summary>
-        public void SetPropertyObjectByOffset(int arrayOffset, int options, PropertyObject newValue) { newValue.mParent = this; mSubs[arrayOffset] = newValue; }
+        /// <summary>Replaces the element at the flat offset; with InsertIfMissing inserts it there (one-dimensional arrays).</summary>
+        public void SetPropertyObjectByOffset(int arrayOffset, int options, PropertyObject newValue)
+        {
+            newValue.mParent = this;
+            if ((options & InsertIfMissing) == 0) { mSubs[arrayOffset] = newValue; return; }
+            mSubs.Insert(arrayOffset, newValue);
+            mUpper = new[] { mLower[0] + mSubs.Count - 1 };
+        }
         /// <summary>String value of the element at the offset.</summary>
         public string GetValStringByOffset(int arrayOffset, int options) => GetPropertyObjectByOffset(arrayOffset).StringValue();
         /// <summary>Sets the string value of the element at the offset.</summary>
