@@ -46,17 +46,6 @@ namespace NationalInstruments.TestStand.TSUtils
     }
 }
 
-namespace NationalInstruments.TestStand.TSDotNetUIControls
-{
-    /// <summary>Helpers of the variables view.</summary>
-    public static class VariablesViewNet
-    {
-        /// <summary>True when the reference property holds a property object.</summary>
-        public static bool ReferenceValueIsPropertyObject(PropertyObject propertyObject) =>
-            propertyObject != null && propertyObject.Type.ValueType == PropertyValueTypes.PropValType_Reference && propertyObject.GetValInterface("", 0) is PropertyObject;
-    }
-}
-
 namespace Win32Interop
 {
     /// <summary>TestStand framework build information.</summary>

@@ -1,0 +1,415 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using NationalInstruments.TestStand.Interop.API;
+using NationalInstruments.TestStand.PropertyLoader;
+using NationalInstruments.TestStand.TSDotNetUIControls;
+
+namespace NationalInstruments.TestStand.PropertyLoaderUI
+{
+    /// <summary>
+    /// The property selector of the Import/Export tool: the Property Loader groups of one source on the left, the sequence
+    /// file's variables with check boxes (and, on export, their aliases) on the right, with a filter, a view and a search
+    /// box above. Checking a property adds its lookup to the selected group; every change of the selection is handed to
+    /// the owner through WritePropertiesToSource, to be written into the source's PropertyLoaderGroups.
+    /// </summary>
+    public class PropertySelector : UserControl
+    {
+        #region Private Fields
+
+        private const string AllSequences = "<All Sequences>";
+
+        private Engine mEngine;
+        private SequenceContext mSequenceContext;
+        private SequenceFile mSequenceFile;
+        private PropertySelectorOperation mOperation;
+        private string mCurrentSequence = "";
+        private string mSourceId = "";
+        private string mPluginId = "";
+        private string mSourcePath = "";
+        private string mAliasPath = "";
+        private bool mUseAlias;
+        private string mStepUniqueId = "";
+        private readonly List<PropertyLoaderGroupDetails> mGroups = new List<PropertyLoaderGroupDetails>();
+        private bool mUpdating;
+
+        private readonly SplitContainer mSplitContainer;
+        private readonly ListBox mGroupsListBox;
+        private readonly Button mAddGroupButton;
+        private readonly Button mRemoveGroupButton;
+        private readonly ComboBox mSequenceComboBox;
+        private readonly ComboBox mFilterComboBox;
+        private readonly ComboBox mViewComboBox;
+        private readonly TextBox mSearchTextBox;
+        private readonly VariablesViewNet mVariablesView;
+
+        #endregion
+
+        #region Events
+
+        /// <summary>
+        /// Raised when the groups or the selected properties change, with the groups of the source.
+        /// </summary>
+        public event WritePropertiesToSourceEventHandler WritePropertiesToSource;
+
+        /// <summary>
+        /// Raised when another sequence is chosen (import), with the sequence as an expression.
+        /// </summary>
+        internal event SequenceChangedEventHandler SequenceChanged;
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Creates the selector's controls.
+        /// </summary>
+        public PropertySelector()
+        {
+            mSequenceComboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 160, Name = "SequenceComboBox" };
+            mFilterComboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 100, Name = "FilterComboBox" };
+            mFilterComboBox.Items.AddRange(Enum.GetNames(typeof(VariablesViewFilter)));
+            mViewComboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 80, Name = "ViewComboBox" };
+            mViewComboBox.Items.AddRange(Enum.GetNames(typeof(VariablesViewMode)));
+            mSearchTextBox = new TextBox { Width = 160, Name = "SearchTextBox" };
+            FlowLayoutPanel topPanel = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 30, WrapContents = false };
+            topPanel.Controls.AddRange(new Control[] { NewLabel("Sequence:"), mSequenceComboBox, NewLabel("Filter:"), mFilterComboBox, NewLabel("View:"), mViewComboBox, NewLabel("Search:"), mSearchTextBox });
+
+            mGroupsListBox = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false, Name = "GroupsListBox" };
+            mAddGroupButton = new Button { Text = "Add Group", AutoSize = true, Name = "AddGroupButton" };
+            mRemoveGroupButton = new Button { Text = "Remove Group", AutoSize = true, Name = "RemoveGroupButton" };
+            FlowLayoutPanel groupButtons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 32 };
+            groupButtons.Controls.AddRange(new Control[] { mAddGroupButton, mRemoveGroupButton });
+
+            mVariablesView = new VariablesViewNet { Dock = DockStyle.Fill, Name = "VariablesView" };
+            mSplitContainer = new SplitContainer { Dock = DockStyle.Fill, Name = "SplitContainer" };
+            mSplitContainer.Panel1.Controls.Add(mGroupsListBox);
+            mSplitContainer.Panel1.Controls.Add(groupButtons);
+            mSplitContainer.Panel2.Controls.Add(mVariablesView);
+            Controls.Add(mSplitContainer);
+            Controls.Add(topPanel);
+
+            mVariablesView.mCache.CheckStateProvider = IsSelectedInCurrentGroup;
+            mVariablesView.ItemCheckChanged += VariablesView_ItemCheckChanged;
+            mGroupsListBox.SelectedIndexChanged += (sender, e) => RefreshPropertySelector(false, false);
+            mAddGroupButton.Click += AddGroupButton_Click;
+            mRemoveGroupButton.Click += RemoveGroupButton_Click;
+            mSequenceComboBox.SelectedIndexChanged += SequenceComboBox_SelectedIndexChanged;
+            mFilterComboBox.SelectedIndexChanged += FilterOrView_Changed;
+            mViewComboBox.SelectedIndexChanged += FilterOrView_Changed;
+            mSearchTextBox.TextChanged += SearchTextBox_TextChanged;
+            SetFilterViewTextBox();
+        }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// The variables view with the check boxes and aliases.
+        /// </summary>
+        public VariablesViewNet VariablesViewControl
+        {
+            get { return mVariablesView; }
+        }
+
+        /// <summary>
+        /// The sequence whose variables are shown, as the expression the selector was given.
+        /// </summary>
+        public string CurrentSequence
+        {
+            get { return mCurrentSequence; }
+        }
+
+        /// <summary>
+        /// Expression that gives a step's unique id in lookups (the source's StepUniqueIdLookup); setting it shows the
+        /// steps under their new ids.
+        /// </summary>
+        public string StepUniqueID
+        {
+            get { return mStepUniqueId; }
+            set
+            {
+                mStepUniqueId = value ?? "";
+                RefreshPropertySelector(true, false);
+            }
+        }
+
+        /// <summary>The split container of groups and variables.</summary>
+        internal SplitContainer SplitContainer
+        {
+            get { return mSplitContainer; }
+        }
+
+        /// <summary>The groups of the source.</summary>
+        internal List<PropertyLoaderGroupDetails> Groups
+        {
+            get { return mGroups; }
+        }
+
+        #endregion
+
+        #region Public Methods
+
+        /// <summary>
+        /// Shows the selector for a source: its groups and the variables of the sequence file.
+        /// </summary>
+        internal void Initialize(Engine engine, PropertySelectorOperation operation, SequenceFile sequenceFile, SequenceContext sequenceContext,
+            string currentSequence, string sourceId, string pluginId, string sourcePath, string aliasPath, bool useAlias, string stepUniqueId,
+            bool selectionEnabled, List<PropertyLoaderGroupDetails> groups, Dictionary<string, string> aliasObjects)
+        {
+            mEngine = engine ?? sequenceContext.Engine;
+            mOperation = operation;
+            mSequenceFile = sequenceFile;
+            mSequenceContext = sequenceContext;
+            mCurrentSequence = currentSequence ?? "";
+            mSourceId = sourceId ?? "";
+            mPluginId = pluginId ?? "";
+            mSourcePath = sourcePath ?? "";
+            mAliasPath = aliasPath ?? "";
+            mUseAlias = useAlias;
+            mStepUniqueId = stepUniqueId ?? "";
+            mGroups.Clear();
+            mGroups.AddRange(groups ?? new List<PropertyLoaderGroupDetails>());
+            if (aliasObjects != null && aliasObjects != mVariablesView.mCache.AliasObjects)
+            {
+                foreach (KeyValuePair<string, string> pair in aliasObjects)
+                {
+                    mVariablesView.mCache.AliasObjects[pair.Key] = pair.Value;
+                }
+            }
+            mVariablesView.ShowAliasColumn = operation == PropertySelectorOperation.Export;
+            mVariablesView.Enabled = selectionEnabled;
+            mSequenceComboBox.Enabled = operation == PropertySelectorOperation.Import;
+            FillSequences();
+            if (mGroups.Count == 0)
+            {
+                AddGroup();
+            }
+            FillGroups(0);
+            RefreshPropertySelector(true, false);
+        }
+
+        /// <summary>
+        /// Shows the variables again.
+        /// </summary>
+        /// <param name="reloadVariables">True to read the sequence file's variables again.</param>
+        /// <param name="writeProperties">True to hand the selection to the owner afterwards.</param>
+        public void RefreshPropertySelector(bool reloadVariables, bool writeProperties)
+        {
+            if (reloadVariables)
+            {
+                string sequence = StripQuotes(mCurrentSequence);
+                mVariablesView.mCache.Load(mEngine != null ? mEngine.Globals : null, mSequenceFile, sequence == AllSequences ? null : sequence, GetStepId);
+            }
+            mVariablesView.mCache.RefreshCheckState();
+            mVariablesView.Rebuild();
+            if (writeProperties)
+            {
+                WriteProperties();
+            }
+        }
+
+        /// <summary>
+        /// Selects every property the view shows, in the selected group.
+        /// </summary>
+        public void SelectAllVisibleProperties()
+        {
+            PropertyLoaderGroupDetails group = SelectedGroup;
+            if (group == null)
+            {
+                return;
+            }
+            foreach (VariablesViewItem item in mVariablesView.mCache.VisibleItems().Where(i => i.Checkable))
+            {
+                if (!group.SelectedLookUpStrings.Contains(item.Lookup))
+                {
+                    group.SelectedLookUpStrings.Add(item.Lookup);
+                }
+            }
+            RefreshPropertySelector(false, true);
+        }
+
+        /// <summary>
+        /// Shows the view's filter and view in their boxes.
+        /// </summary>
+        public void SetFilterViewTextBox()
+        {
+            mUpdating = true;
+            mFilterComboBox.SelectedItem = mVariablesView.mCache.SelectedFilter.ToString();
+            mViewComboBox.SelectedItem = mVariablesView.mCache.SelectedView.ToString();
+            mUpdating = false;
+        }
+
+        /// <summary>
+        /// Shows a search string in the search box.
+        /// </summary>
+        public void SetSearchTextInTextBox(string searchString)
+        {
+            mUpdating = true;
+            mSearchTextBox.Text = searchString ?? "";
+            mUpdating = false;
+        }
+
+        #endregion
+
+        #region Private Methods
+
+        private static Label NewLabel(string text)
+        {
+            return new Label { Text = text, AutoSize = true, Margin = new Padding(3, 7, 0, 0) };
+        }
+
+        private static string StripQuotes(string expression)
+        {
+            return expression.Length >= 2 && expression.StartsWith("\"") && expression.EndsWith("\"") ? expression.Substring(1, expression.Length - 2) : expression;
+        }
+
+        private PropertyLoaderGroupDetails SelectedGroup
+        {
+            get { return mGroupsListBox.SelectedIndex >= 0 && mGroupsListBox.SelectedIndex < mGroups.Count ? mGroups[mGroupsListBox.SelectedIndex] : null; }
+        }
+
+        private bool IsSelectedInCurrentGroup(string lookup)
+        {
+            PropertyLoaderGroupDetails group = SelectedGroup;
+            return group != null && group.SelectedLookUpStrings.Contains(lookup);
+        }
+
+        // The id a step has in lookups: the source's step unique id expression evaluated on the step.
+        private string GetStepId(Step step)
+        {
+            if (string.IsNullOrEmpty(mStepUniqueId) || mEngine == null)
+            {
+                return step.Name;
+            }
+            try
+            {
+                object editArgs;
+                return ((IEngine)mEngine).NewEditContext(step.AsPropertyObject(), Type.Missing, out editArgs).AsPropertyObject()
+                    .EvaluateEx(mStepUniqueId, 0).GetValString("", 0);
+            }
+            catch (Exception)
+            {
+                return step.Name;
+            }
+        }
+
+        private void FillSequences()
+        {
+            mUpdating = true;
+            mSequenceComboBox.Items.Clear();
+            mSequenceComboBox.Items.Add(AllSequences);
+            for (int i = 0; mSequenceFile != null && i < mSequenceFile.NumSequences; i++)
+            {
+                mSequenceComboBox.Items.Add(mSequenceFile.GetSequence(i).Name);
+            }
+            int index = mSequenceComboBox.Items.IndexOf(StripQuotes(mCurrentSequence));
+            mSequenceComboBox.SelectedIndex = index < 0 ? 0 : index;
+            mUpdating = false;
+        }
+
+        private void FillGroups(int selectedIndex)
+        {
+            mUpdating = true;
+            mGroupsListBox.Items.Clear();
+            foreach (PropertyLoaderGroupDetails group in mGroups)
+            {
+                mGroupsListBox.Items.Add(group.Name);
+            }
+            mUpdating = false;
+            mGroupsListBox.SelectedIndex = Math.Min(selectedIndex, mGroups.Count - 1);
+        }
+
+        private void AddGroup()
+        {
+            int next = mGroups.Count + 1;
+            while (mGroups.Any(g => string.Equals(g.Id, "Group " + next, StringComparison.OrdinalIgnoreCase)))
+            {
+                next++;
+            }
+            mGroups.Add(new PropertyLoaderGroupDetails("Group " + next, "Group " + next, "", ""));
+        }
+
+        private void WriteProperties()
+        {
+            WritePropertiesToSource?.Invoke(this, new SelectedPropertiesList(mSourceId, mGroups));
+        }
+
+        #endregion
+
+        #region Event Handlers
+
+        private void VariablesView_ItemCheckChanged(string lookup, bool isChecked)
+        {
+            PropertyLoaderGroupDetails group = SelectedGroup;
+            if (group == null)
+            {
+                return;
+            }
+            if (isChecked && !group.SelectedLookUpStrings.Contains(lookup))
+            {
+                group.SelectedLookUpStrings.Add(lookup);
+            }
+            else if (!isChecked)
+            {
+                group.SelectedLookUpStrings.Remove(lookup);
+            }
+            WriteProperties();
+        }
+
+        private void AddGroupButton_Click(object sender, EventArgs e)
+        {
+            AddGroup();
+            FillGroups(mGroups.Count - 1);
+            WriteProperties();
+        }
+
+        private void RemoveGroupButton_Click(object sender, EventArgs e)
+        {
+            int index = mGroupsListBox.SelectedIndex;
+            if (index < 0)
+            {
+                return;
+            }
+            mGroups.RemoveAt(index);
+            FillGroups(Math.Max(index - 1, 0));
+            RefreshPropertySelector(false, true);
+        }
+
+        private void SequenceComboBox_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (mUpdating)
+            {
+                return;
+            }
+            mCurrentSequence = mSequenceComboBox.SelectedItem as string ?? AllSequences;
+            RefreshPropertySelector(true, false);
+            SequenceChanged?.Invoke(this, new SequenceChangedEventArgs("\"" + mCurrentSequence + "\""));
+        }
+
+        private void FilterOrView_Changed(object sender, EventArgs e)
+        {
+            if (mUpdating)
+            {
+                return;
+            }
+            mVariablesView.mCache.SelectedFilter = (VariablesViewFilter)Math.Max(mFilterComboBox.SelectedIndex, 0);
+            mVariablesView.mCache.SelectedView = (VariablesViewMode)Math.Max(mViewComboBox.SelectedIndex, 0);
+            mVariablesView.Rebuild();
+        }
+
+        private void SearchTextBox_TextChanged(object sender, EventArgs e)
+        {
+            mVariablesView.mCache.SetSearchString(mSearchTextBox.Text);
+            if (!mUpdating)
+            {
+                mVariablesView.Rebuild();
+            }
+        }
+
+        #endregion
+    }
+}
