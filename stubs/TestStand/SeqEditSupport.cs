@@ -3,6 +3,7 @@
 // (a drop-down list of display texts with values, raising CommittedValue when the user picks one).
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 
@@ -16,7 +17,7 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
     /// <summary>Error provider whose error icons raise Press (with the MouseEventArgs) when clicked.</summary>
     public class TSErrorProvider : ErrorProvider
     {
-        private readonly ArrayList mHookedIcons = new ArrayList();
+        private readonly HashSet<Control> mHookedIcons = new HashSet<Control>();
 
         /// <summary>Creates the provider in the container.</summary>
         public TSErrorProvider(IContainer container) : base(container)
@@ -51,9 +52,8 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
             var table = typeof(ErrorProvider).GetField("controls", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(this) as Hashtable;
             object property = table?[control];
             var icon = property?.GetType().GetField("window", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(property) as Control;
-            if (icon != null && !mHookedIcons.Contains(icon))
+            if (icon != null && mHookedIcons.Add(icon))
             {
-                mHookedIcons.Add(icon);
                 icon.MouseDown += (sender, e) => Press?.Invoke(this, e);
             }
         }
