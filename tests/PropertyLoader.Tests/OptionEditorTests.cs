@@ -1,4 +1,5 @@
 using System;
+using System.Data.Odbc;
 using System.Reflection;
 using System.Windows.Forms;
 using ClosedXML.Excel;
@@ -102,6 +103,88 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                 Assert.Equal("Limits", options.GetValString("Worksheet", 0));
                 Assert.Equal(1, options.GetValNumber("FileFormatType", 0));
                 Assert.Equal(6, options.GetValNumber("OptionalColumnsToExport", 0));
+            }
+        }
+
+        [Fact]
+        public void DatabaseEditorsOfferTheDatabasesTablesAndWriteTablesFiltersAndOverwrite()
+        {
+            string connection = Environment.GetEnvironmentVariable("PL_ODBC_CONNECTION") ?? "Driver={PostgreSQL Unicode};Server=127.0.0.1;Port=5432;Database=propertyloader;Uid=pl;Pwd=pl;";
+            string table = "pl_editor_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            OdbcMetadata.OdbcMetadataFactory.Register();
+            Sql(connection, "CREATE TABLE {0}_groups (group_id varchar(50)); CREATE TABLE {0}_props (lookup varchar(50))", table);
+            try
+            {
+                using (var host = new TestHost())
+                {
+                    SequenceContext context;
+                    PropertyObject options = Options(host, "76806EE6-BD0D-41AE-A58B-B3809508C92B", connection, out context);
+                    PropertyObject filter = host.Engine.NewPropertyObject(PropertyValueTypes.PropValType_NamedType, true, "NI_PropertyLoaderDatabaseFilter", 0);
+                    filter.Name = "Filter";
+                    options.InsertSubProperty("", 0, 0, filter);
+                    options.SetValBoolean("OverwriteExistingRecord", kInsert, true);
+                    options.SetValString("GroupTableName", kInsert, "");
+                    options.SetValString("PropertyTableName", kInsert, "");
+
+                    var import = new DatabaseImportControl(options, context);
+                    ComboBox groupTable = Find<ComboBox>(import, "mGroupTable"), propertyTable = Find<ComboBox>(import, "mPropertiesTable");
+                    for (int i = 0; i < 500 && groupTable.Items.Count == 0; i++)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(10);
+                    }
+                    Assert.Contains(table + "_props", new System.Collections.ArrayList(propertyTable.Items).ToArray());
+                    groupTable.SelectedItem = table + "_groups";
+                    propertyTable.SelectedItem = table + "_groups";
+                    Assert.NotEqual("", host.Engine.RString("IMPORT_EXPORT_TOOL", "GROUP_PROPERTIES_TABLE_SAME_ERROR"));
+                    Assert.Equal(host.Engine.RString("IMPORT_EXPORT_TOOL", "GROUP_PROPERTIES_TABLE_SAME_ERROR"), Error(import, propertyTable));
+                    propertyTable.SelectedItem = table + "_props";
+                    Assert.Equal("", Error(import, propertyTable));
+                    Assert.Equal(table + "_groups", options.GetValString("GroupTableName", 0));
+                    Assert.Equal(table + "_props", options.GetValString("PropertyTableName", 0));
+
+                    Find<Button>(import, "mAddButton").PerformClick();
+                    filter.GetPropertyObjectByOffset(0, 0).SetValString("ColumnName", 0, "SEQUENCE_NAME");
+                    Find<Button>(import, "mAddButton").PerformClick();
+                    Assert.Equal(2, filter.GetNumElements());
+                    Assert.Contains("SEQUENCE_NAME", Error(import, Find<Control>(import, "mWndPropertyPanel")));
+
+                    var export = new DatabaseExportControl(options, context);
+                    Find<RadioButton>(export, "mInsertNew").Checked = true;
+                    Find<ListView>(export, "mOptionalColumnsListView").Items[2].Checked = false;
+                    Assert.False(options.GetValBoolean("OverwriteExistingRecord", 0));
+                    Assert.Equal(3, options.GetValNumber("OptionalColumnsToExport", 0));
+                }
+            }
+            finally
+            {
+                Sql(connection, "DROP TABLE {0}_groups; DROP TABLE {0}_props", table);
+            }
+        }
+
+        /// <summary>The error an editor's error providers show on the control.</summary>
+        private static string Error(Control editor, Control control)
+        {
+            foreach (FieldInfo field in editor.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
+            {
+                var provider = field.GetValue(editor) as ErrorProvider;
+                if (provider != null && provider.GetError(control).Length > 0)
+                {
+                    return provider.GetError(control);
+                }
+            }
+            return "";
+        }
+
+        private static void Sql(string connectionString, string statements, string table)
+        {
+            using (var connection = new OdbcConnection(connectionString))
+            {
+                connection.Open();
+                foreach (string statement in statements.Split(';'))
+                {
+                    new OdbcCommand(string.Format(statement, table), connection).ExecuteNonQuery();
+                }
             }
         }
     }
