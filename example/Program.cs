@@ -16,7 +16,8 @@ namespace PropertyLoaderExample
             "                                                     storing the aliases typed as ALIAS=LOOKUP\n" +
             "       PropertyLoaderExample plugins FILE            list the plug-ins, as the step settings pane does\n" +
             "       PropertyLoaderExample items FILE [SEQUENCE]   list the groups and items in the steps' sources\n" +
-            "       PropertyLoaderExample preview FILE [SEQUENCE] open the Import Preview dialog for the steps";
+            "       PropertyLoaderExample preview FILE [SEQUENCE] open the Import Preview dialog for the steps\n" +
+            "       PropertyLoaderExample legacy FILE             open the legacy plug-ins' option editors on new options";
 
         private static int Main(string[] args)
         {
@@ -59,6 +60,9 @@ namespace PropertyLoaderExample
                     case "preview":
                         SettingsPane.Preview(editContext);
                         break;
+                    case "legacy":
+                        LegacyEditors.Show(editContext);
+                        return 0;
                     default:
                         Console.Error.WriteLine(kUsage);
                         return 2;

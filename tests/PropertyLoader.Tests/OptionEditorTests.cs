@@ -162,6 +162,40 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
             }
         }
 
+        [Fact]
+        public void LegacyEditorsWriteMarkersMappingAndColumnFilters()
+        {
+            using (var host = new TestHost())
+            {
+                object editArgs;
+                SequenceContext context = host.Engine.NewEditContext(host.Engine.NewPropertyObject(PropertyValueTypes.PropValType_Container, false, "", 0), null, out editArgs);
+                PropertyObject fileOptions = host.Engine.NewPropertyObject(PropertyValueTypes.PropValType_NamedType, false, "NI_PropertyLoaderLegacyFileOptions", 0);
+                var fileEditor = new LegacyCSVandExcelImportControl(fileOptions, context);
+                Assert.Equal("<Sequence> Starts Here", Find<TextBox>(fileEditor, "mStartOfDataMarker").Text);
+                Find<TextBox>(fileEditor, "mStartOfDataMarker").Text = "Begin <Sequence>";
+                Find<ComboBox>(fileEditor, "mStartMarkerNotFound").SelectedIndex = 1;
+                Find<CheckBox>(fileEditor, "mFirstRowOfData").Checked = false;
+                Find<TextBox>(fileEditor, "mSpecifyColumnToStepProperty").Text = "Limits.Low";
+
+                Assert.Equal("\"Begin <Sequence>\"", fileOptions.GetValString("StartMarkerExpr", 0));
+                Assert.Equal(2, fileOptions.GetValNumber("StartMarkerMissingAction", 0));
+                Assert.False(fileOptions.GetValBoolean("MapColumnsUsingFirstRow", 0));
+                Assert.Equal("Limits.Low", fileOptions.GetValString("ColumnMapping", 0));
+
+                PropertyObject databaseOptions = host.Engine.NewPropertyObject(PropertyValueTypes.PropValType_NamedType, false, "NI_PropertyLoaderLegacyDatabaseOptions", 0);
+                var databaseEditor = new LegacyDatabaseImportControl(databaseOptions, context);
+                Assert.False(Find<CheckBox>(databaseEditor, "mImportOnlyMatchingCombobox").Checked);
+                Find<CheckBox>(databaseEditor, "mImportOnlyMatchingCombobox").Checked = true;
+                Find<Button>(databaseEditor, "mNewButton").PerformClick();
+                Find<TextBox>(databaseEditor, "mColNameValueTextBox").Text = "LIMIT_SET";
+                Find<TextBox>(databaseEditor, "mColValueTextBox").Text = "Nominal";
+
+                Assert.True(databaseOptions.GetValBoolean("FilterUsingColumnList", 0));
+                Assert.Equal("\"LIMIT_SET\"", databaseOptions.GetValString("ColumnList[0].ColumnName", 0));
+                Assert.Equal("\"Nominal\"", databaseOptions.GetValString("ColumnList[0].Data", 0));
+            }
+        }
+
         /// <summary>The error an editor's error providers show on the control.</summary>
         private static string Error(Control editor, Control control)
         {

@@ -28,7 +28,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
             SetLayout();
 
-            mImportOnlyMatchingCombobox.Checked = true;
+            mImportOnlyMatchingCombobox_CheckedChanged(this, EventArgs.Empty);
             mPasteButton.Enabled = false;
         }
 
