@@ -354,7 +354,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 {
                     var info = new CPropertyLoaderPluginInfo();
                     pluginObject.GetPluginInformation(info);
-                    if (info.Type == PropertyLoaderUI.PropertySelectorSourceType.File)
+                    if (info.Type == SourceType.File)
                     {
                         if (!File.Exists(sourcePath))
                         {
@@ -392,7 +392,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 {
                     var info = new CPropertyLoaderPluginInfo();
                     pluginObject.GetPluginInformation(info);
-                    if (info.Type == PropertyLoaderUI.PropertySelectorSourceType.File)
+                    if (info.Type == SourceType.File)
                     {
                         if (!File.Exists(aliasPath))
                         {

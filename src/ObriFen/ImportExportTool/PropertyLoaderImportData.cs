@@ -47,7 +47,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
         public override int GetNumChildren()
         {
-            if (mDataType == PropertyLoaderImportDataType.Root)
+            if (mDataType == PropertyLoaderImportDataType.PropertyLoaderObject)
             {
                 return 9;
             }
@@ -455,7 +455,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         {
                             foreach (PropertyLoaderPluginInformation info in module.PluginInformations)
                             {
-                                if (info.FormatDescription.Contains("Legacy",StringComparison.OrdinalIgnoreCase))
+                                if (info.FormatDescription.IndexOf("Legacy",StringComparison.OrdinalIgnoreCase) >= 0)
                                 {
                                     legacyDropList.Add(new DragonNet.ValuePair(info.FormatDescription, info.FormatDescription));
                                 }

@@ -42,7 +42,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
         public override int GetNumChildren()
         {
-            if (mDataType == PropertyLoaderExportDataType.MasterSource)
+            if (mDataType == PropertyLoaderExportDataType.PropertyLoaderObject)
                 return (4);
             return (0);
         }
