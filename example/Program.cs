@@ -16,8 +16,10 @@ namespace PropertyLoaderExample
             "                                                     storing the aliases typed as ALIAS=LOOKUP\n" +
             "       PropertyLoaderExample plugins FILE            list the plug-ins, as the step settings pane does\n" +
             "       PropertyLoaderExample items FILE [SEQUENCE]   list the groups and items in the steps' sources\n" +
-            "       PropertyLoaderExample preview FILE [SEQUENCE] open the Import Preview dialog for the steps";
+            "       PropertyLoaderExample preview FILE [SEQUENCE] open the Import Preview dialog for the steps\n" +
+            "       PropertyLoaderExample tool FILE [SEQUENCE]    open the Import/Export Properties tool (Tools menu)";
 
+        [STAThread]
         private static int Main(string[] args)
         {
             if (args.Length < 2)
@@ -31,6 +33,14 @@ namespace PropertyLoaderExample
             var engine = new Engine();
             SequenceFile sequenceFile = engine.GetSequenceFileEx(Path.GetFullPath(args[1]));
             Sequence sequence = sequenceFile.GetSequenceByName(args.Length > 2 ? args[2] : "MainSequence");
+            if (args[0] == "tool")
+            {
+                // As the sequence editor's Tools menu does, on the file and sequence selected in its view.
+                object toolArgs;
+                NationalInstruments.TestStand.PropertyLoader.ImportExportTool.ImportExportTool.LaunchImportExportTool(
+                    engine.NewEditContext(sequence.AsPropertyObject(), null, out toolArgs), sequenceFile, sequence);
+                return 0;
+            }
             Execution execution = engine.NewExecution(sequenceFile, sequence.Name);
             foreach (Step step in PropertyLoaderSteps(sequence))
             {
