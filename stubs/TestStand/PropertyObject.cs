@@ -1,6 +1,6 @@
 // Stand-in for TestStand's engine API (NationalInstruments.TestStand.Interop.API): PropertyObject, the named, typed
 // tree of values (numbers with representation, strings, booleans, references, containers, named types, arrays with
-// bounds), its lookups ("A.B", "A[2].B", "A[1][0]", "A[\"name\"]"), flags, attributes and expression evaluation.
+// bounds), its lookups ("A.B", "A[2].B", "A[1][0]", "A[\"name\"]" or A[name] for the element of that name), flags, attributes and expression evaluation.
 // Options: only InsertIfMissing (0x1; on SetPropertyObjectByOffset: insert the element) and SetOnlyIfDoesNotExist (0x4: a
 // Set call leaves an existing property as it is) change what a call does; the coercion/evaluation flags are accepted and ignored.
 // Clone copies values (PropOption_NoValue is not honoured).
@@ -138,7 +138,8 @@ namespace NationalInstruments.TestStand.Interop.API
                     }
                     string inner = lookup.Substring(i + 1, end - i - 1).Trim();
                     if (inner.StartsWith("\"")) segs.Add(new Seg { Key = Unescape(inner.Substring(1, inner.Length - 2)) });
-                    else segs.Add(new Seg { Index = int.Parse(inner, sInv), Name = null });
+                    else if (int.TryParse(inner, NumberStyles.Integer, sInv, out int index)) segs.Add(new Seg { Index = index, Name = null });
+                    else segs.Add(new Seg { Key = inner });
                     i = end + 1;
                     continue;
                 }
