@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using NationalInstruments.TestStand.Interop.API;
+using NationalInstruments.TestStand.Interop.SequenceAnalyzer;
 using NationalInstruments.TestStand.PropertyLoader;
 
 namespace PropertyLoaderExample
@@ -15,7 +16,8 @@ namespace PropertyLoaderExample
             "       PropertyLoaderExample export FILE [SEQUENCE]  export from the Property Loader steps' sources\n" +
             "       PropertyLoaderExample plugins FILE            list the plug-ins, as the step settings pane does\n" +
             "       PropertyLoaderExample items FILE [SEQUENCE]   list the groups and items in the steps' sources\n" +
-            "       PropertyLoaderExample preview FILE [SEQUENCE] open the Import Preview dialog for the steps";
+            "       PropertyLoaderExample preview FILE [SEQUENCE] open the Import Preview dialog for the steps\n" +
+            "       PropertyLoaderExample analyze FILE [SEQUENCE] run the Sequence Analyzer rule on the steps";
 
         private static int Main(string[] args)
         {
@@ -34,6 +36,8 @@ namespace PropertyLoaderExample
                 // The settings pane works at edit time, on the step in the file.
                 object editArgs;
                 SequenceContext editContext = engine.NewEditContext(step.AsPropertyObject(), null, out editArgs);
+                try
+                {
                 switch (args[0])
                 {
                     case "run":
@@ -56,9 +60,21 @@ namespace PropertyLoaderExample
                     case "preview":
                         SettingsPane.Preview(editContext);
                         break;
+                    case "analyze":
+                        // As TestStand's Sequence Analyzer calls the rule for each Property Loader step.
+                        var analysisContext = new AnalysisContext(editContext, step);
+                        PropertyLoaderAnalyzer.ValidatePropertyLoaderStep(analysisContext);
+                        analysisContext.Messages.ForEach(message => Console.WriteLine("Step \"{0}\": {1}: {2}", step.Name, message.RuleId, message.Text));
+                        break;
                     default:
                         Console.Error.WriteLine(kUsage);
                         return 2;
+                }
+                }
+                catch (Exception e)
+                {
+                    // As the settings pane shows the error of a call, and goes on.
+                    Console.WriteLine("Step \"{0}\": Error: {1}", step.Name, e.Message);
                 }
             }
             return 0;

@@ -1,6 +1,6 @@
 // Stand-in for NI's libraries beside the TestStand engine: TSUtils (MiscUtil string and resource helpers),
-// TSDotNetUIControls (VariablesViewNet), Win32Interop.TEFwk, and the namespaces Interop.UI, Interop.UI.Ax,
-// Interop.SequenceAnalyzer(.Implementation) (the analysis context collects its messages in memory).
+// TSDotNetUIControls (VariablesViewNet), Win32Interop.TEFwk, and the namespaces Interop.UI, Interop.UI.Ax.
+// The Sequence Analyzer's stand-in is in SequenceAnalyzer.cs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -77,61 +77,4 @@ namespace NationalInstruments.TestStand.Interop.UI.Ax
 {
     /// <summary>Ids of UI control elements.</summary>
     public enum ElementId { ElementId_None = 0 }
-}
-
-namespace NationalInstruments.TestStand.Interop.SequenceAnalyzer
-{
-    /// <summary>Configuration of an analyzer rule.</summary>
-    public class RuleConfiguration
-    {
-        /// <summary>True when the rule is enabled.</summary>
-        public bool Enabled { get; set; } = true;
-    }
-
-    /// <summary>A message of the analyzer.</summary>
-    public class AnalysisMessage
-    {
-        /// <summary>Rule id.</summary>
-        public string RuleId { get; internal set; }
-        /// <summary>Text.</summary>
-        public string Text { get; internal set; }
-        /// <summary>Object the message is about.</summary>
-        public object Object { get; internal set; }
-    }
-
-    /// <summary>What the analyzer is looking at, and the messages reported.</summary>
-    public class AnalysisContext
-    {
-        /// <summary>Creates a context for the object seen through the edit context.</summary>
-        public AnalysisContext(Engine engine, SequenceContext editContext, object analyzedObject)
-        {
-            Engine = engine;
-            EditContext = editContext;
-            Object = analyzedObject;
-        }
-
-        /// <summary>Engine.</summary>
-        public Engine Engine { get; }
-        /// <summary>Edit-time context.</summary>
-        public SequenceContext EditContext { get; }
-        /// <summary>Object being analyzed.</summary>
-        public object Object { get; }
-        /// <summary>Rule configurations by id (a rule not listed is enabled).</summary>
-        public Dictionary<string, RuleConfiguration> Rules { get; } = new Dictionary<string, RuleConfiguration>();
-        /// <summary>Messages reported.</summary>
-        public List<AnalysisMessage> Messages { get; } = new List<AnalysisMessage>();
-
-        /// <summary>Configuration of the rule.</summary>
-        public RuleConfiguration GetRuleConfiguration(string ruleId) => Rules.TryGetValue(ruleId, out RuleConfiguration r) ? r : (Rules[ruleId] = new RuleConfiguration());
-        /// <summary>A new message.</summary>
-        public AnalysisMessage NewMessage(string ruleId, string text, object obj) => new AnalysisMessage { RuleId = ruleId, Text = text, Object = obj };
-        /// <summary>Reports the message.</summary>
-        public void ReportMessage(AnalysisMessage message) => Messages.Add(message);
-    }
-}
-
-namespace NationalInstruments.TestStand.Interop.SequenceAnalyzer.Implementation
-{
-    /// <summary>Severity of analyzer messages.</summary>
-    public enum MessageSeverity { Error = 0, Warning = 1 }
 }
