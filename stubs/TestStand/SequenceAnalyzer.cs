@@ -78,7 +78,7 @@ namespace NationalInstruments.TestStand.Interop.SequenceAnalyzer
             try
             {
                 PropertyValueTypes valueType = mContext.EditContext.AsPropertyObject().EvaluateEx(expression, 0).Type.ValueType;
-                error = validTypes == null || validTypes.Allows(valueType) ? null : "The expression '" + expression + "' does not evaluate to a valid type.";
+                error = validTypes.Allows(valueType) ? null : "The expression '" + expression + "' does not evaluate to a valid type.";
             }
             catch (Exception e)
             {
@@ -94,6 +94,9 @@ namespace NationalInstruments.TestStand.Interop.SequenceAnalyzer
     /// <summary>What the analyzer is looking at, and the messages reported.</summary>
     public class AnalysisContext
     {
+        /// <summary>Rule configurations by id, made enabled on first use.</summary>
+        private readonly Dictionary<string, RuleConfiguration> mRules = new Dictionary<string, RuleConfiguration>();
+
         /// <summary>Creates a context for the object seen through the edit context.</summary>
         public AnalysisContext(SequenceContext editContext, object analyzedObject)
         {
@@ -110,13 +113,11 @@ namespace NationalInstruments.TestStand.Interop.SequenceAnalyzer
         public object Object { get; }
         /// <summary>Checks offered to the rule.</summary>
         public AnalysisUtilities Utilities { get; }
-        /// <summary>Rule configurations by id (a rule not listed is enabled).</summary>
-        public Dictionary<string, RuleConfiguration> Rules { get; } = new Dictionary<string, RuleConfiguration>();
         /// <summary>Messages reported.</summary>
         public List<AnalysisMessage> Messages { get; } = new List<AnalysisMessage>();
 
-        /// <summary>Configuration of the rule.</summary>
-        public RuleConfiguration GetRuleConfiguration(string ruleId) => Rules.TryGetValue(ruleId, out RuleConfiguration r) ? r : (Rules[ruleId] = new RuleConfiguration());
+        /// <summary>Configuration of the rule (set Enabled to false to turn the rule off).</summary>
+        public RuleConfiguration GetRuleConfiguration(string ruleId) => mRules.TryGetValue(ruleId, out RuleConfiguration r) ? r : (mRules[ruleId] = new RuleConfiguration());
         /// <summary>A new message.</summary>
         public AnalysisMessage NewMessage(string ruleId, string text, object obj) => new AnalysisMessage { RuleId = ruleId, Text = text, Object = obj };
         /// <summary>Reports the message.</summary>
