@@ -14,7 +14,6 @@
 // sequence file, sequence, step, category and lookup (else keeps it and inserts new rows only); OptionalColumnsToExport
 // (flags: 1 SEQUENCE_NAME, 2 TYPE, 4 SEQUENCE_FILE_NAME; columns left out are written empty); DecimalPoint and
 // FileFormatType as for the CSV plug-in. Aliases are the Property Loader's own (alias tables, DBAliasProcessor).
-// The Database option editors get the table names through the public static DatabasePlugins.GetNameList(location).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,19 +36,6 @@ namespace NationalInstruments.TestStand.PropertyLoader.DatabasePlugin
     public class DatabasePlugins : IPropertyLoaderPlugins
     {
         private readonly List<IPropertyLoaderPlugin> mPlugins = new List<IPropertyLoaderPlugin> { new DatabasePlugin() };
-
-        /// <summary>
-        /// Returns the names of the tables of the database of the connection string.
-        /// </summary>
-        public static List<string> GetNameList(string location)
-        {
-            using (OdbcConnection connection = new OdbcConnection(location))
-            {
-                connection.Open();
-                return DatabasePlugin.Query(connection, "SELECT table_name FROM information_schema.tables WHERE table_schema = current_schema() ORDER BY table_name")
-                    .Skip(1).Select(row => row[0]).ToList();
-            }
-        }
 
         /// <summary>
         /// Returns an enumerator over the plug-ins.
@@ -308,7 +294,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.DatabasePlugin
         /// <summary>
         /// Runs a query with positional parameters and returns the column names, then the rows, every cell as text ("" for NULL).
         /// </summary>
-        internal static List<List<string>> Query(OdbcConnection connection, string sql, List<string> parameters = null)
+        private static List<List<string>> Query(OdbcConnection connection, string sql, List<string> parameters = null)
         {
             using (OdbcCommand command = NewCommand(connection, sql, parameters))
             using (OdbcDataReader reader = command.ExecuteReader())

@@ -7,7 +7,6 @@
 // per row. Export replaces that worksheet and keeps the others of the workbook; it writes every cell as text.
 // Options: Worksheet, and those of the CSV plug-in (DecimalPoint, FileFormatType, OptionalColumnsToExport).
 // Aliases: when the source has an alias location, a workbook there whose first worksheet has the columns Lookup and Alias.
-// The Excel option editors get the worksheet names through the public static ExcelPlugins.GetNameList(location).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,17 +27,6 @@ namespace NationalInstruments.TestStand.PropertyLoader.ExcelPlugin
     public class ExcelPlugins : IPropertyLoaderPlugins
     {
         private readonly List<IPropertyLoaderPlugin> mPlugins = new List<IPropertyLoaderPlugin> { new ExcelPlugin() };
-
-        /// <summary>
-        /// Returns the names of the worksheets of the workbook at the location (a full path).
-        /// </summary>
-        public static List<string> GetNameList(string location)
-        {
-            using (XLWorkbook workbook = new XLWorkbook(location))
-            {
-                return workbook.Worksheets.Select(worksheet => worksheet.Name).ToList();
-            }
-        }
 
         /// <summary>
         /// Returns an enumerator over the plug-ins.
