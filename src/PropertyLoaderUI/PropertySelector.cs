@@ -184,12 +184,59 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             mVariablesView.Enabled = selectionEnabled;
             mSequenceComboBox.Enabled = operation == PropertySelectorOperation.Import;
             FillSequences();
-            if (mGroups.Count == 0)
+            if (mGroups.Count == 0 && operation == PropertySelectorOperation.Export)
             {
                 AddGroup();
             }
             FillGroups(0);
             RefreshPropertySelector(true, false);
+        }
+
+        /// <summary>
+        /// Adds the groups of the import source, as its plug-in reads them, to the groups shown, with every property of
+        /// each group in the source. When the source can't be read (no file yet), only the groups the source holds are shown.
+        /// </summary>
+        /// <param name="source">The source (an element of the Property Loader sources).</param>
+        /// <param name="pluginSpecificObject">The plug-in specific options of the source.</param>
+        internal void AddGroupsInSource(PropertyObject source, PropertyObject pluginSpecificObject)
+        {
+            List<ImportPropertyItemInSouce> items = null;
+            List<PropertySourceGroupInSouce> groupsInSource = null;
+            try
+            {
+                PropertyObject commonOptions = source.GetPropertyObject("Options.CommonOptions", 0);
+                ImportOptions options = EntryPointsForStepSettingsPane.GetImportOptions(mStepUniqueId, false, false,
+                    (int)commonOptions.GetValNumber("PropertiesMissingInSourceAction", 0), (int)commonOptions.GetValNumber("PropertiesMissingInDestinationAction", 0),
+                    StripQuotes(mCurrentSequence));
+                PropertyLoaderContext context = EntryPointsForStepSettingsPane.CreatePropertyLoaderContext(mSequenceContext, mSourcePath, mAliasPath,
+                    Operation.Import, options, mSequenceFile, true, mUseAlias);
+                EntryPointsForStepSettingsPane.GetImportPropertyItems(mPluginId, context, pluginSpecificObject, source, out items, out groupsInSource);
+            }
+            catch (Exception)
+            {
+            }
+            foreach (PropertySourceGroupInSouce groupInSource in groupsInSource ?? new List<PropertySourceGroupInSouce>())
+            {
+                PropertyLoaderGroupDetails group = mGroups.FirstOrDefault(g => string.Equals(g.Id, groupInSource.ID, StringComparison.OrdinalIgnoreCase));
+                if (group == null)
+                {
+                    group = new PropertyLoaderGroupDetails(groupInSource.ID, groupInSource.Name, groupInSource.Description, "");
+                    mGroups.Add(group);
+                }
+                foreach (ImportPropertyItemInSouce item in items.Where(i => string.Equals(i.GroupId, groupInSource.ID, StringComparison.OrdinalIgnoreCase)))
+                {
+                    string lookup = GetLookup(item);
+                    if (!group.AllLookUpStrings.Contains(lookup))
+                    {
+                        group.AllLookUpStrings.Add(lookup);
+                    }
+                }
+            }
+            if (mGroups.Count == 0)
+            {
+                AddGroup();
+            }
+            FillGroups(Math.Max(mGroupsListBox.SelectedIndex, 0));
         }
 
         /// <summary>
@@ -265,6 +312,29 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         private static string StripQuotes(string expression)
         {
             return expression.Length >= 2 && expression.StartsWith("\"") && expression.EndsWith("\"") ? expression.Substring(1, expression.Length - 2) : expression;
+        }
+
+        // The lookup of an item of a source, as the property selector and the Import step write it.
+        private static string GetLookup(ImportPropertyItemInSouce item)
+        {
+            string sequence = "Sequence[\"" + item.SequenceName + "\"].";
+            switch (item.Category)
+            {
+                case Category.StationGlobals:
+                    return "StationGlobals." + item.PropertyLookupOrAlias;
+                case Category.FileGlobals:
+                    return "FileGlobals." + item.PropertyLookupOrAlias;
+                case Category.SequenceFileAttributes:
+                    return "Attributes." + item.PropertyLookupOrAlias;
+                case Category.Locals:
+                    return sequence + "Locals." + item.PropertyLookupOrAlias;
+                case Category.Parameters:
+                    return sequence + "Parameters." + item.PropertyLookupOrAlias;
+                case Category.SequenceAttributes:
+                    return sequence + "Attributes." + item.PropertyLookupOrAlias;
+                default:
+                    return sequence + "Step[\"" + item.StepId + "\"]." + item.PropertyLookupOrAlias;
+            }
         }
 
         private PropertyLoaderGroupDetails SelectedGroup

@@ -84,7 +84,11 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         /// </summary>
         public PropertyObject PropertyLoaderSourceObject
         {
-            set { mPropertyLoaderSourceObject = value; }
+            set
+            {
+                mPropertyLoaderSourceObject = value;
+                mPropertySelector.AddGroupsInSource(mPropertyLoaderSourceObject, mPluginSpecificObject);
+            }
         }
 
         #endregion

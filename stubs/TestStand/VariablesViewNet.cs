@@ -171,14 +171,14 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             AddProperties(item, container, prefix);
         }
 
-        // Sub-properties of a container; the step's own TS properties and the Property Loader's sources are not variables.
+        // Sub-properties of a container; a step's TS properties, its run-time Result and the Property Loader's sources are not variables.
         private static void AddProperties(VariablesViewItem parent, PropertyObject container, string prefix)
         {
             if (container == null || container.Type.ValueType != PropertyValueTypes.PropValType_Container) return;
             for (int i = 0; i < container.GetNumSubProperties(""); i++)
             {
                 PropertyObject sub = container.GetNthSubProperty("", i, 0);
-                if (sub.Name == "TS" || sub.Name == "PropertyLoaderSources") continue;
+                if (sub.Name == "TS" || sub.Name == "Result" || sub.Name == "PropertyLoaderSources") continue;
                 VariablesViewItem item = new VariablesViewItem { Name = sub.Name, Lookup = prefix + sub.Name, Depth = parent.Depth + 1, Parent = parent };
                 parent.Children.Add(item);
                 AddProperties(item, sub, item.Lookup + ".");
@@ -242,6 +242,15 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             mGrid.Columns.AddRange(mCheckColumn, mNameColumn, mAliasColumn);
             mGrid.CurrentCellDirtyStateChanged += (s, e) => { if (mGrid.IsCurrentCellDirty && mGrid.CurrentCell.ColumnIndex == 0) mGrid.CommitEdit(DataGridViewDataErrorContexts.Commit); };
             mGrid.CellValueChanged += Grid_CellValueChanged;
+            mGrid.CellPainting += (s, e) =>
+            {
+                // Headings (categories, sequences, steps) have no check box.
+                if (e.ColumnIndex == 0 && e.RowIndex >= 0 && !((mGrid.Rows[e.RowIndex].Tag as VariablesViewItem)?.Checkable ?? true))
+                {
+                    e.PaintBackground(e.ClipBounds, false);
+                    e.Handled = true;
+                }
+            };
             Controls.Add(mGrid);
         }
 
