@@ -59,9 +59,9 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         public string Id { get; set; }
 
         /// <summary>
-        /// Kind of source the plug-in reads and writes (file or database).
+        /// Kind of source the plug-in reads and writes (file or database), as the Import/Export tool reads it.
         /// </summary>
-        public SourceType Type { get; set; }
+        public PropertySelectorSourceType Type { get; set; }
 
         /// <summary>
         /// Description of the plug-in.

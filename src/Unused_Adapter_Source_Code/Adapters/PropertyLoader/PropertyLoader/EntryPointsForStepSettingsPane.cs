@@ -233,7 +233,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                         PropertyLoaderUI.PropertyLoaderPluginInformation info
                             = new PropertyLoaderUI.PropertyLoaderPluginInformation();
                         info.Id = pInfo.Id;
-                        info.Type = pInfo.Type;
+                        info.Type = (PropertyLoaderUI.PropertySelectorSourceType)pInfo.Type;
                         info.Description = pInfo.Description;
                         info.FormatDescription = pInfo.FormatDescription;
                         info.Extension = pInfo.Extension;
