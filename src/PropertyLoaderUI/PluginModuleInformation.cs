@@ -59,7 +59,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         public string Id { get; set; }
 
         /// <summary>
-        /// Kind of source the plug-in reads and writes (file or database), as the Import/Export tool reads it.
+        /// Kind of source the plug-in reads and writes (file or database), as the property selector and the tool name it.
         /// </summary>
         public PropertySelectorSourceType Type { get; set; }
 
