@@ -468,6 +468,11 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             }
             mVariablesView.mCache.SelectedFilter = (VariablesViewFilter)Math.Max(mFilterComboBox.SelectedIndex, 0);
             mVariablesView.mCache.SelectedView = (VariablesViewMode)Math.Max(mViewComboBox.SelectedIndex, 0);
+            if (mOperation == PropertySelectorOperation.Import)
+            {
+                PropertyLoaderSharedData.ToolImportPropertySelectorFilter = mVariablesView.mCache.SelectedFilter;
+                PropertyLoaderSharedData.ToolImportPropertySelectorView = mVariablesView.mCache.SelectedView;
+            }
             mVariablesView.Rebuild();
         }
 
@@ -476,6 +481,10 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             mVariablesView.mCache.SetSearchString(mSearchTextBox.Text);
             if (!mUpdating)
             {
+                if (mOperation == PropertySelectorOperation.Import)
+                {
+                    PropertyLoaderSharedData.ToolImportPropertySelectorSearch = mSearchTextBox.Text;
+                }
                 mVariablesView.Rebuild();
             }
         }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.Interop.API;
+using NationalInstruments.TestStand.PropertyLoader.ImportExportTool;
 
 namespace NationalInstruments.TestStand.PropertyLoaderUI
 {
@@ -86,7 +87,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         /// </summary>
         /// <param name="engine">The engine.</param>
         /// <param name="translator">The tool's translator.</param>
-        public void Initialize(Engine engine, object translator)
+        public void Initialize(Engine engine, ITranslator translator)
         {
             mEngine = engine;
         }

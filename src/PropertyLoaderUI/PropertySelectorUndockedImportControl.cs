@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.Interop.API;
+using NationalInstruments.TestStand.PropertyLoader.ImportExportTool;
 
 namespace NationalInstruments.TestStand.PropertyLoaderUI
 {
@@ -101,7 +102,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         /// <param name="sequenceContext">The context of the tool.</param>
         /// <param name="translator">The tool's translator.</param>
         /// <param name="showSequenceSelection">True to let the user choose the sequence.</param>
-        public void Initialize(SequenceContext sequenceContext, object translator, bool showSequenceSelection)
+        public void Initialize(SequenceContext sequenceContext, ITranslator translator, bool showSequenceSelection)
         {
             mSequenceContext = sequenceContext;
         }
