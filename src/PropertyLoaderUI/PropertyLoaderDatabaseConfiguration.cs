@@ -13,7 +13,6 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         #region Private Members
 
         private Engine mEngine;
-        private SequenceContext mSequenceContext;
         private Label mConnectionStringLabel;
         private TextBox mConnectionString;
         private Button mOKButton;
@@ -32,7 +31,6 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         public PropertyLoaderDatabaseConfiguration(Engine engine, SequenceContext sequenceContext, bool readOnly)
         {
             mEngine = engine;
-            mSequenceContext = sequenceContext;
             InitializeComponent();
             mConnectionString.ReadOnly = readOnly;
             Localize();
