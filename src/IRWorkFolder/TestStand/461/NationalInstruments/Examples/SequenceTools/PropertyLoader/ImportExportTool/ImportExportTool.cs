@@ -1363,7 +1363,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         {
             //this would be called when the selection of a tree node changes. When this flag is set , we 
             //do not want to do an update.
-            if (mTreeView.SelectedNode == null || mImportTreeNode == null || mExportTreeNode == null)
+            if (mTreeView.SelectedNode == null || mImportTreeNode == null || mExportTreeNode == null || (mTreeView.SelectedNode == mExportTreeNode ? mExportTabs == null : mImportTabs[SelectedSourceIndex()] == null))
             {
                 return;
             }
