@@ -39,6 +39,8 @@ namespace PropertyLoaderExample
                 object toolArgs;
                 NationalInstruments.TestStand.PropertyLoader.ImportExportTool.ImportExportTool.LaunchImportExportTool(
                     engine.NewEditContext(sequence.AsPropertyObject(), null, out toolArgs), sequenceFile, sequence);
+                PrintProperties("FileGlobals", sequenceFile.FileGlobalsDefaultValues);
+                PrintProperties("Locals", sequence.Locals);
                 return 0;
             }
             Execution execution = engine.NewExecution(sequenceFile, sequence.Name);
