@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using NationalInstruments.TestStand.Interop.API;
+using NationalInstruments.TestStand.Interop.SequenceAnalyzer;
 using NationalInstruments.TestStand.PropertyLoader;
 
 namespace PropertyLoaderExample
@@ -17,7 +18,9 @@ namespace PropertyLoaderExample
             "       PropertyLoaderExample plugins FILE            list the plug-ins, as the step settings pane does\n" +
             "       PropertyLoaderExample items FILE [SEQUENCE]   list the groups and items in the steps' sources\n" +
             "       PropertyLoaderExample preview FILE [SEQUENCE] open the Import Preview dialog for the steps\n" +
-            "       PropertyLoaderExample tool FILE [SEQUENCE]    open the Import/Export Properties tool (Tools menu)";
+            "       PropertyLoaderExample tool FILE [SEQUENCE]    open the Import/Export Properties tool (Tools menu)\n" +
+            "       PropertyLoaderExample analyze FILE [SEQUENCE] run the Sequence Analyzer rule on the steps\n" +
+            "       PropertyLoaderExample legacy FILE             open the legacy plug-ins' option editors on new options";
 
         [STAThread]
         private static int Main(string[] args)
@@ -49,6 +52,8 @@ namespace PropertyLoaderExample
                 // The settings pane works at edit time, on the step in the file.
                 object editArgs;
                 SequenceContext editContext = engine.NewEditContext(step.AsPropertyObject(), null, out editArgs);
+                try
+                {
                 switch (args[0])
                 {
                     case "run":
@@ -71,9 +76,24 @@ namespace PropertyLoaderExample
                     case "preview":
                         SettingsPane.Preview(editContext);
                         break;
+                    case "analyze":
+                        // As TestStand's Sequence Analyzer calls the rule for each Property Loader step.
+                        var analysisContext = new AnalysisContext(editContext, step);
+                        PropertyLoaderAnalyzer.ValidatePropertyLoaderStep(analysisContext);
+                        analysisContext.Messages.ForEach(message => Console.WriteLine("Step \"{0}\": {1}: {2}", step.Name, message.RuleId, message.Text));
+                        break;
+                    case "legacy":
+                        LegacyEditors.Show(editContext);
+                        return 0;
                     default:
                         Console.Error.WriteLine(kUsage);
                         return 2;
+                }
+                }
+                catch (Exception e)
+                {
+                    // As the settings pane shows the error of a call, and goes on.
+                    Console.WriteLine("Step \"{0}\": Error: {1}", step.Name, e.Message);
                 }
             }
             return 0;
