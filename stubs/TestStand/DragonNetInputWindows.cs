@@ -66,7 +66,7 @@ namespace DragonNet
         private void Handle(TIWMsg msg, TIWElementArgs elements)
         {
             Data data = msg.Data;
-            bool enabled = msg.Panel.IsCellEditable(data, msg.ColumnID);
+            bool enabled = data.GetEnabled(msg.ColumnID);
             var valueArgs = new TIWValueArgs(msg.ColumnID, ElementId.None);
             Rectangle cell = msg.Bounds;
             int buttonIndex = -1;
@@ -88,7 +88,7 @@ namespace DragonNet
                         if (data.GetEnabled(new TIWEnabledAttributes(ButtonId(buttonIndex))))
                             msg.Panel.PressButton(data, ButtonId(buttonIndex));
                     }
-                    else if (!enabled)
+                    else if (!msg.Panel.IsCellEditable(data, msg.ColumnID))
                         return;
                     else if (mKind == CellKind.CheckBox)
                     {
@@ -201,7 +201,7 @@ namespace DragonNet
             if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Escape)
             {
                 e.Handled = e.SuppressKeyPress = true;
-                CreateStruct.Panel.EndEditLater(this, e.KeyCode == Keys.Enter);
+                CreateStruct.Panel.EndEditLater(this, e.KeyCode == Keys.Enter, e.KeyCode == Keys.Enter ? '\r' : (char?)null);
             }
         }
 
@@ -216,6 +216,7 @@ namespace DragonNet
         internal TextBox NewTextBox(TIWEditorArgs editorArgs)
         {
             var textBox = new TextBox { BorderStyle = BorderStyle.None, Text = InitialText, Multiline = editorArgs != null && editorArgs.MultiLine };
+            Padding = new Padding(Padding.Left + 2, 4, 0, 0);
             if (editorArgs == null || editorArgs.SelectAll)
                 textBox.SelectAll();
             else
@@ -293,7 +294,7 @@ namespace DragonNet
         /// <summary>A combo box of the entries, showing the cell's text; choosing an entry ends the editing.</summary>
         internal static ComboBox NewComboBox(InputWindow window, TIWDropListArgs dropListArgs, ComboBoxStyle style)
         {
-            var comboBox = new ComboBox { DropDownStyle = style, FlatStyle = FlatStyle.Flat };
+            var comboBox = new ComboBox { DropDownStyle = style };
             comboBox.Items.AddRange(dropListArgs.Values);
             foreach (ValuePair pair in dropListArgs.Values)
                 if (pair.Name == window.InitialText)
@@ -341,10 +342,10 @@ namespace DragonNet
             mElementArgs = elementArgs ?? new TIWElementArgs(0, 1, 0);
             InitialText = createStruct.Data.GetStringValue(ValueArgs);
             Padding = new Padding(mElementArgs.NumImages > 0 ? mElementArgs.NumImages * ImageSize + 4 : 0, 0, 0, 0);
-            for (int i = mElementArgs.NumButtons - 1; i >= 0; i--)
+            for (int i = 0; i < mElementArgs.NumButtons; i++)
             {
                 ElementId id = InputWindowSink.ButtonId(i);
-                var button = new Button { Dock = DockStyle.Right, Width = 20, Enabled = createStruct.Data.GetEnabled(new TIWEnabledAttributes(id)) };
+                var button = new Button { Dock = DockStyle.Right, Width = 21, Padding = Padding.Empty, Enabled = createStruct.Data.GetEnabled(new TIWEnabledAttributes(id)) };
                 var imageArgs = new TIWImageArgs(createStruct.ColumnID, id);
                 createStruct.Data.GetImages(imageArgs);
                 if (imageArgs.ImageList != null && imageArgs.ImageIndices.Count > 0 && imageArgs.ImageIndices[0] >= 0 && imageArgs.ImageIndices[0] < imageArgs.ImageList.Images.Count)

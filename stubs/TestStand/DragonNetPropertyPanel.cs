@@ -14,16 +14,24 @@ namespace DragonNet
     /// <summary>One column of the panel.</summary>
     public class PropertyPanelColumn
     {
-        internal PropertyPanelColumn(string text, int width, bool editable, int id)
+        private readonly Control mOwner;
+        private int mWidth;
+
+        internal PropertyPanelColumn(Control owner, string text, int width, bool editable, int id)
         {
+            mOwner = owner;
             Text = text;
-            Width = width;
+            mWidth = width;
             Editable = editable;
             Id = id;
         }
 
         /// <summary>Width in pixels.</summary>
-        public int Width { get; set; }
+        public int Width
+        {
+            get { return mWidth; }
+            set { mWidth = value; mOwner.Refresh(); }
+        }
 
         internal string Text { get; }
 
@@ -49,9 +57,9 @@ namespace DragonNet
         /// <summary>Adds a column: header text, width, whether its cells can be edited, and its id.</summary>
         public PropertyPanelColumn Add(string text, int width, bool editable, int id)
         {
-            var column = new PropertyPanelColumn(text, width, editable, id);
+            var column = new PropertyPanelColumn(mOwner, text, width, editable, id);
             mColumns.Add(column);
-            mOwner.Invalidate();
+            mOwner.Refresh();
             return column;
         }
 
@@ -96,7 +104,7 @@ namespace DragonNet
     /// <summary>A tree grid whose rows are Data nodes.</summary>
     public class WndPropertyPanel : UserControl
     {
-        private const int RowHeight = 20;
+        private const int RowHeight = 22;
         private const int Indent = 14;
 
         /// <summary>A shown row: its node, depth and place in the tree.</summary>
@@ -267,18 +275,25 @@ namespace DragonNet
             if (editor == null)
                 return;
             mEditor = editor;
-            Rectangle bounds = CellBounds(row, columnIndex);
-            bounds.Inflate(0, -1);
-            editor.Bounds = bounds;
+            editor.Bounds = CellBounds(row, columnIndex);
             Controls.Add(editor);
             editor.StartEditing();
         }
 
-        /// <summary>Closes the input window (if still open), committing its value or not, after the current event.</summary>
-        internal void EndEditLater(InputWindow editor, bool commit)
+        /// <summary>
+        /// Closes the input window (if still open), committing its value or not, after the current event; the key
+        /// that ended the editing then reaches the panel's KeyPress.
+        /// </summary>
+        internal void EndEditLater(InputWindow editor, bool commit, char? key = null)
         {
             if (IsHandleCreated)
-                BeginInvoke((Action)(() => EndEdit(editor, commit)));
+                BeginInvoke((Action)(() =>
+                {
+                    bool open = editor == mEditor;
+                    EndEdit(editor, commit);
+                    if (open && key.HasValue)
+                        OnKeyPress(new KeyPressEventArgs(key.Value));
+                }));
         }
 
         /// <summary>Closes the input window if it is still open, committing its value or not.</summary>
