@@ -112,7 +112,7 @@ namespace DragonNet
         /// <summary>The cell's rectangle in panel coordinates.</summary>
         internal Rectangle Bounds { get; }
 
-        /// <summary>Paint: where to draw. </summary>
+        /// <summary>Paint: where to draw.</summary>
         internal Graphics Graphics { get; set; }
 
         /// <summary>Paint: whether the row is selected.</summary>
@@ -144,13 +144,10 @@ namespace DragonNet
     /// <summary>Asks a data node for the images of an element of a cell.</summary>
     public class TIWImageArgs
     {
-        internal TIWImageArgs(int column, ElementId controlId)
+        internal TIWImageArgs(ElementId controlId)
         {
-            ColumnID = column;
             ControlID = controlId;
         }
-
-        internal int ColumnID { get; }
 
         /// <summary>Element the images are for (None: the images before the value).</summary>
         public ElementId ControlID { get; }
@@ -191,20 +188,17 @@ namespace DragonNet
         internal bool MultiLine { get; }
     }
 
-    /// <summary>The elements of a cell: images before the value, value fields, buttons after it.</summary>
+    /// <summary>The elements of a cell: images before the value, value fields (one is shown), buttons after it.</summary>
     public class TIWElementArgs
     {
         /// <summary>Creates the layout.</summary>
         public TIWElementArgs(int numImages, int numValues, int numButtons)
         {
             NumImages = numImages;
-            NumValues = numValues;
             NumButtons = numButtons;
         }
 
         internal int NumImages { get; }
-
-        internal int NumValues { get; }
 
         internal int NumButtons { get; }
     }

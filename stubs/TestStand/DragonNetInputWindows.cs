@@ -42,9 +42,9 @@ namespace DragonNet
         internal static ElementId ButtonId(int index) => (ElementId)((int)ElementId.xxTypePromptStart + index);
 
         /// <summary>Draws the images of an element centred in bounds, side by side; false when there is none.</summary>
-        internal static bool DrawImages(Graphics g, Data data, int column, ElementId id, Rectangle bounds, bool enabled)
+        internal static bool DrawImages(Graphics g, Data data, ElementId id, Rectangle bounds, bool enabled)
         {
-            var args = new TIWImageArgs(column, id);
+            var args = new TIWImageArgs(id);
             data.GetImages(args);
             bool drawn = false;
             int x = bounds.Left + Math.Max(0, (bounds.Width - args.ImageIndices.Count * ImageSize) / 2);
@@ -107,7 +107,7 @@ namespace DragonNet
             Rectangle rest = msg.Bounds;
             if (elements.NumImages > 0)
             {
-                DrawImages(g, data, msg.ColumnID, ElementId.None, new Rectangle(rest.Left, rest.Top, elements.NumImages * ImageSize + 4, rest.Height), enabled);
+                DrawImages(g, data, ElementId.None, new Rectangle(rest.Left, rest.Top, elements.NumImages * ImageSize + 4, rest.Height), enabled);
                 rest = new Rectangle(rest.Left + elements.NumImages * ImageSize + 4, rest.Top, rest.Width - elements.NumImages * ImageSize - 4, rest.Height);
             }
             for (int i = 0; i < elements.NumButtons; i++)
@@ -115,7 +115,7 @@ namespace DragonNet
                 Rectangle button = ButtonBounds(msg.Bounds, elements, i);
                 bool buttonEnabled = data.GetEnabled(new TIWEnabledAttributes(ButtonId(i)));
                 ControlPaint.DrawButton(g, button, buttonEnabled ? ButtonState.Normal : ButtonState.Inactive);
-                if (!DrawImages(g, data, msg.ColumnID, ButtonId(i), button, buttonEnabled))
+                if (!DrawImages(g, data, ButtonId(i), button, buttonEnabled))
                     TextRenderer.DrawText(g, "...", msg.Panel.Font, button, buttonEnabled ? SystemColors.ControlText : SystemColors.GrayText);
             }
             rest.Width -= elements.NumButtons * (rest.Height - 1);
@@ -346,7 +346,7 @@ namespace DragonNet
             {
                 ElementId id = InputWindowSink.ButtonId(i);
                 var button = new Button { Dock = DockStyle.Right, Width = 21, Padding = Padding.Empty, Enabled = createStruct.Data.GetEnabled(new TIWEnabledAttributes(id)) };
-                var imageArgs = new TIWImageArgs(createStruct.ColumnID, id);
+                var imageArgs = new TIWImageArgs(id);
                 createStruct.Data.GetImages(imageArgs);
                 if (imageArgs.ImageList != null && imageArgs.ImageIndices.Count > 0 && imageArgs.ImageIndices[0] >= 0 && imageArgs.ImageIndices[0] < imageArgs.ImageList.Images.Count)
                     button.Image = imageArgs.ImageList.Images[imageArgs.ImageIndices[0]];
@@ -362,7 +362,7 @@ namespace DragonNet
         {
             base.OnPaint(e);
             if (mElementArgs.NumImages > 0)
-                InputWindowSink.DrawImages(e.Graphics, CreateStruct.Data, CreateStruct.ColumnID, ElementId.None, new Rectangle(0, 0, Padding.Left, Height), true);
+                InputWindowSink.DrawImages(e.Graphics, CreateStruct.Data, ElementId.None, new Rectangle(0, 0, Padding.Left, Height), true);
         }
     }
 

@@ -372,7 +372,10 @@ namespace DragonNet
             if (text != mToolTipText)
             {
                 mToolTipText = text;
-                mToolTip.SetToolTip(this, text);
+                if (text == null)
+                    mToolTip.Hide(this);
+                else
+                    mToolTip.Show(text, this, e.X, e.Y + 20, 3000);
             }
         }
 
