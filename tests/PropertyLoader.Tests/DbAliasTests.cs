@@ -9,15 +9,16 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
 {
     /// <summary>
     /// Alias tables in the database of PL_ODBC_CONNECTION (by default the PostgreSQL server .ci/db-setup starts), read and
-    /// written by DBAliasProcessor; each test works on a table of its own name and drops it.
+    /// written by DBAliasProcessor, through the export and import of a Database source; each test works on tables of its own.
     /// </summary>
     public class DbAliasTests : IDisposable
     {
-        internal static readonly string ConnectionString = Environment.GetEnvironmentVariable("PL_ODBC_CONNECTION")
+        private static readonly string kConnection = Environment.GetEnvironmentVariable("PL_ODBC_CONNECTION")
             ?? "Driver={PostgreSQL Unicode};Server=127.0.0.1;Port=5432;Database=propertyloader;Uid=pl;Pwd=pl;";
 
+        private const string kDatabaseId = "76806EE6-BD0D-41AE-A58B-B3809508C92B";
         private readonly TestHost mHost = new TestHost();
-        private readonly string mTable = "Aliases_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        private readonly string mTable = "pl_aliases_" + Guid.NewGuid().ToString("N").Substring(0, 8);
 
         static DbAliasTests()
         {
@@ -25,23 +26,34 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         }
 
         [Fact]
-        public void AliasesAreReadFromTheAliasTable()
+        public void ExportStoresTheAliasesInANewAliasTableAndImportResolvesThem()
         {
-            Sql("CREATE TABLE \"{0}\" (\"ALIAS_NAME\" VARCHAR(254) PRIMARY KEY, \"PROPERTY_LOOKUP\" TEXT)",
-                "INSERT INTO \"{0}\" VALUES ('Limit', 'Sequence[\"MainSequence\"].Locals.Limit'), ('Gain', 'FileGlobals.Gain')");
-            CAliasNames aliasNames = new CAliasNames(Context());
-            Processor().ReadAliasFromDB(mTable, aliasNames);
-            Assert.Equal("Sequence[\"MainSequence\"].Locals.Limit", aliasNames.GetItemByAlias("Limit").Lookup);
-            Assert.Equal("FileGlobals.Gain", aliasNames.GetItemByAlias("Gain").Lookup);
+            SequenceFile file = mHost.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, kDatabaseId, "Database", kConnection, 0, 0,
+                TestHost.Group("G", "Sequence[\"MainSequence\"].Locals.Limit"))), "<Prop Name=\"Limit\" Type=\"Number\" Value=\"4\"/>");
+            PropertyObject options = TestHost.LoadStep(file).AsPropertyObject().GetPropertyObject("PropertyLoaderSources[0].Options", 0);
+            options.SetValString("CommonOptions.Source.AliasLocation", (int)PropertyOptions.PropOption_InsertIfMissing, "\"" + mTable + "\"");
+            options.SetValString("PluginSpecific.GroupTableName", (int)PropertyOptions.PropOption_InsertIfMissing, mTable + "_groups");
+            options.SetValString("PluginSpecific.PropertyTableName", (int)PropertyOptions.PropOption_InsertIfMissing, mTable + "_properties");
+            var aliasNames = new CAliasNames();
+            aliasNames.Insert("Sequence[MainSequence].Locals.Limit", "Limit");
+
+            object editArgs;
+            EntryPoints.Export(mHost.Engine.NewEditContext(TestHost.LoadStep(file).AsPropertyObject(), null, out editArgs), true, aliasNames);
+            Assert.Equal(new[] { "Limit=Sequence[MainSequence].Locals.Limit" }, Rows());
+            Sql("UPDATE {0}_properties SET value = '9' WHERE lookup = '<Limit>'");
+            Assert.Equal(9, mHost.RunStep(file).Locals.GetValNumber("Limit", 0));
         }
 
         [Fact]
-        public void ExportCreatesTheAliasTableThenUpdatesItsRows()
+        public void ExportToAnExistingAliasTableUpdatesItsRowsAndAddsNewOnes()
         {
-            Export("Limit", "Locals.Limit");
-            Assert.Equal(new[] { "Limit=Locals.Limit" }, Rows());
-            Export("Limit", "Locals.Low", "Gain", "FileGlobals.Gain");
-            Assert.Equal(new[] { "Gain=FileGlobals.Gain", "Limit=Locals.Low" }, Rows());
+            Sql("CREATE TABLE \"{0}\" (\"ALIAS_NAME\" VARCHAR(254) PRIMARY KEY, \"PROPERTY_LOOKUP\" TEXT)",
+                "INSERT INTO \"{0}\" VALUES ('Limit', 'Sequence[MainSequence].Locals.Low')");
+            var aliases = new AldeLor.AliasItemsList();
+            aliases.AliasItems.Add(new AldeLor.AliasItem("Limit", "Sequence[MainSequence].Locals.Limit"));
+            aliases.AliasItems.Add(new AldeLor.AliasItem("Gain", "FileGlobals.Gain"));
+            Processor().ExportAliasInformationToDB(aliases, mTable);
+            Assert.Equal(new[] { "Gain=FileGlobals.Gain", "Limit=Sequence[MainSequence].Locals.Limit" }, Rows());
         }
 
         [Fact]
@@ -65,28 +77,18 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         {
             object editArgs;
             SequenceContext context = mHost.Engine.NewEditContext(mHost.Engine.NewPropertyObject(PropertyValueTypes.PropValType_Container, false, "", 0), null, out editArgs);
-            return new CPropertyLoaderContext(context, true, ConnectionString, mTable, Operation.Export, true);
+            return new CPropertyLoaderContext(context, true, kConnection, mTable, Operation.Export, true);
         }
 
         private DBAliasProcessor Processor()
         {
-            return new DBAliasProcessor(ConnectionString, Context());
-        }
-
-        private void Export(params string[] aliasAndLookups)
-        {
-            var aliases = new AldeLor.AliasItemsList();
-            for (int i = 0; i < aliasAndLookups.Length; i += 2)
-            {
-                aliases.AliasItems.Add(new AldeLor.AliasItem(aliasAndLookups[i], aliasAndLookups[i + 1]));
-            }
-            Processor().ExportAliasInformationToDB(aliases, mTable);
+            return new DBAliasProcessor(kConnection, Context());
         }
 
         private List<string> Rows()
         {
             var rows = new List<string>();
-            using (var connection = new OdbcConnection(ConnectionString))
+            using (var connection = new OdbcConnection(kConnection))
             using (var command = new OdbcCommand(string.Format("SELECT * FROM \"{0}\" ORDER BY 1", mTable), connection))
             {
                 connection.Open();
@@ -103,7 +105,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
 
         private void Sql(params string[] statements)
         {
-            using (var connection = new OdbcConnection(ConnectionString))
+            using (var connection = new OdbcConnection(kConnection))
             {
                 connection.Open();
                 foreach (string statement in statements)
@@ -115,7 +117,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
 
         public void Dispose()
         {
-            Sql("DROP TABLE IF EXISTS \"{0}\"");
+            Sql("DROP TABLE IF EXISTS \"{0}\", {0}_properties, {0}_groups");
             mHost.Dispose();
         }
 
