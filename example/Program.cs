@@ -13,8 +13,8 @@ namespace PropertyLoaderExample
     {
         private const string kUsage =
             "usage: PropertyLoaderExample run FILE [SEQUENCE]     run the sequence's Property Loader steps\n" +
-            "       PropertyLoaderExample export FILE [SEQUENCE [ALIAS=LOOKUP...]]  export from the Property Loader steps' sources,\n" +
-            "                                                     storing the aliases typed as ALIAS=LOOKUP\n" +
+            "       PropertyLoaderExample export FILE [SEQUENCE [ALIAS=LOOKUP...]]\n" +
+            "                                                     export from the Property Loader steps' sources, storing the aliases\n" +
             "       PropertyLoaderExample plugins FILE            list the plug-ins, as the step settings pane does\n" +
             "       PropertyLoaderExample items FILE [SEQUENCE]   list the groups and items in the steps' sources\n" +
             "       PropertyLoaderExample preview FILE [SEQUENCE] open the Import Preview dialog for the steps\n" +
