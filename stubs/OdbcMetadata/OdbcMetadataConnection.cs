@@ -2,9 +2,8 @@
 // OdbcConnection that runs everything on it and answers the schema collections the Property Loader reads from the catalog of
 // the database (PostgreSQL: information_schema and pg_catalog), through the same ODBC connection. Only the columns read:
 //   DataSourceInformation  DataSourceProductName (first word of version()), DataSourceProductVersion (the driver's)
-//   Tables                 TABLE_CAT, TABLE_SCHEM, TABLE_NAME, TABLE_TYPE; restrictions catalog, schema, table, type
-//   Columns                TABLE_CAT, TABLE_SCHEM, TABLE_NAME, COLUMN_NAME, DATA_TYPE, TYPE_NAME, COLUMN_SIZE, ORDINAL_POSITION;
-//                          restrictions catalog, schema, table, column
+//   Tables                 TABLE_NAME; restrictions catalog, schema, table, type (TABLE, VIEW)
+//   Columns                COLUMN_NAME, TYPE_NAME, DATA_TYPE, COLUMN_SIZE, ORDINAL_POSITION; restrictions catalog, schema, table, column
 //   DataTypes              TypeName, DataType, SQLType: the database's types that have an ODBC SQL type below
 // As the ODBC driver (psqlODBC Unicode) does, system schemas are left out of Tables and Columns, and DATA_TYPE and SQLType are
 // the ODBC SQL type codes the driver reports for the database's type names (a type not listed is reported as a varchar).
@@ -137,8 +136,7 @@ namespace OdbcMetadata
                 case "DATASOURCEINFORMATION":
                     return GetDataSourceInformation();
                 case "TABLES":
-                    return Query("SELECT table_catalog AS \"TABLE_CAT\", table_schema AS \"TABLE_SCHEM\", table_name AS \"TABLE_NAME\", " +
-                        "CASE table_type WHEN 'BASE TABLE' THEN 'TABLE' ELSE table_type END AS \"TABLE_TYPE\" FROM information_schema.tables" + kUserSchemas,
+                    return Query("SELECT table_name AS \"TABLE_NAME\" FROM information_schema.tables" + kUserSchemas,
                         new[] { "table_catalog", "table_schema", "table_name", "CASE table_type WHEN 'BASE TABLE' THEN 'TABLE' ELSE table_type END" },
                         restrictionValues, "table_schema, table_name");
                 case "COLUMNS":
@@ -155,20 +153,18 @@ namespace OdbcMetadata
             DataTable table = new DataTable("DataSourceInformation");
             table.Columns.Add("DataSourceProductName", typeof(string));
             table.Columns.Add("DataSourceProductVersion", typeof(string));
-            string version = Convert.ToString(Query("SELECT version()", new string[0], null, null).Rows[0][0]);
+            string version = Convert.ToString(Query("SELECT version()", null, null, null).Rows[0][0]);
             table.Rows.Add(version.Split(' ')[0], ServerVersion);
             return table;
         }
 
         private DataTable GetColumns(string[] restrictionValues)
         {
-            DataTable table = Query("SELECT table_catalog AS \"TABLE_CAT\", table_schema AS \"TABLE_SCHEM\", table_name AS \"TABLE_NAME\", " +
-                "column_name AS \"COLUMN_NAME\", data_type AS \"TYPE_NAME\", " +
+            DataTable table = Query("SELECT column_name AS \"COLUMN_NAME\", data_type AS \"TYPE_NAME\", " +
                 "CAST(COALESCE(character_maximum_length, numeric_precision, character_octet_length, 0) AS integer) AS \"COLUMN_SIZE\", " +
                 "CAST(ordinal_position AS integer) AS \"ORDINAL_POSITION\" FROM information_schema.columns" + kUserSchemas,
                 new[] { "table_catalog", "table_schema", "table_name", "column_name" }, restrictionValues, "table_schema, table_name, ordinal_position");
             DataColumn dataType = table.Columns.Add("DATA_TYPE", typeof(int));
-            dataType.SetOrdinal(table.Columns["TYPE_NAME"].Ordinal);
             foreach (DataRow row in table.Rows)
             {
                 Tuple<int, Type> sqlType;
@@ -183,7 +179,7 @@ namespace OdbcMetadata
             table.Columns.Add("TypeName", typeof(string));
             table.Columns.Add("DataType", typeof(string));
             table.Columns.Add("SQLType", typeof(int));
-            DataTable names = Query("SELECT DISTINCT format_type(oid, NULL) FROM pg_catalog.pg_type WHERE typtype = 'b'", new string[0], null, "1");
+            DataTable names = Query("SELECT DISTINCT format_type(oid, NULL) FROM pg_catalog.pg_type WHERE typtype = 'b'", null, null, "1");
             foreach (string name in names.Rows.Cast<DataRow>().Select(row => (string)row[0]).Where(mSqlTypes.ContainsKey))
             {
                 table.Rows.Add(name, mSqlTypes[name].Item2.FullName, mSqlTypes[name].Item1);
