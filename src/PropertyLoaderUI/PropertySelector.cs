@@ -33,6 +33,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         private bool mUseAlias;
         private string mStepUniqueId = "";
         private readonly List<PropertyLoaderGroupDetails> mGroups = new List<PropertyLoaderGroupDetails>();
+        private PropertyLoaderGroupDetails mDefaultGroup;
         private bool mUpdating;
 
         private readonly SplitContainer mSplitContainer;
@@ -173,6 +174,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             mStepUniqueId = stepUniqueId ?? "";
             mGroups.Clear();
             mGroups.AddRange(groups ?? new List<PropertyLoaderGroupDetails>());
+            mDefaultGroup = null;
             if (aliasObjects != null && aliasObjects != mVariablesView.mCache.AliasObjects)
             {
                 foreach (KeyValuePair<string, string> pair in aliasObjects)
@@ -186,7 +188,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             FillSequences();
             if (mGroups.Count == 0 && operation == PropertySelectorOperation.Export)
             {
-                AddGroup();
+                mDefaultGroup = AddGroup();
             }
             FillGroups(0);
             RefreshPropertySelector(true, false);
@@ -215,6 +217,12 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             catch (Exception)
             {
             }
+            if (groupsInSource != null && groupsInSource.Count > 0 && mDefaultGroup != null && mDefaultGroup.SelectedLookUpStrings.Count == 0)
+            {
+                // The group made up while the source could not be read gives way to the source's groups.
+                mGroups.Remove(mDefaultGroup);
+                mDefaultGroup = null;
+            }
             foreach (PropertySourceGroupInSouce groupInSource in groupsInSource ?? new List<PropertySourceGroupInSouce>())
             {
                 PropertyLoaderGroupDetails group = mGroups.FirstOrDefault(g => string.Equals(g.Id, groupInSource.ID, StringComparison.OrdinalIgnoreCase));
@@ -234,7 +242,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             }
             if (mGroups.Count == 0)
             {
-                AddGroup();
+                mDefaultGroup = AddGroup();
             }
             FillGroups(Math.Max(mGroupsListBox.SelectedIndex, 0));
         }
@@ -393,14 +401,16 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             mGroupsListBox.SelectedIndex = Math.Min(selectedIndex, mGroups.Count - 1);
         }
 
-        private void AddGroup()
+        private PropertyLoaderGroupDetails AddGroup()
         {
             int next = mGroups.Count + 1;
             while (mGroups.Any(g => string.Equals(g.Id, "Group " + next, StringComparison.OrdinalIgnoreCase)))
             {
                 next++;
             }
-            mGroups.Add(new PropertyLoaderGroupDetails("Group " + next, "Group " + next, "", ""));
+            PropertyLoaderGroupDetails group = new PropertyLoaderGroupDetails("Group " + next, "Group " + next, "", "");
+            mGroups.Add(group);
+            return group;
         }
 
         private void WriteProperties()
