@@ -20,6 +20,8 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         #region Private Fields
 
         private const string AllSequences = "<All Sequences>";
+        // The Precondition of a new group: NI_PropertyLoaderGroup's default, the group is always loaded.
+        private const string DefaultPrecondition = "True";
 
         private Engine mEngine;
         private SequenceContext mSequenceContext;
@@ -228,7 +230,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
                 PropertyLoaderGroupDetails group = mGroups.FirstOrDefault(g => string.Equals(g.Id, groupInSource.ID, StringComparison.OrdinalIgnoreCase));
                 if (group == null)
                 {
-                    group = new PropertyLoaderGroupDetails(groupInSource.ID, groupInSource.Name, groupInSource.Description, "");
+                    group = new PropertyLoaderGroupDetails(groupInSource.ID, groupInSource.Name, groupInSource.Description, DefaultPrecondition);
                     mGroups.Add(group);
                 }
                 foreach (ImportPropertyItemInSouce item in items.Where(i => string.Equals(i.GroupId, groupInSource.ID, StringComparison.OrdinalIgnoreCase)))
@@ -408,7 +410,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             {
                 next++;
             }
-            PropertyLoaderGroupDetails group = new PropertyLoaderGroupDetails("Group " + next, "Group " + next, "", "");
+            PropertyLoaderGroupDetails group = new PropertyLoaderGroupDetails("Group " + next, "Group " + next, "", DefaultPrecondition);
             mGroups.Add(group);
             return group;
         }
