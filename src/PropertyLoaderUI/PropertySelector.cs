@@ -20,6 +20,8 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         #region Private Fields
 
         private const string AllSequences = "<All Sequences>";
+        // The Precondition of a new group: NI_PropertyLoaderGroup's default, the group is always loaded.
+        private const string DefaultPrecondition = "True";
 
         private Engine mEngine;
         private SequenceContext mSequenceContext;
@@ -33,6 +35,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         private bool mUseAlias;
         private string mStepUniqueId = "";
         private readonly List<PropertyLoaderGroupDetails> mGroups = new List<PropertyLoaderGroupDetails>();
+        private PropertyLoaderGroupDetails mDefaultGroup;
         private bool mUpdating;
 
         private readonly SplitContainer mSplitContainer;
@@ -173,6 +176,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             mStepUniqueId = stepUniqueId ?? "";
             mGroups.Clear();
             mGroups.AddRange(groups ?? new List<PropertyLoaderGroupDetails>());
+            mDefaultGroup = null;
             if (aliasObjects != null && aliasObjects != mVariablesView.mCache.AliasObjects)
             {
                 foreach (KeyValuePair<string, string> pair in aliasObjects)
@@ -186,7 +190,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             FillSequences();
             if (mGroups.Count == 0 && operation == PropertySelectorOperation.Export)
             {
-                AddGroup();
+                mDefaultGroup = AddGroup();
             }
             FillGroups(0);
             RefreshPropertySelector(true, false);
@@ -215,12 +219,18 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             catch (Exception)
             {
             }
+            if (groupsInSource != null && groupsInSource.Count > 0 && mDefaultGroup != null && mDefaultGroup.SelectedLookUpStrings.Count == 0)
+            {
+                // The group made up while the source could not be read gives way to the source's groups.
+                mGroups.Remove(mDefaultGroup);
+                mDefaultGroup = null;
+            }
             foreach (PropertySourceGroupInSouce groupInSource in groupsInSource ?? new List<PropertySourceGroupInSouce>())
             {
                 PropertyLoaderGroupDetails group = mGroups.FirstOrDefault(g => string.Equals(g.Id, groupInSource.ID, StringComparison.OrdinalIgnoreCase));
                 if (group == null)
                 {
-                    group = new PropertyLoaderGroupDetails(groupInSource.ID, groupInSource.Name, groupInSource.Description, "");
+                    group = new PropertyLoaderGroupDetails(groupInSource.ID, groupInSource.Name, groupInSource.Description, DefaultPrecondition);
                     mGroups.Add(group);
                 }
                 foreach (ImportPropertyItemInSouce item in items.Where(i => string.Equals(i.GroupId, groupInSource.ID, StringComparison.OrdinalIgnoreCase)))
@@ -234,7 +244,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             }
             if (mGroups.Count == 0)
             {
-                AddGroup();
+                mDefaultGroup = AddGroup();
             }
             FillGroups(Math.Max(mGroupsListBox.SelectedIndex, 0));
         }
@@ -393,14 +403,16 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             mGroupsListBox.SelectedIndex = Math.Min(selectedIndex, mGroups.Count - 1);
         }
 
-        private void AddGroup()
+        private PropertyLoaderGroupDetails AddGroup()
         {
             int next = mGroups.Count + 1;
             while (mGroups.Any(g => string.Equals(g.Id, "Group " + next, StringComparison.OrdinalIgnoreCase)))
             {
                 next++;
             }
-            mGroups.Add(new PropertyLoaderGroupDetails("Group " + next, "Group " + next, "", ""));
+            PropertyLoaderGroupDetails group = new PropertyLoaderGroupDetails("Group " + next, "Group " + next, "", DefaultPrecondition);
+            mGroups.Add(group);
+            return group;
         }
 
         private void WriteProperties()
