@@ -199,5 +199,32 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                 Assert.Equal(10, file.GetSequenceByName("MainSequence").Locals.GetValNumber("Limit", 0));
             }
         }
+
+        [Fact]
+        public void ExportWritesTheChosenPropertiesWithTheirAliasesForTheCsvPluginToReadBack()
+        {
+            using (var host = new TestHost())
+            {
+                SequenceFile file = WriteFiles(host, "Export");
+                file.FileGlobalsDefaultValues.SetValNumber("Gain", 0, 7);
+                string exported = Path.Combine(host.Folder, "Out.csv"), aliases = Path.Combine(host.Folder, "Out.aliases.csv");
+                File.WriteAllText(exported, "");    // the tool exports into existing files only
+                File.WriteAllText(aliases, "");
+                using (var tool = new OpenTool(host.Engine, file))
+                {
+                    tool.Tree.SelectedNode = tool.Tree.Nodes[1];
+                    tool.SetOption(kExportLocation, exported);
+                    tool.SetOption(kExportAlias, aliases);
+                    Check(tool.Selector("ExportTabControl"), "FileGlobals.Gain", "GainAlias");
+                    Assert.Equal(new[] { "Export Summary" }, tool.Click("mImportExportButton"));
+                }
+
+                string source = TestHost.Source(true, "41DC9DED-3DD3-4F46-89E2-BA08B660973B", "CsvTxtPlugins.dll", exported)
+                    .Replace("<Prop Name=\"Location\"", "<Prop Name=\"AliasLocation\" Value=\"&quot;" + aliases + "&quot;\"/><Prop Name=\"UseAlias\" Value=\"True\"/><Prop Name=\"Location\"");
+                SequenceContext context = host.RunStep(host.OpenSequenceFile(TestHost.Sources(source), "", "<Prop Name=\"Gain\" Type=\"Number\" Value=\"1\"/>"));
+                Assert.Equal(7, context.FileGlobals.GetValNumber("Gain", 0));
+                Assert.Contains("<GainAlias>", File.ReadAllText(exported));
+            }
+        }
     }
 }
