@@ -146,23 +146,37 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         }
 
         [Fact]
-        public void OptionsAreSetAndValidationErrorsShowOnTheButtons()
+        public void ValidationErrorsShowOnTheButtons()
         {
             using (var host = new TestHost())
-            using (var tool = new OpenTool(host.Engine, WriteFiles(host, "Options")))
+            using (var tool = new OpenTool(host.Engine, WriteFiles(host, "Validation")))
             {
                 ErrorProvider errors = (ErrorProvider)typeof(Tool).GetField("mErrorProvider", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tool.Form);
                 Assert.False(tool.Find<Button>("mImportExportButton").Enabled);
                 Assert.Contains("source location is empty", errors.GetError(tool.Find<Button>("mPreviewAllButton")));
 
+                tool.SetOption(kLocation, "Limits.csv");
+                Assert.True(tool.Find<Button>("mImportExportButton").Enabled);
+                Assert.Equal("", errors.GetError(tool.Find<Button>("mPreviewAllButton")));
+
+                tool.Tree.SelectedNode = tool.Tree.Nodes[1];
+                Assert.False(tool.Find<Button>("mImportExportButton").Enabled);
+                Assert.Contains("destination location is empty", errors.GetError(tool.Find<Button>("mImportExportButton")));
+            }
+        }
+
+        [Fact]
+        public void OptionsSetInThePanelAreWrittenToTheSource()
+        {
+            using (var host = new TestHost())
+            using (var tool = new OpenTool(host.Engine, WriteFiles(host, "Options")))
+            {
                 tool.SetOption(kFormat, "NI Tab Delimited Text (*.txt)");
                 tool.SetOption(kLocation, "Limits.txt");
                 tool.SetOption(kSequence, "\"MainSequence\"");
                 tool.SetOption(kMissingInDestination, "2");
                 tool.SetOption(kStepId, "Step.TS.Id");
 
-                Assert.True(tool.Find<Button>("mImportExportButton").Enabled);
-                Assert.Equal("", errors.GetError(tool.Find<Button>("mPreviewAllButton")));
                 tool.Form.Close();
                 PropertyObject source = Source(0);
                 Assert.Equal("28EE5C36-0A80-4E4D-BFB9-19FE8A294614", source.GetValString("PluginId", 0));
