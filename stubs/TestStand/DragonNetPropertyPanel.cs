@@ -30,7 +30,7 @@ namespace DragonNet
         public int Width
         {
             get { return mWidth; }
-            set { mWidth = value; mOwner.Refresh(); }
+            set { mWidth = value; mOwner.Invalidate(); }
         }
 
         internal string Text { get; }
