@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.Interop.API;
@@ -42,6 +41,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         private readonly ListBox mGroupsListBox;
         private readonly Button mAddGroupButton;
         private readonly Button mRemoveGroupButton;
+        private readonly Label mSequenceLabel;
         private readonly ComboBox mSequenceComboBox;
         private readonly ComboBox mFilterComboBox;
         private readonly ComboBox mViewComboBox;
@@ -71,6 +71,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         /// </summary>
         public PropertySelector()
         {
+            mSequenceLabel = NewLabel("Sequence:");
             mSequenceComboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 160, Name = "SequenceComboBox" };
             mFilterComboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 100, Name = "FilterComboBox" };
             mFilterComboBox.Items.AddRange(Enum.GetNames(typeof(VariablesViewFilter)));
@@ -78,7 +79,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             mViewComboBox.Items.AddRange(Enum.GetNames(typeof(VariablesViewMode)));
             mSearchTextBox = new TextBox { Width = 160, Name = "SearchTextBox" };
             FlowLayoutPanel topPanel = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 30, WrapContents = false };
-            topPanel.Controls.AddRange(new Control[] { NewLabel("Sequence:"), mSequenceComboBox, NewLabel("Filter:"), mFilterComboBox, NewLabel("View:"), mViewComboBox, NewLabel("Search:"), mSearchTextBox });
+            topPanel.Controls.AddRange(new Control[] { mSequenceLabel, mSequenceComboBox, NewLabel("Filter:"), mFilterComboBox, NewLabel("View:"), mViewComboBox, NewLabel("Search:"), mSearchTextBox });
 
             mGroupsListBox = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false, Name = "GroupsListBox" };
             mAddGroupButton = new Button { Text = "Add Group", AutoSize = true, Name = "AddGroupButton" };
@@ -144,12 +145,6 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         internal SplitContainer SplitContainer
         {
             get { return mSplitContainer; }
-        }
-
-        /// <summary>The groups of the source.</summary>
-        internal List<PropertyLoaderGroupDetails> Groups
-        {
-            get { return mGroups; }
         }
 
         #endregion
@@ -247,6 +242,15 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
                 mDefaultGroup = AddGroup();
             }
             FillGroups(Math.Max(mGroupsListBox.SelectedIndex, 0));
+        }
+
+        /// <summary>
+        /// Shows or hides the choice of the sequence.
+        /// </summary>
+        internal void ShowSequenceSelection(bool show)
+        {
+            mSequenceLabel.Visible = show;
+            mSequenceComboBox.Visible = show;
         }
 
         /// <summary>

@@ -16,8 +16,6 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
 
         private readonly PropertySelector mPropertySelector;
         private Engine mEngine;
-        private PropertyObject mPluginSpecificObject;
-        private PropertyObject mPropertyLoaderSourceObject;
 
         #endregion
 
@@ -65,18 +63,12 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         /// <summary>
         /// The plug-in specific options of the source.
         /// </summary>
-        public PropertyObject PluginSpecificObject
-        {
-            set { mPluginSpecificObject = value; }
-        }
+        public PropertyObject PluginSpecificObject { get; set; }
 
         /// <summary>
         /// The export source.
         /// </summary>
-        public PropertyObject PropertyLoaderSourceObject
-        {
-            set { mPropertyLoaderSourceObject = value; }
-        }
+        public PropertyObject PropertyLoaderSourceObject { get; set; }
 
         #endregion
 

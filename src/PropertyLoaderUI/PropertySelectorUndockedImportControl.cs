@@ -15,8 +15,6 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         #region Private Fields
 
         private readonly PropertySelector mPropertySelector;
-        private SequenceContext mSequenceContext;
-        private PropertyObject mPluginSpecificObject;
         private PropertyObject mPropertyLoaderSourceObject;
 
         #endregion
@@ -75,10 +73,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         /// <summary>
         /// The plug-in specific options of the source.
         /// </summary>
-        public PropertyObject PluginSpecificObject
-        {
-            set { mPluginSpecificObject = value; }
-        }
+        public PropertyObject PluginSpecificObject { get; set; }
 
         /// <summary>
         /// The source (an element of the Property Loader sources).
@@ -88,7 +83,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             set
             {
                 mPropertyLoaderSourceObject = value;
-                mPropertySelector.AddGroupsInSource(mPropertyLoaderSourceObject, mPluginSpecificObject);
+                mPropertySelector.AddGroupsInSource(mPropertyLoaderSourceObject, PluginSpecificObject);
             }
         }
 
@@ -104,7 +99,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         /// <param name="showSequenceSelection">True to let the user choose the sequence.</param>
         public void Initialize(SequenceContext sequenceContext, ITranslator translator, bool showSequenceSelection)
         {
-            mSequenceContext = sequenceContext;
+            mPropertySelector.ShowSequenceSelection(showSequenceSelection);
         }
 
         /// <summary>
@@ -114,7 +109,6 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             string selectedSequence, string sourceId, string pluginId, string sourcePath, string aliasPath, bool useAlias, string stepUniqueId,
             bool selectionEnabled, List<PropertyLoaderGroupDetails> groups)
         {
-            mSequenceContext = sequenceContext;
             mPropertySelector.Initialize(sequenceContext.Engine, operation, sequenceFile, sequenceContext, selectedSequence, sourceId, pluginId,
                 sourcePath, aliasPath, useAlias, stepUniqueId, selectionEnabled, groups, null);
         }
