@@ -146,23 +146,37 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         }
 
         [Fact]
-        public void OptionsAreSetAndValidationErrorsShowOnTheButtons()
+        public void ValidationErrorsShowOnTheButtons()
         {
             using (var host = new TestHost())
-            using (var tool = new OpenTool(host.Engine, WriteFiles(host, "Options")))
+            using (var tool = new OpenTool(host.Engine, WriteFiles(host, "Validation")))
             {
                 ErrorProvider errors = (ErrorProvider)typeof(Tool).GetField("mErrorProvider", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tool.Form);
                 Assert.False(tool.Find<Button>("mImportExportButton").Enabled);
                 Assert.Contains("source location is empty", errors.GetError(tool.Find<Button>("mPreviewAllButton")));
 
+                tool.SetOption(kLocation, "Limits.csv");
+                Assert.True(tool.Find<Button>("mImportExportButton").Enabled);
+                Assert.Equal("", errors.GetError(tool.Find<Button>("mPreviewAllButton")));
+
+                tool.Tree.SelectedNode = tool.Tree.Nodes[1];
+                Assert.False(tool.Find<Button>("mImportExportButton").Enabled);
+                Assert.Contains("destination location is empty", errors.GetError(tool.Find<Button>("mImportExportButton")));
+            }
+        }
+
+        [Fact]
+        public void OptionsSetInThePanelAreWrittenToTheSource()
+        {
+            using (var host = new TestHost())
+            using (var tool = new OpenTool(host.Engine, WriteFiles(host, "Options")))
+            {
                 tool.SetOption(kFormat, "NI Tab Delimited Text (*.txt)");
                 tool.SetOption(kLocation, "Limits.txt");
                 tool.SetOption(kSequence, "\"MainSequence\"");
                 tool.SetOption(kMissingInDestination, "2");
                 tool.SetOption(kStepId, "Step.TS.Id");
 
-                Assert.True(tool.Find<Button>("mImportExportButton").Enabled);
-                Assert.Equal("", errors.GetError(tool.Find<Button>("mPreviewAllButton")));
                 tool.Form.Close();
                 PropertyObject source = Source(0);
                 Assert.Equal("28EE5C36-0A80-4E4D-BFB9-19FE8A294614", source.GetValString("PluginId", 0));
@@ -197,6 +211,33 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                 }
                 Assert.Equal(2.5, file.FileGlobalsDefaultValues.GetValNumber("Gain", 0));
                 Assert.Equal(10, file.GetSequenceByName("MainSequence").Locals.GetValNumber("Limit", 0));
+            }
+        }
+
+        [Fact]
+        public void ExportWritesTheChosenPropertiesWithTheirAliasesForTheCsvPluginToReadBack()
+        {
+            using (var host = new TestHost())
+            {
+                SequenceFile file = WriteFiles(host, "Export");
+                file.FileGlobalsDefaultValues.SetValNumber("Gain", 0, 7);
+                string exported = Path.Combine(host.Folder, "Out.csv"), aliases = Path.Combine(host.Folder, "Out.aliases.csv");
+                File.WriteAllText(exported, "");    // the tool exports into existing files only
+                File.WriteAllText(aliases, "");
+                using (var tool = new OpenTool(host.Engine, file))
+                {
+                    tool.Tree.SelectedNode = tool.Tree.Nodes[1];
+                    tool.SetOption(kExportLocation, exported);
+                    tool.SetOption(kExportAlias, aliases);
+                    Check(tool.Selector("ExportTabControl"), "FileGlobals.Gain", "GainAlias");
+                    Assert.Equal(new[] { "Export Summary" }, tool.Click("mImportExportButton"));
+                }
+
+                string source = TestHost.Source(true, "41DC9DED-3DD3-4F46-89E2-BA08B660973B", "CsvTxtPlugins.dll", exported)
+                    .Replace("<Prop Name=\"Location\"", "<Prop Name=\"AliasLocation\" Value=\"&quot;" + aliases + "&quot;\"/><Prop Name=\"UseAlias\" Value=\"True\"/><Prop Name=\"Location\"");
+                SequenceContext context = host.RunStep(host.OpenSequenceFile(TestHost.Sources(source), "", "<Prop Name=\"Gain\" Type=\"Number\" Value=\"1\"/>"));
+                Assert.Equal(7, context.FileGlobals.GetValNumber("Gain", 0));
+                Assert.Contains("<GainAlias>", File.ReadAllText(exported));
             }
         }
     }
