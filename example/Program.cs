@@ -54,41 +54,41 @@ namespace PropertyLoaderExample
                 SequenceContext editContext = engine.NewEditContext(step.AsPropertyObject(), null, out editArgs);
                 try
                 {
-                switch (args[0])
-                {
-                    case "run":
-                        // As TestStand runs the step's code module, in the execution.
-                        SequenceContext context = execution.NewSequenceContext(step);
-                        EntryPoints.Import(context);
-                        PrintResult(context.Step);
-                        PrintVariables(context);
-                        break;
-                    case "export":
-                        EntryPoints.Export(editContext, true, Aliases(editContext, args));
-                        PrintExportLocations(step, editContext);
-                        break;
-                    case "plugins":
-                        SettingsPane.Plugins(editContext);
-                        return 0;
-                    case "items":
-                        SettingsPane.Items(editContext);
-                        break;
-                    case "preview":
-                        SettingsPane.Preview(editContext);
-                        break;
-                    case "analyze":
-                        // As TestStand's Sequence Analyzer calls the rule for each Property Loader step.
-                        var analysisContext = new AnalysisContext(editContext, step);
-                        PropertyLoaderAnalyzer.ValidatePropertyLoaderStep(analysisContext);
-                        analysisContext.Messages.ForEach(message => Console.WriteLine("Step \"{0}\": {1}: {2}", step.Name, message.RuleId, message.Text));
-                        break;
-                    case "legacy":
-                        LegacyEditors.Show(editContext);
-                        return 0;
-                    default:
-                        Console.Error.WriteLine(kUsage);
-                        return 2;
-                }
+                    switch (args[0])
+                    {
+                        case "run":
+                            // As TestStand runs the step's code module, in the execution.
+                            SequenceContext context = execution.NewSequenceContext(step);
+                            EntryPoints.Import(context);
+                            PrintResult(context.Step);
+                            PrintVariables(context);
+                            break;
+                        case "export":
+                            EntryPoints.Export(editContext, true, Aliases(editContext, args));
+                            PrintExportLocations(step, editContext);
+                            break;
+                        case "plugins":
+                            SettingsPane.Plugins(editContext);
+                            return 0;
+                        case "items":
+                            SettingsPane.Items(editContext);
+                            break;
+                        case "preview":
+                            SettingsPane.Preview(editContext);
+                            break;
+                        case "analyze":
+                            // As TestStand's Sequence Analyzer calls the rule for each Property Loader step.
+                            var analysisContext = new AnalysisContext(editContext, step);
+                            PropertyLoaderAnalyzer.ValidatePropertyLoaderStep(analysisContext);
+                            analysisContext.Messages.ForEach(message => Console.WriteLine("Step \"{0}\": {1}: {2}", step.Name, message.RuleId, message.Text));
+                            break;
+                        case "legacy":
+                            LegacyEditors.Show(editContext);
+                            return 0;
+                        default:
+                            Console.Error.WriteLine(kUsage);
+                            return 2;
+                    }
                 }
                 catch (Exception e)
                 {
