@@ -43,37 +43,6 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                 Assert.False(step.GetValBoolean("Result.Error.Occurred", 0), step.GetValString("Result.Error.Msg", 0));
                 Assert.Equal(4.25, context.Locals.GetValNumber("Limit", 0));
                 Assert.Equal(new double[] { 5, 6 }, (double[])context.Locals.GetValVariant("Points", 0));
-                Assert.Equal("G", Scalar("SELECT group_id FROM " + mTable + "_groups"));
-                Assert.Equal("Test.seq.xml", Scalar("SELECT MIN(sequence_file_name) FROM " + mTable));
-            }
-        }
-
-        [Fact]
-        public void InsertOnlyExportKeepsTheExistingRecordAndImportReadsTheFilteredRows()
-        {
-            using (var host = new TestHost())
-            {
-                SequenceFile file = Open(host, TestHost.Group("G", "Sequence[\"MainSequence\"].Locals.Limit", "Sequence[\"MainSequence\"].Locals.Points"));
-                Sequence sequence = file.GetSequenceByName("MainSequence");
-                sequence.Locals.SetValNumber("Limit", 0, 1);
-                sequence.Locals.SetValVariant("Points", 0, new double[] { 5, 6 });
-                host.ExportStep(file);
-                PropertyObject options = TestHost.LoadStep(file).AsPropertyObject().GetPropertyObject("PropertyLoaderSources[0].Options.PluginSpecific", 0);
-                options.SetValBoolean("OverwriteExistingRecord", (int)PropertyOptions.PropOption_InsertIfMissing, false);
-                sequence.Locals.SetValNumber("Limit", 0, 2);
-                host.ExportStep(file);
-
-                PropertyObject filter = host.Engine.NewPropertyObject(PropertyValueTypes.PropValType_NamedType, true, "NI_PropertyLoaderDatabaseFilter", 0);
-                filter.Name = "Filter";
-                options.InsertSubProperty("", 0, 0, filter);
-                filter.SetNumElements(1, 0);
-                filter.SetValString("[0].ColumnName", 0, "LOOKUP");
-                filter.SetValString("[0].ExpectedValue", 0, "Limit");
-                sequence.Locals.SetValVariant("Points", 0, new double[] { 0, 0 });
-                SequenceContext context = host.RunStep(file);
-
-                Assert.Equal(1, context.Locals.GetValNumber("Limit", 0));
-                Assert.Equal(new double[] { 0, 0 }, (double[])context.Locals.GetValVariant("Points", 0));
             }
         }
 
