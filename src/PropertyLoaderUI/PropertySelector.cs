@@ -154,11 +154,11 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         /// <summary>
         /// Shows the selector for a source: its groups and the variables of the sequence file.
         /// </summary>
-        internal void Initialize(Engine engine, PropertySelectorOperation operation, SequenceFile sequenceFile, SequenceContext sequenceContext,
+        internal void Initialize(PropertySelectorOperation operation, SequenceFile sequenceFile, SequenceContext sequenceContext,
             string currentSequence, string sourceId, string pluginId, string sourcePath, string aliasPath, bool useAlias, string stepUniqueId,
             bool selectionEnabled, List<PropertyLoaderGroupDetails> groups, Dictionary<string, string> aliasObjects)
         {
-            mEngine = engine ?? sequenceContext.Engine;
+            mEngine = sequenceContext.Engine;
             mOperation = operation;
             mSequenceFile = sequenceFile;
             mSequenceContext = sequenceContext;
@@ -471,9 +471,9 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             {
                 return;
             }
-            mCurrentSequence = mSequenceComboBox.SelectedItem as string ?? AllSequences;
+            mCurrentSequence = "\"" + mSequenceComboBox.SelectedItem + "\"";
             RefreshPropertySelector(true, false);
-            SequenceChanged?.Invoke(this, new SequenceChangedEventArgs("\"" + mCurrentSequence + "\""));
+            SequenceChanged?.Invoke(this, new SequenceChangedEventArgs(mCurrentSequence));
         }
 
         private void FilterOrView_Changed(object sender, EventArgs e)
