@@ -28,7 +28,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             mSource = propertyLoaderSource;
             PropertyObject commonOptions = propertyLoaderSource.GetPropertyObject("Options.CommonOptions", 0);
             mPluginSpecificOptions = propertyLoaderSource.GetPropertyObject("Options.PluginSpecific", 0);
-            mTargetSequenceName = Evaluate(sequenceContext, commonOptions.GetValString("SequenceFile.Sequence", 0));
+            mTargetSequenceName = commonOptions.GetValString("SequenceFile.Sequence", 0).EvaluateString(sequenceContext);
             mImportOptions = new CImportOptions(commonOptions, mPluginSpecificOptions, mTargetSequenceName);
             mPropertyLoaderContext = new CPropertyLoaderContext(sequenceContext, false, commonOptions, Operation.Import);
             mPropertyLoaderContext.Options = mImportOptions;
@@ -36,7 +36,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             string sequenceFilePath = PropertyLoaderConstants.CurrentSequenceFileFormat2;
             if (!commonOptions.GetValBoolean("SequenceFile.UseCurrentFile", 0))
             {
-                sequenceFilePath = Evaluate(sequenceContext, commonOptions.GetValString("SequenceFile.SequenceFilePath", 0));
+                sequenceFilePath = commonOptions.GetValString("SequenceFile.SequenceFilePath", 0).EvaluateString(sequenceContext);
             }
             mSequenceFileLoadHelper = new SequenceFileLoadHelper(sequenceFilePath, sequenceContext, mPropertyLoaderContext.ExecutionHierarchyHelper, false, Operation.Import);
             mPropertyLoaderContext.TargetSequenceFile = mSequenceFileLoadHelper.SequenceFile;
@@ -96,16 +96,6 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         public void Dispose()
         {
             mSequenceFileLoadHelper.Dispose();
-        }
-
-        private static string Evaluate(SequenceContext sequenceContext, string expression)
-        {
-            if (string.IsNullOrEmpty(expression))
-            {
-                return "";
-            }
-            return sequenceContext.AsPropertyObject().EvaluateEx(expression, (int)EvalOptions.kEvalOptions_ConvertResultToString)
-                .GetValString("", (int)StringValOptions.kStringOptions_DontThrowOnNULL);
         }
     }
 }

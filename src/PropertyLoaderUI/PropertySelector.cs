@@ -206,7 +206,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
                 PropertyObject commonOptions = source.GetPropertyObject("Options.CommonOptions", 0);
                 ImportOptions options = EntryPointsForStepSettingsPane.GetImportOptions(mStepUniqueId, false, false,
                     (int)commonOptions.GetValNumber("PropertiesMissingInSourceAction", 0), (int)commonOptions.GetValNumber("PropertiesMissingInDestinationAction", 0),
-                    StripQuotes(mCurrentSequence));
+                    StringUtility.StripEscapedString(mCurrentSequence));
                 PropertyLoaderContext context = EntryPointsForStepSettingsPane.CreatePropertyLoaderContext(mSequenceContext, mSourcePath, mAliasPath,
                     Operation.Import, options, mSequenceFile, true, mUseAlias);
                 EntryPointsForStepSettingsPane.GetImportPropertyItems(mPluginId, context, pluginSpecificObject, source, out items, out groupsInSource);
@@ -262,7 +262,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         {
             if (reloadVariables)
             {
-                string sequence = StripQuotes(mCurrentSequence);
+                string sequence = StringUtility.StripEscapedString(mCurrentSequence);
                 mVariablesView.mCache.Load(mEngine != null ? mEngine.Globals : null, mSequenceFile, sequence == AllSequences ? null : sequence, GetStepId);
             }
             mVariablesView.mCache.RefreshCheckState();
@@ -321,11 +321,6 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         private static Label NewLabel(string text)
         {
             return new Label { Text = text, AutoSize = true, Margin = new Padding(3, 7, 0, 0) };
-        }
-
-        private static string StripQuotes(string expression)
-        {
-            return expression.Length >= 2 && expression.StartsWith("\"") && expression.EndsWith("\"") ? expression.Substring(1, expression.Length - 2) : expression;
         }
 
         // The lookup of an item of a source, as the property selector and the Import step write it.
@@ -390,7 +385,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             {
                 mSequenceComboBox.Items.Add(mSequenceFile.GetSequence(i).Name);
             }
-            int index = mSequenceComboBox.Items.IndexOf(StripQuotes(mCurrentSequence));
+            int index = mSequenceComboBox.Items.IndexOf(StringUtility.StripEscapedString(mCurrentSequence));
             mSequenceComboBox.SelectedIndex = index < 0 ? 0 : index;
             mUpdating = false;
         }
