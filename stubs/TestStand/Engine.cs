@@ -36,14 +36,8 @@ namespace NationalInstruments.TestStand.Interop.API
     {
         /// <summary>Message code.</summary>
         public UIMessageCodes Event { get; internal set; }
-        /// <summary>Numeric data.</summary>
-        public double NumericData { get; internal set; }
-        /// <summary>String data.</summary>
-        public string StringData { get; internal set; }
         /// <summary>Object data (e.g. the undo item of UIMsg_NewUndoStackItem).</summary>
         public object ActiveXData { get; internal set; }
-        /// <summary>Execution that posted it, or null.</summary>
-        public Execution Execution { get; internal set; }
     }
 
     /// <summary>The TestStand engine.</summary>
@@ -254,9 +248,6 @@ namespace NationalInstruments.TestStand.Interop.API
         /// <summary>String helpers of the engine.</summary>
         public EngineUtility Utility { get; } = new EngineUtility();
 
-        /// <summary>A new empty sequence file with a MainSequence.</summary>
-        public SequenceFile NewSequenceFile() => new SequenceFile(this);
-
         /// <summary>Starts an execution of a sequence (host side); get contexts with Execution.NewSequenceContext.</summary>
         public Execution NewExecution(SequenceFile sequenceFile, string sequenceName) => new Execution(this, sequenceFile, sequenceName);
 
@@ -270,7 +261,7 @@ namespace NationalInstruments.TestStand.Interop.API
         /// <summary>Records a UI message.</summary>
         public void PostUIMessage(Execution execution, Thread thread, UIMessageCodes eventCode, double numericData = 0, string stringData = "", object activeXData = null, bool synchronous = false)
         {
-            UIMessages.Add(new UIMessage { Event = eventCode, NumericData = numericData, StringData = stringData, ActiveXData = activeXData, Execution = execution });
+            UIMessages.Add(new UIMessage { Event = eventCode, ActiveXData = activeXData });
         }
 
         #endregion

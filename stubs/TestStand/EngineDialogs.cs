@@ -10,9 +10,6 @@ namespace NationalInstruments.TestStand.Interop.API
     {
         private int mModalDialogs;
 
-        /// <summary>Number of modal dialogs open (started and not ended).</summary>
-        public int OpenModalDialogs => mModalDialogs;
-
         /// <summary>Tells the engine a modal dialog opens; returns its id.</summary>
         public int NotifyStartOfModalDialogEx(SequenceContext context, out bool shouldAbort)
         {

@@ -1,5 +1,5 @@
 // Stand-in for TestStand's engine API enums (NationalInstruments.TestStand.Interop.API): every spelling the Property Loader uses.
-// Our own values, chosen to act like TestStand's flags (InsertIfMissing = 0x1 is the only option flag the stand-in acts on).
+// Our own values, chosen to act like TestStand's flags (the stand-in acts on InsertIfMissing = 0x1 and QuietInvalidType only).
 namespace NationalInstruments.TestStand.Interop.API
 {
     /// <summary>Value type of a property object.</summary>
@@ -21,12 +21,10 @@ namespace NationalInstruments.TestStand.Interop.API
     [System.Flags]
     public enum PropertyOptions
     {
-        PropOption_NoOptions = 0, PropOption_InsertIfMissing = 0x1, PropOption_CoerceToType = 0x1F8,
-        PropOption_DoNotCreate = 0x400, PropOption_DisableErrorReporting = 0x800, PropOption_DefaultValue = 0x1000,
-        PropOption_QuietInvalidType = 0x2000, PropOption_EnableBuiltInLookup = 0x4000, PropOption_EvaluateJIT = 0x10000,
+        PropOption_NoOptions = 0, PropOption_InsertIfMissing = 0x1, PropOption_CoerceToType = 0x1F8, PropOption_EvaluateJIT = 0x10000,
         PropOption_RuntimeTypesOnly = 0x100000, PropOption_NoValue = 0x200000,
-        NoOptions = 0, InsertIfMissing = 0x1, CoerceToType = 0x1F8, DoNotCreate = 0x400, DisableErrorReporting = 0x800,
-        DefaultValue = 0x1000, QuietInvalidType = 0x2000, EnableBuiltInLookup = 0x4000, EvaluateJIT = 0x10000
+        NoOptions = 0, InsertIfMissing = 0x1, DoNotCreate = 0x400, DisableErrorReporting = 0x800,
+        DefaultValue = 0x1000, QuietInvalidType = 0x2000, EnableBuiltInLookup = 0x4000
     }
 
     /// <summary>Same options, other spelling.</summary>
@@ -43,7 +41,7 @@ namespace NationalInstruments.TestStand.Interop.API
 
     /// <summary>Options of EvaluateEx.</summary>
     [System.Flags]
-    public enum EvalOptions { kEvalOptions_NoOptions = 0, kEvalOptions_ConvertResultToString = 0x8 }
+    public enum EvalOptions { kEvalOptions_ConvertResultToString = 0x8 }
 
     /// <summary>Options of EvaluateEx, other spelling.</summary>
     [System.Flags]
@@ -51,7 +49,7 @@ namespace NationalInstruments.TestStand.Interop.API
 
     /// <summary>Options of GetValString.</summary>
     [System.Flags]
-    public enum StringValOptions { kStringOptions_NoOptions = 0, kStringOptions_DontThrowOnNULL = 0x4000000, kStringOptions_DoThrowOnCStringExceptions = 0x8000000 }
+    public enum StringValOptions { kStringOptions_DontThrowOnNULL = 0x4000000, kStringOptions_DoThrowOnCStringExceptions = 0x8000000 }
 
     /// <summary>Step groups of a sequence.</summary>
     public enum StepGroups { StepGroup_Setup = 0, StepGroup_Main = 1, StepGroup_Cleanup = 2 }

@@ -501,14 +501,6 @@ namespace NationalInstruments.TestStand.Interop.API
         public string GetValStringByOffset(int arrayOffset, int options) => GetPropertyObjectByOffset(arrayOffset).StringValue();
         /// <summary>Sets the string value of the element at the offset.</summary>
         public void SetValStringByOffset(int arrayOffset, int options, string newValue) => GetPropertyObjectByOffset(arrayOffset).SetString(newValue);
-        /// <summary>Numeric value of the element at the offset.</summary>
-        public double GetValNumberByOffset(int arrayOffset, int options) => GetPropertyObjectByOffset(arrayOffset).NumberValue();
-        /// <summary>Sets the numeric value of the element at the offset.</summary>
-        public void SetValNumberByOffset(int arrayOffset, int options, double newValue) => GetPropertyObjectByOffset(arrayOffset).SetNumber(newValue);
-        /// <summary>Boolean value of the element at the offset.</summary>
-        public bool GetValBooleanByOffset(int arrayOffset, int options) => GetPropertyObjectByOffset(arrayOffset).GetValBoolean("", 0);
-        /// <summary>Sets the boolean value of the element at the offset.</summary>
-        public void SetValBooleanByOffset(int arrayOffset, int options, bool newValue) => GetPropertyObjectByOffset(arrayOffset).SetBoolean(newValue);
 
         #endregion
 
@@ -845,8 +837,6 @@ namespace NationalInstruments.TestStand.Interop.API
         public string LowerBoundsString => string.Concat(mObject.mLower.Select(b => "[" + b + "]"));
         /// <summary>Upper bounds, e.g. "[2]" or "[2][3]".</summary>
         public string UpperBoundsString => string.Concat(mObject.mUpper.Select(b => "[" + b + "]"));
-        /// <summary>Number of dimensions.</summary>
-        public int NumDimensions => mObject.mLower.Length;
 
         /// <summary>Resizes the array to the bounds.</summary>
         public void SetBoundsByStrings(string lower, string upper) => mObject.SetBounds(ParseBounds(lower), ParseBounds(upper));

@@ -127,6 +127,6 @@ namespace NationalInstruments.TestStand.Interop.SequenceAnalyzer
 
 namespace NationalInstruments.TestStand.Interop.SequenceAnalyzer.Implementation
 {
-    /// <summary>Severity of analyzer messages.</summary>
-    public enum MessageSeverity { Error = 0, Warning = 1 }
+    /// <summary>Marks the namespace, which the Property Loader only imports.</summary>
+    internal static class NamespaceMarker { }
 }

@@ -39,14 +39,13 @@ namespace NationalInstruments.TestStand.Interop.API
 
         internal static readonly string[] sGroups = { "Setup", "Main", "Cleanup" };
 
-        /// <summary>A new file with an empty MainSequence.</summary>
-        internal SequenceFile(Engine engine)
+        /// <summary>A new file with no sequences.</summary>
+        private SequenceFile(Engine engine)
         {
             mEngine = engine;
             mData = new PropertyObject(PropertyValueTypes.PropValType_Container) { mOwner = this };
             mData.Find("Data.FileGlobalDefaults", true);
             mData.Find("Data.Seq", true);
-            AddSequence("MainSequence");
         }
 
         internal Engine Engine => mEngine;
@@ -76,8 +75,8 @@ namespace NationalInstruments.TestStand.Interop.API
         /// <summary>Number of changes made.</summary>
         public int ChangeCount => AsPropertyObjectFile().ChangeCount;
 
-        /// <summary>Adds an empty sequence (host side).</summary>
-        public Sequence AddSequence(string name)
+        /// <summary>Adds an empty sequence.</summary>
+        private Sequence AddSequence(string name)
         {
             var po = new PropertyObject(PropertyValueTypes.PropValType_Container, name);
             foreach (string part in new[] { "Parameters", "Locals" }.Concat(sGroups)) po.Find(part, true);
@@ -92,8 +91,6 @@ namespace NationalInstruments.TestStand.Interop.API
         internal static SequenceFile Load(Engine engine, string path)
         {
             var file = new SequenceFile(engine) { Path = path };
-            file.mSequences.Clear();
-            file.mData.Get("Data.Seq").mSubs.Clear();
             XElement root = XDocument.Load(path).Root;
             if (root.Element("FileGlobals") != null) PropertyXml.ReadChildren(root.Element("FileGlobals"), file.FileGlobalsDefaultValues, engine);
             if (root.Element("Attributes") != null) PropertyXml.ReadChildren(root.Element("Attributes"), file.mData.Get("Data").Attributes, engine);
@@ -205,17 +202,6 @@ namespace NationalInstruments.TestStand.Interop.API
         public Step GetStepByUniqueId(string uniqueStepId) => mSteps.SelectMany(s => s).FirstOrDefault(s => s.UniqueStepId == uniqueStepId);
         /// <summary>Step by name in the group, or null.</summary>
         public Step GetStepByName(string name, StepGroups stepGroup) => mSteps[(int)stepGroup].FirstOrDefault(s => s.Name == name);
-
-        /// <summary>Adds a step of the step type (host side).</summary>
-        public Step InsertStep(string name, string stepTypeName, StepGroups stepGroup)
-        {
-            PropertyObject defaults = SequenceFile.Engine.FindStepType(stepTypeName);
-            PropertyObject po = defaults != null ? defaults.Clone(name, 0) : new PropertyObject(PropertyValueTypes.PropValType_Container, name) { mTypeName = stepTypeName };
-            po.SetValString("TS.Id", PropertyObject.InsertIfMissing, "ID#:" + Guid.NewGuid().ToString("N"));
-            mData.Get(SequenceFile.sGroups[(int)stepGroup]).InsertSubProperty("", 0, int.MaxValue, po);
-            Rebuild();
-            return po.mOwner as Step;
-        }
     }
 
     /// <summary>A step of a sequence.</summary>
@@ -239,8 +225,6 @@ namespace NationalInstruments.TestStand.Interop.API
         public string UniqueStepId => mData.GetValString("TS.Id", 0);
         /// <summary>Group of the step.</summary>
         public StepGroups StepGroup { get; }
-        /// <summary>Name of the step type.</summary>
-        public string StepTypeName => mData.mTypeName;
         /// <summary>The step's properties.</summary>
         public PropertyObject AsPropertyObject() => mData;
     }
@@ -386,8 +370,6 @@ namespace NationalInstruments.TestStand.Interop.API
         public SequenceContext Caller { get; }
         /// <summary>Context of the root call.</summary>
         public SequenceContext Root => Caller?.Root ?? this;
-        /// <summary>Number of calls on the stack below this one.</summary>
-        public int CallStackDepth => Caller == null ? 0 : Caller.CallStackDepth + 1;
         /// <summary>Station globals.</summary>
         public PropertyObject StationGlobals => Engine.Globals;
         /// <summary>File globals (run-time copy during an execution).</summary>

@@ -13,8 +13,6 @@ namespace NationalInstruments.TestStand.TSDotNetControls
     /// <summary>Styles of an expression edit box.</summary>
     public enum ExpressionEditStyles
     {
-        /// <summary>A text box only.</summary>
-        ExpressionEditStyle_Edit = 0,
         /// <summary>A text box with a drop-down of suggested expressions.</summary>
         ExpressionEditStyle_EditCombo = 1
     }
