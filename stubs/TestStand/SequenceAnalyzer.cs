@@ -48,8 +48,6 @@ namespace NationalInstruments.TestStand.Interop.SequenceAnalyzer
         public string RuleId { get; internal set; }
         /// <summary>Text.</summary>
         public string Text { get; internal set; }
-        /// <summary>Object the message is about.</summary>
-        public object Object { get; internal set; }
     }
 
     /// <summary>Checks the analyzer offers to rules.</summary>
@@ -119,7 +117,7 @@ namespace NationalInstruments.TestStand.Interop.SequenceAnalyzer
         /// <summary>Configuration of the rule (set Enabled to false to turn the rule off).</summary>
         public RuleConfiguration GetRuleConfiguration(string ruleId) => mRules.TryGetValue(ruleId, out RuleConfiguration r) ? r : (mRules[ruleId] = new RuleConfiguration());
         /// <summary>A new message.</summary>
-        public AnalysisMessage NewMessage(string ruleId, string text, object obj) => new AnalysisMessage { RuleId = ruleId, Text = text, Object = obj };
+        public AnalysisMessage NewMessage(string ruleId, string text, object obj) => new AnalysisMessage { RuleId = ruleId, Text = text };
         /// <summary>Reports the message.</summary>
         public void ReportMessage(AnalysisMessage message) => Messages.Add(message);
     }

@@ -21,29 +21,21 @@ namespace NationalInstruments.TestStand.TSDotNetControls
     public class TIWExpressionEditArgs
     {
         /// <summary>Creates the arguments.</summary>
-        /// <param name="context">Object the expression is evaluated against.</param>
+        /// <param name="context">Object the expression is evaluated against (not used by this stand-in).</param>
         /// <param name="style">Edit box style.</param>
         /// <param name="readOnly">True to show the expression without letting it be edited.</param>
         /// <param name="checkSyntax">True to check the expression's syntax while typing (not done by this stand-in; callers pass false).</param>
         public TIWExpressionEditArgs(PropertyObject context, ExpressionEditStyles style, bool readOnly, bool checkSyntax)
         {
-            Context = context;
             Style = style;
             ReadOnly = readOnly;
-            CheckSyntax = checkSyntax;
         }
-
-        /// <summary>Object the expression is evaluated against.</summary>
-        public PropertyObject Context { get; }
 
         /// <summary>Edit box style.</summary>
         public ExpressionEditStyles Style { get; }
 
         /// <summary>True when the expression can't be edited.</summary>
         public bool ReadOnly { get; }
-
-        /// <summary>True to check the syntax while typing.</summary>
-        public bool CheckSyntax { get; }
     }
 
     /// <summary>Editable text box for an expression; with the EditCombo style, a drop-down lists suggested expressions
