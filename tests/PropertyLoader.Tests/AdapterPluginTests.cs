@@ -176,11 +176,6 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
             vi("ValidateImport.vi", nothing, new[] { I, C, F, com("Import Options"), P });
             vi("GetImportPropertyItems.vi", a => ListLimit(a[3], a[5]), new[] { I, C, com("Import Property Items"), com("Property Source Groups"), com("Options"), P });
         }
-
-        /// <summary>
-        /// A TestStand root of the test's own (TESTSTAND_STANDIN_ROOT) with the normal strings and types and one fake plug-in file;
-        /// Dispose restores the variable and discovers the normal plug-ins again.
-        /// </summary>
         #endregion
     }
 }

@@ -8,7 +8,6 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
     /// <summary>The Import and Export steps end to end through the CSV plug-in found by discovery.</summary>
     public class CsvPluginTests
     {
-        private const string kCsvId = "41DC9DED-3DD3-4F46-89E2-BA08B660973B";
         private const string kLocals = "<Prop Name=\"Limit\" Type=\"Number\" Value=\"0\"/><Prop Name=\"Points\" Type=\"Number\" Upper=\"[1]\"><Prop Value=\"0\"/><Prop Value=\"0\"/></Prop>" +
             "<Prop Name=\"Settings\" Type=\"Container\"><Prop Name=\"Name\" Type=\"String\" Value=\"a\"/></Prop>";
         private const string kFileGlobals = "<Prop Name=\"Mode\" Type=\"String\" Value=\"Slow\"/>";
@@ -18,11 +17,11 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         {
             using (var host = new TestHost())
             {
-                host.WriteFile("limits.csv", "Group,Sequence,StepId,Category,Lookup,Type,Dimensions,Value\n" +
+                host.WriteFile("limits.csv", TestHost.CsvHeader +
                     "G,,,StationGlobals,Operator,String,,Jane\nG,,,FileGlobals,Mode,String,,Fast\n" +
                     "G,MainSequence,,Locals,Limit,Number,,10\nG,MainSequence,,Locals,Points,Number[],[0..2],[1; 2; 3]\n" +
                     "G,MainSequence,Measure,Step,Limit,Number,,7.5\n");
-                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, kCsvId, "CSV", "limits.csv", 0, 2)), kLocals, kFileGlobals);
+                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, TestHost.CsvId, "CSV", "limits.csv", 0, 2)), kLocals, kFileGlobals);
 
                 SequenceContext context = host.RunStep(file);
 
@@ -56,10 +55,10 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         {
             using (var host = new TestHost())
             {
-                host.WriteFile("limits.csv", "Group,Sequence,StepId,Category,Lookup,Type,Dimensions,Value\nG,MainSequence,,Locals,Limit,Number,,10\n");
+                host.WriteFile("limits.csv", TestHost.CsvHeader + "G,MainSequence,,Locals,Limit,Number,,10\n");
                 string group = TestHost.Group("G", "Sequence[\"MainSequence\"].Locals.Limit", "FileGlobals.Mode");
-                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, kCsvId, "CSV", "limits.csv", 0, 0, group)), kLocals, kFileGlobals);
-                file.GetSequenceByName("MainSequence").GetStepByName("Load", StepGroups.StepGroup_Main).AsPropertyObject()
+                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, TestHost.CsvId, "CSV", "limits.csv", 0, 0, group)), kLocals, kFileGlobals);
+                TestHost.LoadStep(file).AsPropertyObject()
                     .SetValBoolean("PropertyLoaderSources[0].Options.CommonOptions.ImportAllDataInSource", 0, false);
 
                 SequenceContext context = host.RunStep(file);
@@ -79,7 +78,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
             {
                 string group = TestHost.Group("G", "FileGlobals.Mode", "Sequence[\"MainSequence\"].Locals.Limit", "Sequence[\"MainSequence\"].Locals.Points",
                     "Sequence[\"MainSequence\"].Locals.Settings", "Sequence[\"MainSequence\"].Step[\"Measure\"].Limit");
-                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, kCsvId, "CSV", "exported.csv", 0, 0, group)), kLocals, kFileGlobals);
+                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, TestHost.CsvId, "CSV", "exported.csv", 0, 0, group)), kLocals, kFileGlobals);
                 Sequence sequence = file.GetSequenceByName("MainSequence");
                 sequence.Locals.SetValNumber("Limit", 0, 4.25);
                 sequence.Locals.SetValVariant("Points", 0, new double[] { 5, 6 });

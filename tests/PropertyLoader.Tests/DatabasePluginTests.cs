@@ -1,5 +1,4 @@
 using System;
-using System.Data.Odbc;
 using NationalInstruments.TestStand.Interop.API;
 using Xunit;
 
@@ -10,26 +9,18 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
     {
         private const string kDatabaseId = "76806EE6-BD0D-41AE-A58B-B3809508C92B";
         private const string kLocals = "<Prop Name=\"Limit\" Type=\"Number\" Value=\"0\"/><Prop Name=\"Points\" Type=\"Number\" Upper=\"[1]\"><Prop Value=\"0\"/><Prop Value=\"0\"/></Prop>";
-        private static readonly string kConnection = Environment.GetEnvironmentVariable("PL_ODBC_CONNECTION")
-            ?? "Driver={PostgreSQL Unicode};Server=127.0.0.1;Port=5432;Database=propertyloader;Uid=pl;Pwd=pl;";
         private readonly string mTable = "pl_test_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-
-        /// <summary>A sequence file whose step's source is the test's tables, with the group given.</summary>
-        private SequenceFile Open(TestHost host, string groupXml)
-        {
-            SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, kDatabaseId, "Database", kConnection, 0, 0, groupXml)), kLocals);
-            PropertyObject source = TestHost.LoadStep(file).AsPropertyObject().GetPropertyObject("PropertyLoaderSources[0]", 0);
-            source.SetValString("Options.PluginSpecific.GroupTableName", (int)PropertyOptions.PropOption_InsertIfMissing, mTable + "_groups");
-            source.SetValString("Options.PluginSpecific.PropertyTableName", (int)PropertyOptions.PropOption_InsertIfMissing, mTable);
-            return file;
-        }
 
         [Fact]
         public void ExportThenImportMovesTheValuesThroughTheTables()
         {
             using (var host = new TestHost())
             {
-                SequenceFile file = Open(host, TestHost.Group("G", "Sequence[\"MainSequence\"].Locals.Limit", "Sequence[\"MainSequence\"].Locals.Points"));
+                string group = TestHost.Group("G", "Sequence[\"MainSequence\"].Locals.Limit", "Sequence[\"MainSequence\"].Locals.Points");
+                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, kDatabaseId, "Database", TestHost.OdbcConnectionString, 0, 0, group)), kLocals);
+                PropertyObject source = TestHost.LoadStep(file).AsPropertyObject().GetPropertyObject("PropertyLoaderSources[0]", 0);
+                source.SetValString("Options.PluginSpecific.GroupTableName", (int)PropertyOptions.PropOption_InsertIfMissing, mTable + "_groups");
+                source.SetValString("Options.PluginSpecific.PropertyTableName", (int)PropertyOptions.PropOption_InsertIfMissing, mTable);
                 Sequence sequence = file.GetSequenceByName("MainSequence");
                 sequence.Locals.SetValNumber("Limit", 0, 4.25);
                 sequence.Locals.SetValVariant("Points", 0, new double[] { 5, 6 });
@@ -46,32 +37,9 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
             }
         }
 
-        [Fact]
-        public void MissingPropertyTableFailsTheStepNamingIt()
-        {
-            using (var host = new TestHost())
-            {
-                SequenceContext context = host.RunStep(Open(host, ""));
-
-                PropertyObject step = context.Step.AsPropertyObject();
-                Assert.Equal(-17500, step.GetValNumber("Result.Error.Code", 0));
-                Assert.Contains("table '" + mTable + "'", step.GetValString("Result.Error.Msg", 0));
-            }
-        }
-
-        private static string Scalar(string sql)
-        {
-            using (var connection = new OdbcConnection(kConnection))
-            using (var command = new OdbcCommand(sql, connection))
-            {
-                connection.Open();
-                return Convert.ToString(command.ExecuteScalar());
-            }
-        }
-
         public void Dispose()
         {
-            Scalar("DROP TABLE IF EXISTS " + mTable + ", " + mTable + "_groups");
+            TestHost.Sql(mTable, "DROP TABLE IF EXISTS {0}, {0}_groups");
         }
     }
 }

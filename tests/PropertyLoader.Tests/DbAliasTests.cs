@@ -13,9 +13,6 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
     /// </summary>
     public class DbAliasTests : IDisposable
     {
-        private static readonly string kConnection = Environment.GetEnvironmentVariable("PL_ODBC_CONNECTION")
-            ?? "Driver={PostgreSQL Unicode};Server=127.0.0.1;Port=5432;Database=propertyloader;Uid=pl;Pwd=pl;";
-
         private const string kDatabaseId = "76806EE6-BD0D-41AE-A58B-B3809508C92B";
         private readonly TestHost mHost = new TestHost();
         private readonly string mTable = "pl_aliases_" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -28,7 +25,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         [Fact]
         public void ExportStoresTheAliasesInANewAliasTableAndImportResolvesThem()
         {
-            SequenceFile file = mHost.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, kDatabaseId, "Database", kConnection, 0, 0,
+            SequenceFile file = mHost.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, kDatabaseId, "Database", TestHost.OdbcConnectionString, 0, 0,
                 TestHost.Group("G", "Sequence[\"MainSequence\"].Locals.Limit"))), "<Prop Name=\"Limit\" Type=\"Number\" Value=\"4\"/>");
             PropertyObject options = TestHost.LoadStep(file).AsPropertyObject().GetPropertyObject("PropertyLoaderSources[0].Options", 0);
             options.SetValString("CommonOptions.Source.AliasLocation", (int)PropertyOptions.PropOption_InsertIfMissing, "\"" + mTable + "\"");
@@ -37,17 +34,16 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
             var aliasNames = new CAliasNames();
             aliasNames.Insert("Sequence[MainSequence].Locals.Limit", "Limit");
 
-            object editArgs;
-            EntryPoints.Export(mHost.Engine.NewEditContext(TestHost.LoadStep(file).AsPropertyObject(), null, out editArgs), true, aliasNames);
+            mHost.ExportStep(file, aliasNames);
             Assert.Equal(new[] { "Limit=Sequence[MainSequence].Locals.Limit" }, Rows());
-            Sql("UPDATE {0}_properties SET value = '9' WHERE lookup = '<Limit>'");
+            TestHost.Sql(mTable, "UPDATE {0}_properties SET value = '9' WHERE lookup = '<Limit>'");
             Assert.Equal(9, mHost.RunStep(file).Locals.GetValNumber("Limit", 0));
         }
 
         [Fact]
         public void ExportToAnExistingAliasTableUpdatesItsRowsAndAddsNewOnes()
         {
-            Sql("CREATE TABLE \"{0}\" (\"ALIAS_NAME\" VARCHAR(254) PRIMARY KEY, \"PROPERTY_LOOKUP\" TEXT)",
+            TestHost.Sql(mTable, "CREATE TABLE \"{0}\" (\"ALIAS_NAME\" VARCHAR(254) PRIMARY KEY, \"PROPERTY_LOOKUP\" TEXT)",
                 "INSERT INTO \"{0}\" VALUES ('Limit', 'Sequence[MainSequence].Locals.Low')");
             var aliases = new AldeLor.AliasItemsList();
             aliases.AliasItems.Add(new AldeLor.AliasItem("Limit", "Sequence[MainSequence].Locals.Limit"));
@@ -59,7 +55,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         [Fact]
         public void AliasTableWithAnUnexpectedColumnIsRejected()
         {
-            Sql("CREATE TABLE \"{0}\" (\"ALIAS_NAME\" VARCHAR(254), \"LOOKUP\" TEXT)");
+            TestHost.Sql(mTable, "CREATE TABLE \"{0}\" (\"ALIAS_NAME\" VARCHAR(254), \"LOOKUP\" TEXT)");
             var error = Assert.Throws<InvalidDataException>(() => Processor().ReadAliasFromDB(mTable, new CAliasNames(Context())));
             Assert.Equal("The column 'LOOKUP' at position 1 was not expected. The column must be 'PROPERTY_LOOKUP'.", error.Message);
         }
@@ -75,20 +71,18 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
 
         private CPropertyLoaderContext Context()
         {
-            object editArgs;
-            SequenceContext context = mHost.Engine.NewEditContext(mHost.Engine.NewPropertyObject(PropertyValueTypes.PropValType_Container, false, "", 0), null, out editArgs);
-            return new CPropertyLoaderContext(context, true, kConnection, mTable, Operation.Export, true);
+            return new CPropertyLoaderContext(mHost.EmptyEditContext(), true, TestHost.OdbcConnectionString, mTable, Operation.Export, true);
         }
 
         private DBAliasProcessor Processor()
         {
-            return new DBAliasProcessor(kConnection, Context());
+            return new DBAliasProcessor(TestHost.OdbcConnectionString, Context());
         }
 
         private List<string> Rows()
         {
             var rows = new List<string>();
-            using (var connection = new OdbcConnection(kConnection))
+            using (var connection = new OdbcConnection(TestHost.OdbcConnectionString))
             using (var command = new OdbcCommand(string.Format("SELECT * FROM \"{0}\" ORDER BY 1", mTable), connection))
             {
                 connection.Open();
@@ -103,21 +97,9 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
             return rows;
         }
 
-        private void Sql(params string[] statements)
-        {
-            using (var connection = new OdbcConnection(kConnection))
-            {
-                connection.Open();
-                foreach (string statement in statements)
-                {
-                    new OdbcCommand(string.Format(statement, mTable), connection).ExecuteNonQuery();
-                }
-            }
-        }
-
         public void Dispose()
         {
-            Sql("DROP TABLE IF EXISTS \"{0}\", {0}_properties, {0}_groups");
+            TestHost.Sql(mTable, "DROP TABLE IF EXISTS \"{0}\", {0}_properties, {0}_groups");
             mHost.Dispose();
         }
 

@@ -21,11 +21,11 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                 Assert.Equal(2, modules.Count);
                 Assert.False(modules[0].PluginContainError);
                 Assert.True(modules[1].PluginContainError);
-                Assert.Contains("41DC9DED-3DD3-4F46-89E2-BA08B660973B", modules[1].ErrorDescription);
+                Assert.Contains(TestHost.CsvId, modules[1].ErrorDescription);
                 Assert.Contains("More than one plug-in has the ID", modules[1].ErrorDescription);
                 using (root.SetStaticProperties())
                 {
-                    Assert.NotNull(PluginModules.Instance.GetPropertyLoaderPluginForPluginId("41DC9DED-3DD3-4F46-89E2-BA08B660973B"));
+                    Assert.NotNull(PluginModules.Instance.GetPropertyLoaderPluginForPluginId(TestHost.CsvId));
                 }
             }
         }

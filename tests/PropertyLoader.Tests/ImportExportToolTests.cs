@@ -80,7 +80,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         /// <summary>A sequence file of the test's own name (the tool keeps its settings per file name) and a CSV source.</summary>
         private static SequenceFile WriteFiles(TestHost host, string name)
         {
-            host.WriteFile("Limits.csv", "Group,Sequence,StepId,Category,Lookup,Type,Dimensions,Value\nLimits,,,FileGlobals,Gain,Number,,2.5\nLimits,MainSequence,,Locals,Limit,Number,,10\n");
+            host.WriteFile("Limits.csv", TestHost.CsvHeader + "Limits,,,FileGlobals,Gain,Number,,2.5\nLimits,MainSequence,,Locals,Limit,Number,,10\n");
             string path = host.WriteFile(name + Guid.NewGuid().ToString("N") + ".seq.xml",
                 "<SequenceFile><FileGlobals><Prop Name=\"Gain\" Type=\"Number\" Value=\"1\"/><Prop Name=\"Mode\" Type=\"String\" Value=\"Slow\"/></FileGlobals>" +
                 "<Sequence Name=\"MainSequence\"><Locals><Prop Name=\"Limit\" Type=\"Number\" Value=\"0\"/></Locals><Main/></Sequence></SequenceFile>");
@@ -233,7 +233,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                     Assert.Equal(new[] { "Export Summary" }, tool.Click("mImportExportButton"));
                 }
 
-                string source = TestHost.Source(true, "41DC9DED-3DD3-4F46-89E2-BA08B660973B", "CsvTxtPlugins.dll", exported)
+                string source = TestHost.Source(true, TestHost.CsvId, "CsvTxtPlugins.dll", exported)
                     .Replace("<Prop Name=\"Location\"", "<Prop Name=\"AliasLocation\" Value=\"&quot;" + aliases + "&quot;\"/><Prop Name=\"UseAlias\" Value=\"True\"/><Prop Name=\"Location\"");
                 SequenceContext context = host.RunStep(host.OpenSequenceFile(TestHost.Sources(source), "", "<Prop Name=\"Gain\" Type=\"Number\" Value=\"1\"/>"));
                 Assert.Equal(7, context.FileGlobals.GetValNumber("Gain", 0));

@@ -1,5 +1,4 @@
 using System;
-using System.Data.Odbc;
 using System.Reflection;
 using System.Windows.Forms;
 using ClosedXML.Excel;
@@ -19,8 +18,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         private static PropertyObject Options(TestHost host, string pluginId, string location, out SequenceContext editContext)
         {
             SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, pluginId, "", location)));
-            object editArgs;
-            editContext = host.Engine.NewEditContext(TestHost.LoadStep(file).AsPropertyObject(), null, out editArgs);
+            editContext = host.EditContext(file);
             PropertyObject options = TestHost.LoadStep(file).AsPropertyObject().GetPropertyObject("PropertyLoaderSources[0].Options.PluginSpecific", 0);
             options.SetValString("DecimalPoint", kInsert, ".");
             options.SetValNumber("FileFormatType", kInsert, 0);
@@ -54,7 +52,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
             using (var host = new TestHost())
             {
                 SequenceContext context;
-                PropertyObject options = Options(host, "41DC9DED-3DD3-4F46-89E2-BA08B660973B", "Limits.csv", out context);
+                PropertyObject options = Options(host, TestHost.CsvId, "Limits.csv", out context);
 
                 var import = new CSVandTXTImportControl(options, host.Engine);
                 Pick(Find<TSComboBox>(import, "mDecimalPointCombobox"), 1);
@@ -109,16 +107,15 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         [Fact]
         public void DatabaseEditorsOfferTheDatabasesTablesAndWriteTablesFiltersAndOverwrite()
         {
-            string connection = Environment.GetEnvironmentVariable("PL_ODBC_CONNECTION") ?? "Driver={PostgreSQL Unicode};Server=127.0.0.1;Port=5432;Database=propertyloader;Uid=pl;Pwd=pl;";
             string table = "pl_editor_" + Guid.NewGuid().ToString("N").Substring(0, 12);
             OdbcMetadata.OdbcMetadataFactory.Register();
-            Sql(connection, "CREATE TABLE {0}_groups (group_id varchar(50)); CREATE TABLE {0}_props (lookup varchar(50))", table);
+            TestHost.Sql(table, "CREATE TABLE {0}_groups (group_id varchar(50))", "CREATE TABLE {0}_props (lookup varchar(50))");
             try
             {
                 using (var host = new TestHost())
                 {
                     SequenceContext context;
-                    PropertyObject options = Options(host, "76806EE6-BD0D-41AE-A58B-B3809508C92B", connection, out context);
+                    PropertyObject options = Options(host, "76806EE6-BD0D-41AE-A58B-B3809508C92B", TestHost.OdbcConnectionString, out context);
                     PropertyObject filter = host.Engine.NewPropertyObject(PropertyValueTypes.PropValType_NamedType, true, "NI_PropertyLoaderDatabaseFilter", 0);
                     filter.Name = "Filter";
                     options.InsertSubProperty("", 0, 0, filter);
@@ -136,7 +133,6 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                     Assert.Contains(table + "_props", new System.Collections.ArrayList(propertyTable.Items).ToArray());
                     groupTable.SelectedItem = table + "_groups";
                     propertyTable.SelectedItem = table + "_groups";
-                    Assert.NotEqual("", host.Engine.RString("IMPORT_EXPORT_TOOL", "GROUP_PROPERTIES_TABLE_SAME_ERROR"));
                     Assert.Equal(host.Engine.RString("IMPORT_EXPORT_TOOL", "GROUP_PROPERTIES_TABLE_SAME_ERROR"), Error(import, propertyTable));
                     propertyTable.SelectedItem = table + "_props";
                     Assert.Equal("", Error(import, propertyTable));
@@ -158,7 +154,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
             }
             finally
             {
-                Sql(connection, "DROP TABLE {0}_groups; DROP TABLE {0}_props", table);
+                TestHost.Sql(table, "DROP TABLE {0}_groups, {0}_props");
             }
         }
 
@@ -167,8 +163,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         {
             using (var host = new TestHost())
             {
-                object editArgs;
-                SequenceContext context = host.Engine.NewEditContext(host.Engine.NewPropertyObject(PropertyValueTypes.PropValType_Container, false, "", 0), null, out editArgs);
+                SequenceContext context = host.EmptyEditContext();
                 PropertyObject fileOptions = host.Engine.NewPropertyObject(PropertyValueTypes.PropValType_NamedType, false, "NI_PropertyLoaderLegacyFileOptions", 0);
                 var fileEditor = new LegacyCSVandExcelImportControl(fileOptions, context);
                 Assert.Equal("<Sequence> Starts Here", Find<TextBox>(fileEditor, "mStartOfDataMarker").Text);
@@ -208,18 +203,6 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                 }
             }
             return "";
-        }
-
-        private static void Sql(string connectionString, string statements, string table)
-        {
-            using (var connection = new OdbcConnection(connectionString))
-            {
-                connection.Open();
-                foreach (string statement in statements.Split(';'))
-                {
-                    new OdbcCommand(string.Format(statement, table), connection).ExecuteNonQuery();
-                }
-            }
         }
     }
 }

@@ -18,11 +18,10 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         {
             using (var host = new TestHost())
             {
-                string path = host.WriteFile("limits.csv", "Group,Sequence,StepId,Category,Lookup,Type,Dimensions,Value\nLimits,MainSequence,,Locals,Limit,Number,,5\n");
-                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, "41DC9DED-3DD3-4F46-89E2-BA08B660973B", "CSV", path)),
+                string path = host.WriteFile("limits.csv", TestHost.CsvHeader + "Limits,MainSequence,,Locals,Limit,Number,,5\n");
+                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, TestHost.CsvId, "CSV", path)),
                     "<Prop Name=\"Limit\" Type=\"Number\" Value=\"0\"/>");
-                object editArgs;
-                SequenceContext context = host.Engine.NewEditContext(TestHost.LoadStep(file).AsPropertyObject(), null, out editArgs);
+                SequenceContext context = host.EditContext(file);
                 PropertyObject sources = TestHost.LoadStep(file).AsPropertyObject().GetPropertyObject("PropertyLoaderSources", 0);
                 PropertySourceImport importSource;
                 using (new DisposableStaticProperties(context))

@@ -13,11 +13,10 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
     /// </summary>
     public class SettingsPaneTests
     {
-        private const string CsvId = "41DC9DED-3DD3-4F46-89E2-BA08B660973B";
         private const string TxtId = "28EE5C36-0A80-4E4D-BFB9-19FE8A294614";
         private const string Locals = "<Prop Name=\"Limit\" Type=\"Number\" Value=\"10\"/><Prop Name=\"Points\" Type=\"Number\" Upper=\"[1]\"><Prop Value=\"0\"/><Prop Value=\"0\"/></Prop>";
         private const string FileGlobals = "<Prop Name=\"Mode\" Type=\"String\" Value=\"Fast\"/>";
-        private const string Table = "Group,Sequence,StepId,Category,Lookup,Type,Dimensions,Value\n" +
+        private const string Table = TestHost.CsvHeader +
             "Limits,MainSequence,,Locals,Limit,Number,,5\n,,,FileGlobals,Mode,String,,Slow\n,MainSequence,Measure,Step,Limit,Number,,2\n" +
             ",MainSequence,,Locals,Points,Number[],[0..1],[1; 2]\n";
 
@@ -26,12 +25,12 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         {
             using (var host = new TestHost())
             {
-                SequenceContext context = EditContext(host, host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, CsvId, "CSV", "limits.csv"))));
+                SequenceContext context = host.EditContext(host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, TestHost.CsvId, "CSV", "limits.csv"))));
 
                 List<PropertyLoaderPluginInformation> plugins = EntryPointsForStepSettingsPane.GetPluginsInformation(context, true)
                     .SelectMany(module => module.PluginInformations).ToList();
 
-                Assert.Equal("csv", plugins.Single(plugin => plugin.Id == CsvId).Extension);
+                Assert.Equal("csv", plugins.Single(plugin => plugin.Id == TestHost.CsvId).Extension);
                 Assert.Equal("txt", plugins.Single(plugin => plugin.Id == TxtId).Extension);
             }
         }
@@ -41,8 +40,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         {
             using (var host = new TestHost())
             {
-                File.WriteAllText(Path.Combine(host.Folder, "limits.csv"), Table);
-                SequenceContext context = EditContext(host, host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, CsvId, "CSV", "limits.csv"))));
+                host.WriteFile("limits.csv", Table);
+                SequenceContext context = host.EditContext(host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, TestHost.CsvId, "CSV", "limits.csv"))));
                 PropertyObject source = context.Step.AsPropertyObject().GetPropertyObject("PropertyLoaderSources[0]", 0);
                 ImportOptions options = EntryPointsForStepSettingsPane.GetImportOptions("Step.Name", true, false, 0, 0, "MainSequence");
                 PropertyLoaderContext loaderContext = EntryPointsForStepSettingsPane.CreatePropertyLoaderContext(context, "limits.csv", "",
@@ -50,7 +49,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
 
                 List<ImportPropertyItemInSouce> items;
                 List<PropertySourceGroupInSouce> groups;
-                EntryPointsForStepSettingsPane.GetImportPropertyItems(CsvId, loaderContext, source.GetPropertyObject("Options.PluginSpecific", 0),
+                EntryPointsForStepSettingsPane.GetImportPropertyItems(TestHost.CsvId, loaderContext, source.GetPropertyObject("Options.PluginSpecific", 0),
                     source, out items, out groups);
 
                 Assert.Equal(new[] { "Limit", "Mode", "Limit", "Points" }, items.Select(item => item.PropertyLookupOrAlias));
@@ -68,7 +67,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         {
             using (var host = new TestHost())
             {
-                SequenceContext context = EditContext(host, host.OpenSequenceFile(TestHost.Sources(TestHost.Source(false, CsvId, "CSV", "limits.csv"))));
+                SequenceContext context = host.EditContext(host.OpenSequenceFile(TestHost.Sources(TestHost.Source(false, TestHost.CsvId, "CSV", "limits.csv"))));
 
                 var exception = Assert.Throws<InvalidOperationException>(() => EntryPointsForStepSettingsPane.ImportPreview(new List<ImportPreviewSourceInfo>(), context));
 
@@ -82,9 +81,9 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         {
             using (var host = new TestHost())
             {
-                File.WriteAllText(Path.Combine(host.Folder, "limits.csv"), Table);
-                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, CsvId, "CSV", "limits.csv")), Locals, FileGlobals);
-                SequenceContext context = EditContext(host, file);
+                host.WriteFile("limits.csv", Table);
+                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, TestHost.CsvId, "CSV", "limits.csv")), Locals, FileGlobals);
+                SequenceContext context = host.EditContext(file);
 
                 IList<ImportPreviewRow> rows;
                 using (var source = new ImportPreviewSourceInfo(context.Step.AsPropertyObject().GetPropertyObject("PropertyLoaderSources[0]", 0), context))
@@ -98,14 +97,6 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                 Assert.Equal(10, file.GetSequenceByName("MainSequence").Locals.GetValNumber("Limit", 0));
                 Assert.Equal("Fast", file.FileGlobalsDefaultValues.GetValString("Mode", 0));
             }
-        }
-
-        /// <summary>The edit-time context of the file's Property Loader step, as the settings pane has it.</summary>
-        private static SequenceContext EditContext(TestHost host, SequenceFile file)
-        {
-            object editArgs;
-            Step step = file.GetSequenceByName("MainSequence").GetStepByName("Load", StepGroups.StepGroup_Main);
-            return host.Engine.NewEditContext(step.AsPropertyObject(), null, out editArgs);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Data.Odbc;
 using System.IO;
 using NationalInstruments.TestStand.Interop.API;
 
@@ -10,6 +11,14 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
     /// </summary>
     internal sealed class TestHost : IDisposable
     {
+        /// <summary>Id of the CSV plug-in.</summary>
+        internal const string CsvId = "41DC9DED-3DD3-4F46-89E2-BA08B660973B";
+        /// <summary>Header row of the CSV plug-in's table.</summary>
+        internal const string CsvHeader = "Group,Sequence,StepId,Category,Lookup,Type,Dimensions,Value\n";
+        /// <summary>ODBC connection string of the test database (PL_ODBC_CONNECTION, by default the PostgreSQL server .ci/db-setup starts).</summary>
+        internal static readonly string OdbcConnectionString = Environment.GetEnvironmentVariable("PL_ODBC_CONNECTION")
+            ?? "Driver={PostgreSQL Unicode};Server=127.0.0.1;Port=5432;Database=propertyloader;Uid=pl;Pwd=pl;";
+
         internal readonly Engine Engine = new Engine();
         internal readonly string Folder = Path.Combine(Path.GetTempPath(), "PropertyLoaderTests", Guid.NewGuid().ToString("N"));
 
@@ -74,10 +83,36 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         }
 
         /// <summary>Exports through the file's Property Loader step at edit time, as the step's settings pane does.</summary>
-        internal void ExportStep(SequenceFile sequenceFile)
+        internal void ExportStep(SequenceFile sequenceFile, CAliasNames aliasNames = null)
+        {
+            EntryPoints.Export(EditContext(sequenceFile), true, aliasNames);
+        }
+
+        /// <summary>The edit-time context of the file's Property Loader step, as its settings pane has it.</summary>
+        internal SequenceContext EditContext(SequenceFile sequenceFile)
         {
             object editArgs;
-            EntryPoints.Export(Engine.NewEditContext(LoadStep(sequenceFile).AsPropertyObject(), null, out editArgs), true, null);
+            return Engine.NewEditContext(LoadStep(sequenceFile).AsPropertyObject(), null, out editArgs);
+        }
+
+        /// <summary>An edit-time context of no particular object.</summary>
+        internal SequenceContext EmptyEditContext()
+        {
+            object editArgs;
+            return Engine.NewEditContext(Engine.NewPropertyObject(PropertyValueTypes.PropValType_Container, false, "", 0), null, out editArgs);
+        }
+
+        /// <summary>Runs the statements, with {0} replaced by the table name, on the test database.</summary>
+        internal static void Sql(string table, params string[] statements)
+        {
+            using (var connection = new OdbcConnection(OdbcConnectionString))
+            {
+                connection.Open();
+                foreach (string statement in statements)
+                {
+                    new OdbcCommand(string.Format(statement, table), connection).ExecuteNonQuery();
+                }
+            }
         }
 
         internal static Step LoadStep(SequenceFile sequenceFile)
@@ -139,8 +174,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         /// <summary>Sets the engine and an edit context of the test's host as the static properties, as an entry point does.</summary>
         internal IDisposable SetStaticProperties()
         {
-            object editArgs;
-            return new DisposableStaticProperties(mHost.Engine.NewEditContext(mHost.Engine.NewPropertyObject(PropertyValueTypes.PropValType_Container, false, "", 0), null, out editArgs));
+            return new DisposableStaticProperties(mHost.EmptyEditContext());
         }
 
         /// <summary>Discovers the plug-ins of the current root.</summary>
