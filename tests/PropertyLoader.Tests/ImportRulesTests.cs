@@ -8,8 +8,6 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
     /// <summary>The rules the Import and Export steps rest on: lookups, the missing-property actions, undo on failure.</summary>
     public class ImportRulesTests
     {
-        private const string kCsvId = "41DC9DED-3DD3-4F46-89E2-BA08B660973B";
-        private const string kHeader = "Group,Sequence,StepId,Category,Lookup,Type,Dimensions,Value\n";
         private const string kLocals = "<Prop Name=\"Limit\" Type=\"Number\" Value=\"0\"/><Prop Name=\"Settings\" Type=\"Container\"><Prop Name=\"Name\" Type=\"String\" Value=\"a\"/></Prop>";
 
         [Fact]
@@ -17,8 +15,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         {
             using (var host = new TestHost())
             {
-                host.WriteFile("limits.csv", kHeader + "G,MainSequence,,Step,Limit,Number,,42\n");
-                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, kCsvId, "CSV", "limits.csv", 0, (int)PropertyNotPresentInDestination.Skip)), kLocals);
+                host.WriteFile("limits.csv", TestHost.CsvHeader + "G,MainSequence,,Step,Limit,Number,,42\n");
+                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, TestHost.CsvId, "CSV", "limits.csv", 0, (int)PropertyNotPresentInDestination.Skip)), kLocals);
 
                 SequenceContext context = host.RunStep(file);
 
@@ -31,13 +29,13 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         [Fact]
         public void PropertyMissingInDestinationFailsOrIsSkippedAsTheActionSays()
         {
-            string csv = kHeader + "G,MainSequence,,Locals,Limit,Number,,5\nG,MainSequence,,Locals,Missing,Number,,1\n";
+            string csv = TestHost.CsvHeader + "G,MainSequence,,Locals,Limit,Number,,5\nG,MainSequence,,Locals,Missing,Number,,1\n";
             foreach (PropertyNotPresentInDestination action in new[] { PropertyNotPresentInDestination.Error, PropertyNotPresentInDestination.Skip })
             {
                 using (var host = new TestHost())
                 {
                     host.WriteFile("limits.csv", csv);
-                    SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, kCsvId, "CSV", "limits.csv", 0, (int)action)), kLocals);
+                    SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, TestHost.CsvId, "CSV", "limits.csv", 0, (int)action)), kLocals);
 
                     SequenceContext context = host.RunStep(file);
 
@@ -62,16 +60,19 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         {
             using (var host = new TestHost())
             {
-                host.WriteFile("globals.csv", kHeader + "G,,,StationGlobals,Operator,String,,Jane\n");
+                host.WriteFile("globals.csv", TestHost.CsvHeader + "G,,,StationGlobals,Operator,String,,Jane\n");
                 SequenceFile file = host.OpenSequenceFile(TestHost.Sources(
-                    TestHost.Source(true, kCsvId, "CSV", "globals.csv", 0, (int)PropertyNotPresentInDestination.Create),
+                    TestHost.Source(true, TestHost.CsvId, "CSV", "globals.csv", 0, (int)PropertyNotPresentInDestination.Create),
                     TestHost.Source(true, "00000000-1111-2222-3333-444444444444", "NoSuchFormat", "limits.nsf")));
 
                 SequenceContext context = host.RunStep(file);
 
                 PropertyObject step = context.Step.AsPropertyObject();
                 Assert.Equal(-17500, step.GetValNumber("Result.Error.Code", 0));
-                Assert.Contains("[1]", step.GetValString("Result.Error.Msg", 0));
+                string message = step.GetValString("Result.Error.Msg", 0);
+                Assert.Contains("[1]", message);
+                Assert.Contains("NoSuchFormat", message);
+                Assert.Contains("00000000-1111-2222-3333-444444444444", message);
                 Assert.False(context.StationGlobals.Exists("Operator", 0));
                 Assert.DoesNotContain(host.Engine.UIMessages, m => m.Event == UIMessageCodes.UIMsg_NewUndoStackItem);
             }
@@ -83,7 +84,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
             using (var host = new TestHost())
             {
                 string group = TestHost.Group("G", "Sequence[\"MainSequence\"].Locals.Limit", "Limits.Low");
-                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, kCsvId, "CSV", "exported.csv", 0, 0, group)), kLocals);
+                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, TestHost.CsvId, "CSV", "exported.csv", 0, 0, group)), kLocals);
 
                 Exception error = Assert.ThrowsAny<Exception>(() => host.ExportStep(file));
 
