@@ -351,10 +351,9 @@ namespace NationalInstruments.TestStand.Interop.API
             return true;
         }
 
-        /// <summary>Writes Data to Path (a sequence file's is saved as a sequence file).</summary>
+        /// <summary>Writes Data to Path.</summary>
         public void WriteFile(WriteFileFormat format)
         {
-            if (mSequenceFile != null) { mSequenceFile.Save(Path); return; }
             Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(Path)));
             var root = new XElement("PropertyObjectFile");
             PropertyXml.WriteChildren(Data, root);

@@ -72,8 +72,6 @@ namespace NationalInstruments.TestStand.Interop.API
         public bool SequenceNameExists(string name) => GetSequenceByName(name) != null;
         /// <summary>Counts a change of the file.</summary>
         public void IncChangeCount() => AsPropertyObjectFile().IncChangeCount();
-        /// <summary>Number of changes made.</summary>
-        public int ChangeCount => AsPropertyObjectFile().ChangeCount;
 
         /// <summary>Adds an empty sequence.</summary>
         private Sequence AddSequence(string name)
@@ -86,7 +84,7 @@ namespace NationalInstruments.TestStand.Interop.API
             return sequence;
         }
 
-        #region Reading and writing
+        #region Reading
 
         internal static SequenceFile Load(Engine engine, string path)
         {
@@ -119,37 +117,6 @@ namespace NationalInstruments.TestStand.Interop.API
                 sequence.Rebuild();
             }
             return file;
-        }
-
-        /// <summary>Writes the file in the stand-in's sequence file format (host side).</summary>
-        public void Save(string path)
-        {
-            Path = path;
-            var root = new XElement("SequenceFile", new XElement("FileGlobals"));
-            PropertyXml.WriteChildren(FileGlobalsDefaultValues, root.Element("FileGlobals"));
-            PropertyObject data = mData.Get("Data");
-            if (data.HasAttributes) { root.Add(new XElement("Attributes")); PropertyXml.WriteChildren(data.mAttributes, root.Element("Attributes")); }
-            foreach (Sequence sequence in mSequences)
-            {
-                PropertyObject po = sequence.AsPropertyObject();
-                var s = new XElement("Sequence", new XAttribute("Name", sequence.Name));
-                foreach (string part in new[] { "Parameters", "Locals" }) { var p = new XElement(part); PropertyXml.WriteChildren(po.Get(part), p); s.Add(p); }
-                if (po.HasAttributes) { var a = new XElement("Attributes"); PropertyXml.WriteChildren(po.mAttributes, a); s.Add(a); }
-                foreach (string group in sGroups)
-                {
-                    var g = new XElement(group);
-                    foreach (PropertyObject step in po.Get(group).mSubs)
-                    {
-                        var st = new XElement("Step", new XAttribute("Name", step.mName), new XAttribute("Type", step.mTypeName), new XAttribute("Id", step.GetValString("TS.Id", 0)));
-                        foreach (PropertyObject prop in step.mSubs.Where(x => x.mName != "TS")) st.Add(PropertyXml.Write(prop, false));
-                        if (step.HasAttributes) { var a = new XElement("Attributes"); PropertyXml.WriteChildren(step.mAttributes, a); st.Add(a); }
-                        g.Add(st);
-                    }
-                    s.Add(g);
-                }
-                root.Add(s);
-            }
-            root.Save(path);
         }
 
         #endregion
