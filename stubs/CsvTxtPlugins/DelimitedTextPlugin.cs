@@ -46,22 +46,38 @@ namespace NationalInstruments.TestStand.PropertyLoader.CsvTxtPlugins
     /// The plug-ins of this assembly, found by the Property Loader through MEF: CSV and tab delimited TXT.
     /// </summary>
     [Export(typeof(IPropertyLoaderPlugins))]
-    public class DelimitedTextPlugins : IPropertyLoaderPlugins
+    public class DelimitedTextPlugins : PluginList
     {
-        private readonly List<IPropertyLoaderPlugin> mPlugins = new List<IPropertyLoaderPlugin>
+        /// <summary>
+        /// Creates the list.
+        /// </summary>
+        public DelimitedTextPlugins()
+            : base(new DelimitedTextPlugin("41DC9DED-3DD3-4F46-89E2-BA08B660973B", ',', "csv", "NI Comma Delimited Text (*.csv)",
+                       "Imports and exports property values in a comma delimited text file."),
+                   new DelimitedTextPlugin("28EE5C36-0A80-4E4D-BFB9-19FE8A294614", '\t', "txt", "NI Tab Delimited Text (*.txt)",
+                       "Imports and exports property values in a tab delimited text file."))
         {
-            new DelimitedTextPlugin("41DC9DED-3DD3-4F46-89E2-BA08B660973B", ',', "csv", "NI Comma Delimited Text (*.csv)",
-                "Imports and exports property values in a comma delimited text file."),
-            new DelimitedTextPlugin("28EE5C36-0A80-4E4D-BFB9-19FE8A294614", '\t', "txt", "NI Tab Delimited Text (*.txt)",
-                "Imports and exports property values in a tab delimited text file."),
-        };
+        }
+    }
+
+    /// <summary>
+    /// The plug-ins of a stand-in plug-in assembly, in a fixed order; the class each assembly exports derives from it.
+    /// </summary>
+    public abstract class PluginList : IPropertyLoaderPlugins
+    {
+        private readonly IPropertyLoaderPlugin[] mPlugins;
+
+        internal PluginList(params IPropertyLoaderPlugin[] plugins)
+        {
+            mPlugins = plugins;
+        }
 
         /// <summary>
         /// Returns an enumerator over the plug-ins, always in the same order.
         /// </summary>
         public IEnumerator<IPropertyLoaderPlugin> GetEnumerator()
         {
-            return mPlugins.GetEnumerator();
+            return ((IEnumerable<IPropertyLoaderPlugin>)mPlugins).GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()

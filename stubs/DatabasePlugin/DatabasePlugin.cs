@@ -15,7 +15,6 @@
 // (flags: 1 SEQUENCE_NAME, 2 TYPE, 4 SEQUENCE_FILE_NAME; columns left out are written empty); DecimalPoint and
 // FileFormatType as for the CSV plug-in. Aliases are the Property Loader's own (alias tables, DBAliasProcessor).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Data.Odbc;
@@ -33,21 +32,14 @@ namespace NationalInstruments.TestStand.PropertyLoader.DatabasePlugin
     /// The plug-in of this assembly, found by the Property Loader through MEF: database.
     /// </summary>
     [Export(typeof(IPropertyLoaderPlugins))]
-    public class DatabasePlugins : IPropertyLoaderPlugins
+    public class DatabasePlugins : PluginList
     {
-        private readonly List<IPropertyLoaderPlugin> mPlugins = new List<IPropertyLoaderPlugin> { new DatabasePlugin() };
-
         /// <summary>
-        /// Returns an enumerator over the plug-ins.
+        /// Creates the list.
         /// </summary>
-        public IEnumerator<IPropertyLoaderPlugin> GetEnumerator()
+        public DatabasePlugins()
+            : base(new DatabasePlugin())
         {
-            return mPlugins.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return mPlugins.GetEnumerator();
         }
     }
 

@@ -8,7 +8,6 @@
 // Options: Worksheet, and those of the CSV plug-in (DecimalPoint, FileFormatType, OptionalColumnsToExport).
 // Aliases: when the source has an alias location, a workbook there whose first worksheet has the columns Lookup and Alias.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Globalization;
@@ -24,21 +23,14 @@ namespace NationalInstruments.TestStand.PropertyLoader.ExcelPlugin
     /// The plug-in of this assembly, found by the Property Loader through MEF: Excel workbook.
     /// </summary>
     [Export(typeof(IPropertyLoaderPlugins))]
-    public class ExcelPlugins : IPropertyLoaderPlugins
+    public class ExcelPlugins : PluginList
     {
-        private readonly List<IPropertyLoaderPlugin> mPlugins = new List<IPropertyLoaderPlugin> { new ExcelPlugin() };
-
         /// <summary>
-        /// Returns an enumerator over the plug-ins.
+        /// Creates the list.
         /// </summary>
-        public IEnumerator<IPropertyLoaderPlugin> GetEnumerator()
+        public ExcelPlugins()
+            : base(new ExcelPlugin())
         {
-            return mPlugins.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return mPlugins.GetEnumerator();
         }
     }
 
