@@ -48,12 +48,6 @@ namespace OdbcMetadata
             return new OdbcMetadataConnection(new OdbcConnection());
         }
 
-        /// <summary>Mono's ODBC command.</summary>
-        public override DbCommand CreateCommand()
-        {
-            return OdbcFactory.Instance.CreateCommand();
-        }
-
         /// <summary>Mono's ODBC command builder.</summary>
         public override DbCommandBuilder CreateCommandBuilder()
         {
@@ -64,18 +58,6 @@ namespace OdbcMetadata
         public override DbDataAdapter CreateDataAdapter()
         {
             return OdbcFactory.Instance.CreateDataAdapter();
-        }
-
-        /// <summary>Mono's ODBC parameter.</summary>
-        public override DbParameter CreateParameter()
-        {
-            return OdbcFactory.Instance.CreateParameter();
-        }
-
-        /// <summary>Mono's ODBC connection string builder.</summary>
-        public override DbConnectionStringBuilder CreateConnectionStringBuilder()
-        {
-            return OdbcFactory.Instance.CreateConnectionStringBuilder();
         }
     }
 }
