@@ -17,11 +17,6 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         private readonly TestHost mHost = new TestHost();
         private readonly string mTable = "pl_aliases_" + Guid.NewGuid().ToString("N").Substring(0, 8);
 
-        static DbAliasTests()
-        {
-            OdbcMetadata.OdbcMetadataFactory.Register();
-        }
-
         [Fact]
         public void ExportStoresTheAliasesInANewAliasTableAndImportResolvesThem()
         {

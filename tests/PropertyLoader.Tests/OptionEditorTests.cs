@@ -108,7 +108,6 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         public void DatabaseEditorsOfferTheDatabasesTablesAndWriteTablesFiltersAndOverwrite()
         {
             string table = "pl_editor_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            OdbcMetadata.OdbcMetadataFactory.Register();
             TestHost.Sql(table, "CREATE TABLE {0}_groups (group_id varchar(50))", "CREATE TABLE {0}_props (lookup varchar(50))");
             try
             {

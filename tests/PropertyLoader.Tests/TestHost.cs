@@ -20,7 +20,14 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
             ?? "Driver={PostgreSQL Unicode};Server=127.0.0.1;Port=5432;Database=propertyloader;Uid=pl;Pwd=pl;";
 
         internal readonly Engine Engine = new Engine();
+
         internal readonly string Folder = Path.Combine(Path.GetTempPath(), "PropertyLoaderTests", Guid.NewGuid().ToString("N"));
+
+        static TestHost()
+        {
+            // TestStand's process has .NET's ODBC provider, schema collections included: here Mono's, with the stand-in's.
+            OdbcMetadata.OdbcMetadataFactory.Register();
+        }
 
         internal TestHost()
         {
