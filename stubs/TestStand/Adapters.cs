@@ -182,8 +182,6 @@ namespace NationalInstruments.TestStand.Interop.AdapterAPI
     /// <summary>A parameter of a DLL function.</summary>
     public class DllParameter
     {
-        /// <summary>Parameter name.</summary>
-        public string Name { get; set; }
         /// <summary>Kind of parameter.</summary>
         public DllParameterCategories Category { get; set; }
         /// <summary>C type.</summary>
@@ -208,7 +206,7 @@ namespace NationalInstruments.TestStand.Interop.AdapterAPI
 
         /// <summary>Inserts a parameter at index.</summary>
         public void New(int index, string name, string description, DllParameterCategories category, CommonCParameterPassOptions pass, CommonCParameterTypes type) =>
-            mParameters.Insert(index, new DllParameter { Name = name, Category = category, Pass = pass, Type = type });
+            mParameters.Insert(index, new DllParameter { Category = category, Pass = pass, Type = type });
 
         /// <summary>One empty argument per parameter.</summary>
         public DllArguments NewArguments() => new DllArguments(Count);

@@ -76,9 +76,6 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
         /// <summary>Gives the check state of a lookup; the view asks it in RefreshCheckState.</summary>
         public Func<string, bool> CheckStateProvider { get; set; }
 
-        /// <summary>Top items.</summary>
-        public IList<VariablesViewItem> Items => mRoots;
-
         /// <summary>Sets the search string.</summary>
         public void SetSearchString(string searchString)
         {
