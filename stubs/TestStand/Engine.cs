@@ -403,9 +403,7 @@ namespace NationalInstruments.TestStand.Interop.API
     {
         private readonly List<IUndoItem> mItems;
 
-        internal AggregateUndoItem(List<IUndoItem> items, string description) { mItems = items; Description = description; }
-
-        internal string Description { get; }
+        internal AggregateUndoItem(List<IUndoItem> items) { mItems = items; }
 
         /// <summary>Undoes every item, most recent first.</summary>
         public void Undo() { foreach (IUndoItem item in mItems) item.Undo(); }
@@ -443,8 +441,6 @@ namespace NationalInstruments.TestStand.Interop.API
 
         /// <summary>Number of items.</summary>
         public int Count => mItems.Count;
-        /// <summary>Item at the index (0 = top).</summary>
-        public IUndoItem this[int index] => mItems[index];
 
         /// <summary>Removes and returns the item at the index (0 = top).</summary>
         public IUndoItem Remove(int index)
@@ -469,7 +465,7 @@ namespace NationalInstruments.TestStand.Interop.API
         {
             List<IUndoItem> top = UndoItems.mItems.Take(count).ToList();
             UndoItems.mItems.RemoveRange(0, top.Count);
-            Push(new AggregateUndoItem(top, description));
+            Push(new AggregateUndoItem(top));
         }
 
         /// <summary>Pops the top item and undoes it.</summary>
