@@ -251,9 +251,6 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             Controls.Add(mGrid);
         }
 
-        /// <summary>The grid that shows the items (one row per visible item, the item in its Tag).</summary>
-        public DataGridView Grid => mGrid;
-
         /// <summary>True to show the alias column.</summary>
         public bool ShowAliasColumn
         {

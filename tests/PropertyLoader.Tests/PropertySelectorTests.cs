@@ -36,7 +36,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                 selector.PropertyLoaderSourceObject = sources.GetPropertyObjectByOffset(0, 0);
 
                 const string lookup = "Sequence[\"MainSequence\"].Locals.Limit";
-                selector.PropertySelector.VariablesViewControl.Grid.Rows.Cast<DataGridViewRow>().Single(row => ((VariablesViewItem)row.Tag).Lookup == lookup).Cells[0].Value = true;
+                ((DataGridView)selector.Controls.Find("VariablesGrid", true)[0]).Rows.Cast<DataGridViewRow>().Single(row => ((VariablesViewItem)row.Tag).Lookup == lookup).Cells[0].Value = true;
 
                 PropertyObject group = sources.GetPropertyObject("[0].Options.CommonOptions.SequenceFile.PropertyLoaderGroups[0]", 0);
                 Assert.Equal("Limits", group.GetValString("GroupId", 0));
