@@ -167,8 +167,6 @@ namespace NationalInstruments.TestStand.Interop.API
         public Step GetStep(int index, StepGroups stepGroup) => mSteps[(int)stepGroup][index];
         /// <summary>Step by unique id, or null.</summary>
         public Step GetStepByUniqueId(string uniqueStepId) => mSteps.SelectMany(s => s).FirstOrDefault(s => s.UniqueStepId == uniqueStepId);
-        /// <summary>Step by name in the group, or null.</summary>
-        public Step GetStepByName(string name, StepGroups stepGroup) => mSteps[(int)stepGroup].FirstOrDefault(s => s.Name == name);
     }
 
     /// <summary>A step of a sequence.</summary>

@@ -31,7 +31,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                 Assert.Equal("Fast", context.FileGlobals.GetValString("Mode", 0));
                 Assert.Equal(10, context.Locals.GetValNumber("Limit", 0));
                 Assert.Equal(new double[] { 1, 2, 3 }, (double[])context.Locals.GetValVariant("Points", 0));
-                Assert.Equal(7.5, context.Sequence.GetStepByName("Measure", StepGroups.StepGroup_Main).AsPropertyObject().GetValNumber("Limit", 0));
+                Assert.Equal(7.5, context.Sequence.GetStepByUniqueId("ID#:Measure").AsPropertyObject().GetValNumber("Limit", 0));
                 // The file itself keeps its values: the step loads the execution's copies.
                 Assert.Equal(0, file.GetSequenceByName("MainSequence").Locals.GetValNumber("Limit", 0));
                 Assert.Equal("Slow", file.FileGlobalsDefaultValues.GetValString("Mode", 0));
@@ -83,14 +83,14 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                 sequence.Locals.SetValNumber("Limit", 0, 4.25);
                 sequence.Locals.SetValVariant("Points", 0, new double[] { 5, 6 });
                 sequence.Locals.SetValString("Settings.Name", 0, "b");
-                sequence.GetStepByName("Measure", StepGroups.StepGroup_Main).AsPropertyObject().SetValNumber("Limit", 0, -3);
+                sequence.GetStepByUniqueId("ID#:Measure").AsPropertyObject().SetValNumber("Limit", 0, -3);
 
                 host.ExportStep(file);
                 Assert.True(File.Exists(Path.Combine(host.Folder, "exported.csv")));
                 sequence.Locals.SetValNumber("Limit", 0, 0);
                 sequence.Locals.SetValVariant("Points", 0, new double[] { 0, 0 });
                 sequence.Locals.SetValString("Settings.Name", 0, "a");
-                sequence.GetStepByName("Measure", StepGroups.StepGroup_Main).AsPropertyObject().SetValNumber("Limit", 0, 0);
+                sequence.GetStepByUniqueId("ID#:Measure").AsPropertyObject().SetValNumber("Limit", 0, 0);
                 SequenceContext context = host.RunStep(file);
 
                 Assert.False(context.Step.AsPropertyObject().GetValBoolean("Result.Error.Occurred", 0), context.Step.AsPropertyObject().GetValString("Result.Error.Msg", 0));
@@ -98,7 +98,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                 Assert.Equal(4.25, context.Locals.GetValNumber("Limit", 0));
                 Assert.Equal(new double[] { 5, 6 }, (double[])context.Locals.GetValVariant("Points", 0));
                 Assert.Equal("b", context.Locals.GetValString("Settings.Name", 0));
-                Assert.Equal(-3, context.Sequence.GetStepByName("Measure", StepGroups.StepGroup_Main).AsPropertyObject().GetValNumber("Limit", 0));
+                Assert.Equal(-3, context.Sequence.GetStepByUniqueId("ID#:Measure").AsPropertyObject().GetValNumber("Limit", 0));
             }
         }
     }

@@ -50,7 +50,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                 Assert.False(step.GetValBoolean("Result.Error.Occurred", 0), step.GetValString("Result.Error.Msg", 0));
                 Assert.Equal(10, context.Locals.GetValNumber("Limit", 0));
                 Assert.Equal(new double[] { 1, 2, 3 }, (double[])context.Locals.GetValVariant("Points", 0));
-                Assert.Equal(7.5, context.Sequence.GetStepByName("Measure", StepGroups.StepGroup_Main).AsPropertyObject().GetValNumber("Limit", 0));
+                Assert.Equal(7.5, context.Sequence.GetStepByUniqueId("ID#:Measure").AsPropertyObject().GetValNumber("Limit", 0));
             }
         }
 

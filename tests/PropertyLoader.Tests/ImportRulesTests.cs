@@ -21,7 +21,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                 SequenceContext context = host.RunStep(file);
 
                 Assert.False(context.Step.AsPropertyObject().GetValBoolean("Result.Error.Occurred", 0), context.Step.AsPropertyObject().GetValString("Result.Error.Msg", 0));
-                Assert.Equal(42, context.Sequence.GetStepByName("Measure", StepGroups.StepGroup_Main).AsPropertyObject().GetValNumber("Limit", 0));
+                Assert.Equal(42, context.Sequence.GetStepByUniqueId("ID#:Measure").AsPropertyObject().GetValNumber("Limit", 0));
                 Assert.False(context.Step.AsPropertyObject().Exists("Limit", 0));
             }
         }

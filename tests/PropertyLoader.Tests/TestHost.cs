@@ -124,7 +124,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
 
         internal static Step LoadStep(SequenceFile sequenceFile)
         {
-            return sequenceFile.GetSequenceByName("MainSequence").GetStepByName("Load", StepGroups.StepGroup_Main);
+            return sequenceFile.GetSequenceByName("MainSequence").GetStepByUniqueId("ID#:Load");
         }
 
         public void Dispose()
