@@ -36,14 +36,8 @@ namespace NationalInstruments.TestStand.Interop.API
     {
         /// <summary>Message code.</summary>
         public UIMessageCodes Event { get; internal set; }
-        /// <summary>Numeric data.</summary>
-        public double NumericData { get; internal set; }
-        /// <summary>String data.</summary>
-        public string StringData { get; internal set; }
         /// <summary>Object data (e.g. the undo item of UIMsg_NewUndoStackItem).</summary>
         public object ActiveXData { get; internal set; }
-        /// <summary>Execution that posted it, or null.</summary>
-        public Execution Execution { get; internal set; }
     }
 
     /// <summary>The TestStand engine.</summary>
@@ -254,9 +248,6 @@ namespace NationalInstruments.TestStand.Interop.API
         /// <summary>String helpers of the engine.</summary>
         public EngineUtility Utility { get; } = new EngineUtility();
 
-        /// <summary>A new empty sequence file with a MainSequence.</summary>
-        public SequenceFile NewSequenceFile() => new SequenceFile(this);
-
         /// <summary>Starts an execution of a sequence (host side); get contexts with Execution.NewSequenceContext.</summary>
         public Execution NewExecution(SequenceFile sequenceFile, string sequenceName) => new Execution(this, sequenceFile, sequenceName);
 
@@ -270,7 +261,7 @@ namespace NationalInstruments.TestStand.Interop.API
         /// <summary>Records a UI message.</summary>
         public void PostUIMessage(Execution execution, Thread thread, UIMessageCodes eventCode, double numericData = 0, string stringData = "", object activeXData = null, bool synchronous = false)
         {
-            UIMessages.Add(new UIMessage { Event = eventCode, NumericData = numericData, StringData = stringData, ActiveXData = activeXData, Execution = execution });
+            UIMessages.Add(new UIMessage { Event = eventCode, ActiveXData = activeXData });
         }
 
         #endregion
@@ -360,10 +351,9 @@ namespace NationalInstruments.TestStand.Interop.API
             return true;
         }
 
-        /// <summary>Writes Data to Path (a sequence file's is saved as a sequence file).</summary>
+        /// <summary>Writes Data to Path.</summary>
         public void WriteFile(WriteFileFormat format)
         {
-            if (mSequenceFile != null) { mSequenceFile.Save(Path); return; }
             Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(Path)));
             var root = new XElement("PropertyObjectFile");
             PropertyXml.WriteChildren(Data, root);
@@ -413,9 +403,7 @@ namespace NationalInstruments.TestStand.Interop.API
     {
         private readonly List<IUndoItem> mItems;
 
-        internal AggregateUndoItem(List<IUndoItem> items, string description) { mItems = items; Description = description; }
-
-        internal string Description { get; }
+        internal AggregateUndoItem(List<IUndoItem> items) { mItems = items; }
 
         /// <summary>Undoes every item, most recent first.</summary>
         public void Undo() { foreach (IUndoItem item in mItems) item.Undo(); }
@@ -453,8 +441,6 @@ namespace NationalInstruments.TestStand.Interop.API
 
         /// <summary>Number of items.</summary>
         public int Count => mItems.Count;
-        /// <summary>Item at the index (0 = top).</summary>
-        public IUndoItem this[int index] => mItems[index];
 
         /// <summary>Removes and returns the item at the index (0 = top).</summary>
         public IUndoItem Remove(int index)
@@ -479,7 +465,7 @@ namespace NationalInstruments.TestStand.Interop.API
         {
             List<IUndoItem> top = UndoItems.mItems.Take(count).ToList();
             UndoItems.mItems.RemoveRange(0, top.Count);
-            Push(new AggregateUndoItem(top, description));
+            Push(new AggregateUndoItem(top));
         }
 
         /// <summary>Pops the top item and undoes it.</summary>

@@ -39,14 +39,13 @@ namespace NationalInstruments.TestStand.Interop.API
 
         internal static readonly string[] sGroups = { "Setup", "Main", "Cleanup" };
 
-        /// <summary>A new file with an empty MainSequence.</summary>
-        internal SequenceFile(Engine engine)
+        /// <summary>A new file with no sequences.</summary>
+        private SequenceFile(Engine engine)
         {
             mEngine = engine;
             mData = new PropertyObject(PropertyValueTypes.PropValType_Container) { mOwner = this };
             mData.Find("Data.FileGlobalDefaults", true);
             mData.Find("Data.Seq", true);
-            AddSequence("MainSequence");
         }
 
         internal Engine Engine => mEngine;
@@ -73,11 +72,9 @@ namespace NationalInstruments.TestStand.Interop.API
         public bool SequenceNameExists(string name) => GetSequenceByName(name) != null;
         /// <summary>Counts a change of the file.</summary>
         public void IncChangeCount() => AsPropertyObjectFile().IncChangeCount();
-        /// <summary>Number of changes made.</summary>
-        public int ChangeCount => AsPropertyObjectFile().ChangeCount;
 
-        /// <summary>Adds an empty sequence (host side).</summary>
-        public Sequence AddSequence(string name)
+        /// <summary>Adds an empty sequence.</summary>
+        private Sequence AddSequence(string name)
         {
             var po = new PropertyObject(PropertyValueTypes.PropValType_Container, name);
             foreach (string part in new[] { "Parameters", "Locals" }.Concat(sGroups)) po.Find(part, true);
@@ -87,13 +84,11 @@ namespace NationalInstruments.TestStand.Interop.API
             return sequence;
         }
 
-        #region Reading and writing
+        #region Reading
 
         internal static SequenceFile Load(Engine engine, string path)
         {
             var file = new SequenceFile(engine) { Path = path };
-            file.mSequences.Clear();
-            file.mData.Get("Data.Seq").mSubs.Clear();
             XElement root = XDocument.Load(path).Root;
             if (root.Element("FileGlobals") != null) PropertyXml.ReadChildren(root.Element("FileGlobals"), file.FileGlobalsDefaultValues, engine);
             if (root.Element("Attributes") != null) PropertyXml.ReadChildren(root.Element("Attributes"), file.mData.Get("Data").Attributes, engine);
@@ -122,37 +117,6 @@ namespace NationalInstruments.TestStand.Interop.API
                 sequence.Rebuild();
             }
             return file;
-        }
-
-        /// <summary>Writes the file in the stand-in's sequence file format (host side).</summary>
-        public void Save(string path)
-        {
-            Path = path;
-            var root = new XElement("SequenceFile", new XElement("FileGlobals"));
-            PropertyXml.WriteChildren(FileGlobalsDefaultValues, root.Element("FileGlobals"));
-            PropertyObject data = mData.Get("Data");
-            if (data.HasAttributes) { root.Add(new XElement("Attributes")); PropertyXml.WriteChildren(data.mAttributes, root.Element("Attributes")); }
-            foreach (Sequence sequence in mSequences)
-            {
-                PropertyObject po = sequence.AsPropertyObject();
-                var s = new XElement("Sequence", new XAttribute("Name", sequence.Name));
-                foreach (string part in new[] { "Parameters", "Locals" }) { var p = new XElement(part); PropertyXml.WriteChildren(po.Get(part), p); s.Add(p); }
-                if (po.HasAttributes) { var a = new XElement("Attributes"); PropertyXml.WriteChildren(po.mAttributes, a); s.Add(a); }
-                foreach (string group in sGroups)
-                {
-                    var g = new XElement(group);
-                    foreach (PropertyObject step in po.Get(group).mSubs)
-                    {
-                        var st = new XElement("Step", new XAttribute("Name", step.mName), new XAttribute("Type", step.mTypeName), new XAttribute("Id", step.GetValString("TS.Id", 0)));
-                        foreach (PropertyObject prop in step.mSubs.Where(x => x.mName != "TS")) st.Add(PropertyXml.Write(prop, false));
-                        if (step.HasAttributes) { var a = new XElement("Attributes"); PropertyXml.WriteChildren(step.mAttributes, a); st.Add(a); }
-                        g.Add(st);
-                    }
-                    s.Add(g);
-                }
-                root.Add(s);
-            }
-            root.Save(path);
         }
 
         #endregion
@@ -203,19 +167,6 @@ namespace NationalInstruments.TestStand.Interop.API
         public Step GetStep(int index, StepGroups stepGroup) => mSteps[(int)stepGroup][index];
         /// <summary>Step by unique id, or null.</summary>
         public Step GetStepByUniqueId(string uniqueStepId) => mSteps.SelectMany(s => s).FirstOrDefault(s => s.UniqueStepId == uniqueStepId);
-        /// <summary>Step by name in the group, or null.</summary>
-        public Step GetStepByName(string name, StepGroups stepGroup) => mSteps[(int)stepGroup].FirstOrDefault(s => s.Name == name);
-
-        /// <summary>Adds a step of the step type (host side).</summary>
-        public Step InsertStep(string name, string stepTypeName, StepGroups stepGroup)
-        {
-            PropertyObject defaults = SequenceFile.Engine.FindStepType(stepTypeName);
-            PropertyObject po = defaults != null ? defaults.Clone(name, 0) : new PropertyObject(PropertyValueTypes.PropValType_Container, name) { mTypeName = stepTypeName };
-            po.SetValString("TS.Id", PropertyObject.InsertIfMissing, "ID#:" + Guid.NewGuid().ToString("N"));
-            mData.Get(SequenceFile.sGroups[(int)stepGroup]).InsertSubProperty("", 0, int.MaxValue, po);
-            Rebuild();
-            return po.mOwner as Step;
-        }
     }
 
     /// <summary>A step of a sequence.</summary>
@@ -239,8 +190,6 @@ namespace NationalInstruments.TestStand.Interop.API
         public string UniqueStepId => mData.GetValString("TS.Id", 0);
         /// <summary>Group of the step.</summary>
         public StepGroups StepGroup { get; }
-        /// <summary>Name of the step type.</summary>
-        public string StepTypeName => mData.mTypeName;
         /// <summary>The step's properties.</summary>
         public PropertyObject AsPropertyObject() => mData;
     }
@@ -386,8 +335,6 @@ namespace NationalInstruments.TestStand.Interop.API
         public SequenceContext Caller { get; }
         /// <summary>Context of the root call.</summary>
         public SequenceContext Root => Caller?.Root ?? this;
-        /// <summary>Number of calls on the stack below this one.</summary>
-        public int CallStackDepth => Caller == null ? 0 : Caller.CallStackDepth + 1;
         /// <summary>Station globals.</summary>
         public PropertyObject StationGlobals => Engine.Globals;
         /// <summary>File globals (run-time copy during an execution).</summary>

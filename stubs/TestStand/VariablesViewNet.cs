@@ -76,9 +76,6 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
         /// <summary>Gives the check state of a lookup; the view asks it in RefreshCheckState.</summary>
         public Func<string, bool> CheckStateProvider { get; set; }
 
-        /// <summary>Top items.</summary>
-        public IList<VariablesViewItem> Items => mRoots;
-
         /// <summary>Sets the search string.</summary>
         public void SetSearchString(string searchString)
         {
@@ -253,9 +250,6 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             };
             Controls.Add(mGrid);
         }
-
-        /// <summary>The grid that shows the items (one row per visible item, the item in its Tag).</summary>
-        public DataGridView Grid => mGrid;
 
         /// <summary>True to show the alias column.</summary>
         public bool ShowAliasColumn

@@ -8,7 +8,6 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
     /// <summary>The Import and Export steps end to end through the CSV plug-in found by discovery.</summary>
     public class CsvPluginTests
     {
-        private const string kCsvId = "41DC9DED-3DD3-4F46-89E2-BA08B660973B";
         private const string kLocals = "<Prop Name=\"Limit\" Type=\"Number\" Value=\"0\"/><Prop Name=\"Points\" Type=\"Number\" Upper=\"[1]\"><Prop Value=\"0\"/><Prop Value=\"0\"/></Prop>" +
             "<Prop Name=\"Settings\" Type=\"Container\"><Prop Name=\"Name\" Type=\"String\" Value=\"a\"/></Prop>";
         private const string kFileGlobals = "<Prop Name=\"Mode\" Type=\"String\" Value=\"Slow\"/>";
@@ -18,11 +17,11 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         {
             using (var host = new TestHost())
             {
-                host.WriteFile("limits.csv", "Group,Sequence,StepId,Category,Lookup,Type,Dimensions,Value\n" +
+                host.WriteFile("limits.csv", TestHost.CsvHeader +
                     "G,,,StationGlobals,Operator,String,,Jane\nG,,,FileGlobals,Mode,String,,Fast\n" +
                     "G,MainSequence,,Locals,Limit,Number,,10\nG,MainSequence,,Locals,Points,Number[],[0..2],[1; 2; 3]\n" +
                     "G,MainSequence,Measure,Step,Limit,Number,,7.5\n");
-                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, kCsvId, "CSV", "limits.csv", 0, 2)), kLocals, kFileGlobals);
+                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, TestHost.CsvId, "CSV", "limits.csv", 0, 2)), kLocals, kFileGlobals);
 
                 SequenceContext context = host.RunStep(file);
 
@@ -32,7 +31,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                 Assert.Equal("Fast", context.FileGlobals.GetValString("Mode", 0));
                 Assert.Equal(10, context.Locals.GetValNumber("Limit", 0));
                 Assert.Equal(new double[] { 1, 2, 3 }, (double[])context.Locals.GetValVariant("Points", 0));
-                Assert.Equal(7.5, context.Sequence.GetStepByName("Measure", StepGroups.StepGroup_Main).AsPropertyObject().GetValNumber("Limit", 0));
+                Assert.Equal(7.5, context.Sequence.GetStepByUniqueId("ID#:Measure").AsPropertyObject().GetValNumber("Limit", 0));
                 // The file itself keeps its values: the step loads the execution's copies.
                 Assert.Equal(0, file.GetSequenceByName("MainSequence").Locals.GetValNumber("Limit", 0));
                 Assert.Equal("Slow", file.FileGlobalsDefaultValues.GetValString("Mode", 0));
@@ -56,10 +55,10 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         {
             using (var host = new TestHost())
             {
-                host.WriteFile("limits.csv", "Group,Sequence,StepId,Category,Lookup,Type,Dimensions,Value\nG,MainSequence,,Locals,Limit,Number,,10\n");
+                host.WriteFile("limits.csv", TestHost.CsvHeader + "G,MainSequence,,Locals,Limit,Number,,10\n");
                 string group = TestHost.Group("G", "Sequence[\"MainSequence\"].Locals.Limit", "FileGlobals.Mode");
-                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, kCsvId, "CSV", "limits.csv", 0, 0, group)), kLocals, kFileGlobals);
-                file.GetSequenceByName("MainSequence").GetStepByName("Load", StepGroups.StepGroup_Main).AsPropertyObject()
+                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, TestHost.CsvId, "CSV", "limits.csv", 0, 0, group)), kLocals, kFileGlobals);
+                TestHost.LoadStep(file).AsPropertyObject()
                     .SetValBoolean("PropertyLoaderSources[0].Options.CommonOptions.ImportAllDataInSource", 0, false);
 
                 SequenceContext context = host.RunStep(file);
@@ -79,19 +78,19 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
             {
                 string group = TestHost.Group("G", "FileGlobals.Mode", "Sequence[\"MainSequence\"].Locals.Limit", "Sequence[\"MainSequence\"].Locals.Points",
                     "Sequence[\"MainSequence\"].Locals.Settings", "Sequence[\"MainSequence\"].Step[\"Measure\"].Limit");
-                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, kCsvId, "CSV", "exported.csv", 0, 0, group)), kLocals, kFileGlobals);
+                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, TestHost.CsvId, "CSV", "exported.csv", 0, 0, group)), kLocals, kFileGlobals);
                 Sequence sequence = file.GetSequenceByName("MainSequence");
                 sequence.Locals.SetValNumber("Limit", 0, 4.25);
                 sequence.Locals.SetValVariant("Points", 0, new double[] { 5, 6 });
                 sequence.Locals.SetValString("Settings.Name", 0, "b");
-                sequence.GetStepByName("Measure", StepGroups.StepGroup_Main).AsPropertyObject().SetValNumber("Limit", 0, -3);
+                sequence.GetStepByUniqueId("ID#:Measure").AsPropertyObject().SetValNumber("Limit", 0, -3);
 
                 host.ExportStep(file);
                 Assert.True(File.Exists(Path.Combine(host.Folder, "exported.csv")));
                 sequence.Locals.SetValNumber("Limit", 0, 0);
                 sequence.Locals.SetValVariant("Points", 0, new double[] { 0, 0 });
                 sequence.Locals.SetValString("Settings.Name", 0, "a");
-                sequence.GetStepByName("Measure", StepGroups.StepGroup_Main).AsPropertyObject().SetValNumber("Limit", 0, 0);
+                sequence.GetStepByUniqueId("ID#:Measure").AsPropertyObject().SetValNumber("Limit", 0, 0);
                 SequenceContext context = host.RunStep(file);
 
                 Assert.False(context.Step.AsPropertyObject().GetValBoolean("Result.Error.Occurred", 0), context.Step.AsPropertyObject().GetValString("Result.Error.Msg", 0));
@@ -99,7 +98,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                 Assert.Equal(4.25, context.Locals.GetValNumber("Limit", 0));
                 Assert.Equal(new double[] { 5, 6 }, (double[])context.Locals.GetValVariant("Points", 0));
                 Assert.Equal("b", context.Locals.GetValString("Settings.Name", 0));
-                Assert.Equal(-3, context.Sequence.GetStepByName("Measure", StepGroups.StepGroup_Main).AsPropertyObject().GetValNumber("Limit", 0));
+                Assert.Equal(-3, context.Sequence.GetStepByUniqueId("ID#:Measure").AsPropertyObject().GetValNumber("Limit", 0));
             }
         }
     }

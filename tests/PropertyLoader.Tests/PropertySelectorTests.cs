@@ -18,11 +18,10 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         {
             using (var host = new TestHost())
             {
-                string path = host.WriteFile("limits.csv", "Group,Sequence,StepId,Category,Lookup,Type,Dimensions,Value\nLimits,MainSequence,,Locals,Limit,Number,,5\n");
-                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, "41DC9DED-3DD3-4F46-89E2-BA08B660973B", "CSV", path)),
+                string path = host.WriteFile("limits.csv", TestHost.CsvHeader + "Limits,MainSequence,,Locals,Limit,Number,,5\n");
+                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, TestHost.CsvId, "CSV", path)),
                     "<Prop Name=\"Limit\" Type=\"Number\" Value=\"0\"/>");
-                object editArgs;
-                SequenceContext context = host.Engine.NewEditContext(TestHost.LoadStep(file).AsPropertyObject(), null, out editArgs);
+                SequenceContext context = host.EditContext(file);
                 PropertyObject sources = TestHost.LoadStep(file).AsPropertyObject().GetPropertyObject("PropertyLoaderSources", 0);
                 PropertySourceImport importSource;
                 using (new DisposableStaticProperties(context))
@@ -37,7 +36,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                 selector.PropertyLoaderSourceObject = sources.GetPropertyObjectByOffset(0, 0);
 
                 const string lookup = "Sequence[\"MainSequence\"].Locals.Limit";
-                selector.PropertySelector.VariablesViewControl.Grid.Rows.Cast<DataGridViewRow>().Single(row => ((VariablesViewItem)row.Tag).Lookup == lookup).Cells[0].Value = true;
+                ((DataGridView)selector.Controls.Find("VariablesGrid", true)[0]).Rows.Cast<DataGridViewRow>().Single(row => ((VariablesViewItem)row.Tag).Lookup == lookup).Cells[0].Value = true;
 
                 PropertyObject group = sources.GetPropertyObject("[0].Options.CommonOptions.SequenceFile.PropertyLoaderGroups[0]", 0);
                 Assert.Equal("Limits", group.GetValString("GroupId", 0));
