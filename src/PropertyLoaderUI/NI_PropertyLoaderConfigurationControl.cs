@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Common;
 using System.Drawing;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.Interop.API;
+using NationalInstruments.TestStand.PropertyLoader;
 using NationalInstruments.TestStand.PropertyLoader.AldeLor;
 using NationalInstruments.TestStand.TSUtils;
 
@@ -37,7 +37,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             {
                 ComboBox tables = new ComboBox { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList, Name = "mTables" };
                 DataGridView rows = new DataGridView { Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false, Name = "mRows" };
-                tables.SelectedIndexChanged += (sender, e) => rows.DataSource = ReadTable(databaseConnectionString, tables.Text);
+                tables.SelectedIndexChanged += (sender, e) => rows.DataSource = ReadTable(databaseConnectionString, tables.Text, engine);
                 foreach (ComboBoxItem item in tableItems)
                 {
                     tables.Items.Add(item.DisplayText);
@@ -56,20 +56,14 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
         #region Private Methods
 
         /// <summary>
-        /// Reads all rows of a table.
+        /// Reads all rows of a table, through the Property Loader's own data access.
         /// </summary>
-        private static DataTable ReadTable(string connectionString, string tableName)
+        private static DataTable ReadTable(string connectionString, string tableName, Engine engine)
         {
-            using (DbConnection connection = MetaDataManager.GetDbConnection(connectionString, MetaDataManager.DetermineProviderFromConnectionString(connectionString)))
-            using (DbCommand command = connection.CreateCommand())
+            using (MetaDataManager metaDataManager = new MetaDataManager(connectionString, string.Empty, engine))
+            using (DBDataProcessor dbDataProcessor = new DBDataProcessor(metaDataManager))
             {
-                command.CommandText = "SELECT * FROM \"" + tableName.Replace("\"", "\"\"") + "\"";
-                DataTable table = new DataTable(tableName);
-                using (DbDataReader reader = command.ExecuteReader())
-                {
-                    table.Load(reader);
-                }
-                return table;
+                return dbDataProcessor.GetAliasDataTable(tableName);
             }
         }
 
