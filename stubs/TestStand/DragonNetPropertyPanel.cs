@@ -172,6 +172,15 @@ namespace DragonNet
         /// <summary>The highlighted rows.</summary>
         public SelectedRowCollection SelectedRows { get; }
 
+        /// <summary>Undocked, the panel takes the bounds of its window. Mono's Dock setter gives it back its bounds from before
+        /// it was docked without moving its window, and then drops a resize to the window's size as no change.</summary>
+        protected override void OnDockChanged(EventArgs e)
+        {
+            if (Dock == DockStyle.None && IsHandleCreated)
+                UpdateBounds();
+            base.OnDockChanged(e);
+        }
+
         /// <summary>Number of rows shown.</summary>
         public int GetNumberOfLines() => mLines.Count;
 

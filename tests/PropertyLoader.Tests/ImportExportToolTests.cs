@@ -166,6 +166,19 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         }
 
         [Fact]
+        public void OptionsGridKeepsAllItsRowsWhenAnErrorComesBack()
+        {
+            using (var host = new TestHost())
+            using (var tool = new OpenTool(host.Engine, WriteFiles(host, "Grid")))
+            {
+                tool.SetOption(kLocation, "Limits.csv");
+                tool.SetOption(kLocation, "");
+                WndPropertyPanel grid = tool.Find<WndPropertyPanel>("mWndPropertyPanel");
+                Assert.True(grid.Height >= grid.AutoScrollMinSize.Height, grid.Height + " < " + grid.AutoScrollMinSize.Height);
+            }
+        }
+
+        [Fact]
         public void OptionsSetInThePanelAreWrittenToTheSource()
         {
             using (var host = new TestHost())
