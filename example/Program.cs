@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.Interop.SequenceAnalyzer;
 using NationalInstruments.TestStand.PropertyLoader;
@@ -25,7 +26,8 @@ namespace PropertyLoaderExample
         [STAThread]
         private static int Main(string[] args)
         {
-            if (args.Length < 2)
+            if (args.Length < 2 || Array.IndexOf(new[] { "run", "export", "plugins", "items", "preview", "tool", "analyze", "legacy" }, args[0]) < 0
+                || (args[0] == "export" && args.Skip(3).Any(alias => alias.IndexOf('=') < 0)))
             {
                 Console.Error.WriteLine(kUsage);
                 return 2;
@@ -44,6 +46,21 @@ namespace PropertyLoaderExample
                     engine.NewEditContext(sequence.AsPropertyObject(), null, out toolArgs), sequenceFile, sequence);
                 PrintProperties("FileGlobals", sequenceFile.FileGlobalsDefaultValues);
                 PrintProperties("Locals", sequence.Locals);
+                return 0;
+            }
+            if (args[0] == "plugins" || args[0] == "legacy")
+            {
+                // The settings pane's plug-in list and the legacy editors need no particular step.
+                object paneArgs;
+                SequenceContext paneContext = engine.NewEditContext(sequence.AsPropertyObject(), null, out paneArgs);
+                if (args[0] == "plugins")
+                {
+                    SettingsPane.Plugins(paneContext);
+                }
+                else
+                {
+                    LegacyEditors.Show(paneContext);
+                }
                 return 0;
             }
             Execution execution = engine.NewExecution(sequenceFile, sequence.Name);
@@ -67,9 +84,6 @@ namespace PropertyLoaderExample
                             EntryPoints.Export(editContext, true, Aliases(editContext, args));
                             PrintExportLocations(step, editContext);
                             break;
-                        case "plugins":
-                            SettingsPane.Plugins(editContext);
-                            return 0;
                         case "items":
                             SettingsPane.Items(editContext);
                             break;
@@ -82,12 +96,6 @@ namespace PropertyLoaderExample
                             PropertyLoaderAnalyzer.ValidatePropertyLoaderStep(analysisContext);
                             analysisContext.Messages.ForEach(message => Console.WriteLine("Step \"{0}\": {1}: {2}", step.Name, message.RuleId, message.Text));
                             break;
-                        case "legacy":
-                            LegacyEditors.Show(editContext);
-                            return 0;
-                        default:
-                            Console.Error.WriteLine(kUsage);
-                            return 2;
                     }
                 }
                 catch (Exception e)

@@ -79,7 +79,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 		{
 			lock (lockObject)
 			{
-				return mPluginModules.GetEnumerator();
+				return new List<IPluginModule>(mPluginModules).GetEnumerator();
 			}
 		}
 
@@ -89,7 +89,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 		/// <returns>Returns an enumerator that iterates through a collection.</returns>
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
 		{
-			return mPluginModules.GetEnumerator();
+			return GetEnumerator();
 		}
 
 		/// <summary>

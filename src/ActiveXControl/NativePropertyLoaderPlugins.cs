@@ -20,13 +20,22 @@ namespace NationalInstruments.TestStand.PropertyLoader
 
             mIsCVIDll = StaticProperties.TestStandEngine.GetFileInformation(mFilePath).IsCVIDll;
 
-            InitializeTestStandModules();
-
-            int pluginCount = Count;
-            mNativePropertyLoaderPlugins = new List<NativePropertyLoaderPlugin>();
-            for (int i = 0; i < pluginCount; i++)
+            try
             {
-                mNativePropertyLoaderPlugins.Add(new NativePropertyLoaderPlugin(i, this));
+                InitializeTestStandModules();
+
+                int pluginCount = Count;
+                mNativePropertyLoaderPlugins = new List<NativePropertyLoaderPlugin>();
+                for (int i = 0; i < pluginCount; i++)
+                {
+                    mNativePropertyLoaderPlugins.Add(new NativePropertyLoaderPlugin(i, this));
+                }
+            }
+            catch
+            {
+                // No object is returned to dispose: unload the modules loaded so far.
+                Dispose();
+                throw;
             }
         }
 

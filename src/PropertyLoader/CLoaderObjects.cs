@@ -227,7 +227,10 @@ namespace NationalInstruments.TestStand.PropertyLoader
         internal void Remove(string lookupOrAliasName, bool isLookupString)
         {
             LoaderObject propertyLoaderObject = GetItem(lookupOrAliasName, isLookupString);
-            mPropertyLoaderObjects.Remove(propertyLoaderObject as CLoaderObject);
+            // A dotted or indexed lookup names an object of a child collection: it is removed from that collection.
+            LoaderObject parentLoaderObject = propertyLoaderObject.Parent;
+            CLoaderObjects loaderObjects = parentLoaderObject == null ? this : parentLoaderObject.LoaderObjects as CLoaderObjects;
+            loaderObjects.mPropertyLoaderObjects.Remove(propertyLoaderObject as CLoaderObject);
         }
         #endregion
 

@@ -65,6 +65,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     {
                         PluginModule notAPluginModule = new PluginModule(null, filePath, PluginType.ManagedPlugin);
                         notAPluginModule.IsPlugin = false;
+                        pluginList.Add(notAPluginModule);
                     }
                     else if (count != 1) //multiple IPropertyLoaderPlugins found
                     {
@@ -72,6 +73,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                         pluginWithErrorModule.PluginContainError = true;
                         string errorString = MiscHelper.GetErrorDescription(StaticProperties.TestStandEngine, "MANAGED_PLUGIN_MULTIPLE_EXPORT", filePath);
                         pluginWithErrorModule.ErrorDescription = errorString;
+                        pluginList.Add(pluginWithErrorModule);
                     }
                     else
                     {
@@ -95,6 +97,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                         }
                         pluginModuleUnknownError.ErrorDescription += loaderException.Message;
                     }
+                    pluginList.Add(pluginModuleUnknownError);
                 }
                 catch (Exception ex)
                 {
@@ -102,6 +105,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     pluginModuleUnknownError.IsPlugin = false;
                     pluginModuleUnknownError.PluginContainError = true;
                     pluginModuleUnknownError.ErrorDescription = ex.Message;
+                    pluginList.Add(pluginModuleUnknownError);
                 }
             }
             pluginModule = null;

@@ -812,12 +812,18 @@ namespace NationalInstruments.TestStand.Interop.API
         /// <summary>Bounds of an array.</summary>
         public ArrayDimensions ArrayDimensions => new ArrayDimensions(mObject);
 
-        /// <summary>Representation of a number; setting it converts the value.</summary>
+        /// <summary>Representation of a number; set on an array of numbers, that of its elements. Setting it converts the values.</summary>
         public PropertyRepresentations Representation
         {
             get => mObject.mRep;
             set
             {
+                if (mObject.IsArray)
+                {
+                    mObject.mElementProto.Type.Representation = value;
+                    mObject.mSubs.ForEach(element => element.Type.Representation = value);
+                    return;
+                }
                 if (mObject.mRep == value) return;
                 object v = mObject.mValue;
                 mObject.mRep = value;

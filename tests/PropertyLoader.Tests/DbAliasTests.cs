@@ -39,12 +39,12 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         public void ExportToAnExistingAliasTableUpdatesItsRowsAndAddsNewOnes()
         {
             TestHost.Sql(mTable, "CREATE TABLE \"{0}\" (\"ALIAS_NAME\" VARCHAR(254) PRIMARY KEY, \"PROPERTY_LOOKUP\" TEXT)",
-                "INSERT INTO \"{0}\" VALUES ('Limit', 'Sequence[MainSequence].Locals.Low')");
+                "INSERT INTO \"{0}\" VALUES ('Limit', 'Sequence[MainSequence].Locals.Low')", "INSERT INTO \"{0}\" VALUES ('LowLimit', 'Sequence[MainSequence].Locals.Low')");
             var aliases = new AldeLor.AliasItemsList();
             aliases.AliasItems.Add(new AldeLor.AliasItem("Limit", "Sequence[MainSequence].Locals.Limit"));
             aliases.AliasItems.Add(new AldeLor.AliasItem("Gain", "FileGlobals.Gain"));
             Processor().ExportAliasInformationToDB(aliases, mTable);
-            Assert.Equal(new[] { "Gain=FileGlobals.Gain", "Limit=Sequence[MainSequence].Locals.Limit" }, Rows());
+            Assert.Equal(new[] { "Gain=FileGlobals.Gain", "Limit=Sequence[MainSequence].Locals.Limit", "LowLimit=Sequence[MainSequence].Locals.Low" }, Rows());
         }
 
         [Fact]

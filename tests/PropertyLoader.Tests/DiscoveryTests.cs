@@ -1,5 +1,8 @@
+using System.CodeDom.Compiler;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Microsoft.CSharp;
 using NationalInstruments.TestStand.Interop.API;
 using Xunit;
 
@@ -28,6 +31,56 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                     Assert.NotNull(PluginModules.Instance.GetPropertyLoaderPluginForPluginId(TestHost.CsvId));
                 }
             }
+        }
+
+        [Fact]
+        public void ManagedFilesThatAreNoPluginOrFailToLoadAreListedWithTheirErrors()
+        {
+            const string kExport = "[Export(typeof(IPropertyLoaderPlugins))] public class {0} : {1}, IPropertyLoaderPlugins {{ {2} }}\n";
+            const string kList = "List<IPropertyLoaderPlugin>";
+            using (var host = new TestHost())
+            using (var root = new PluginRoot(host, "NoPlugin.dll", null))
+            {
+                string folder = Path.Combine(host.Folder, "TestStand", "Components", "PropertyLoader");
+                Compile(Path.Combine(folder, "NoPlugin.dll"), "public class NotAPlugin { }");
+                Compile(Path.Combine(folder, "Two.dll"), string.Format(kExport, "First", kList, "") + string.Format(kExport, "Second", kList, ""));
+                Compile(Path.Combine(folder, "Throws.dll"), string.Format(kExport, "Failing", kList, "public Failing() { throw new System.InvalidOperationException(\"Plug-in list failed.\"); }"));
+                // A plug-in list whose base class is in an assembly that is not beside it: its types do not load.
+                string missing = Path.Combine(host.Folder, "Missing.dll");
+                Compile(missing, "public class MissingBase : " + kList + " { }");
+                Compile(Path.Combine(folder, "Broken.dll"), string.Format(kExport, "Broken", "MissingBase", ""), missing);
+                root.Discover();
+
+                var modules = new List<IPluginModule>();
+                using (IEnumerator<IPluginModule> enumerator = PluginModules.Instance.GetEnumerator())
+                {
+                    // Another thread discovers the plug-ins again while this one goes through them.
+                    root.Discover();
+                    while (enumerator.MoveNext())
+                    {
+                        modules.Add(enumerator.Current);
+                    }
+                }
+
+                Assert.Equal(new[] { "Broken.dll", "NoPlugin.dll", "Throws.dll", "Two.dll" }, modules.Select(module => Path.GetFileName(module.PluginPath)).OrderBy(name => name));
+                IPluginModule noPlugin = modules.Single(module => module.PluginPath.EndsWith("NoPlugin.dll"));
+                Assert.False(noPlugin.IsPlugin);
+                Assert.False(noPlugin.PluginContainError);
+                Assert.Contains("exports more than one IPropertyLoaderPlugins", modules.Single(module => module.PluginPath.EndsWith("Two.dll")).ErrorDescription);
+                Assert.Contains("Plug-in list failed.", modules.Single(module => module.PluginPath.EndsWith("Throws.dll")).ErrorDescription);
+                IPluginModule broken = modules.Single(module => module.PluginPath.EndsWith("Broken.dll"));
+                Assert.True(broken.PluginContainError);
+                Assert.NotEmpty(broken.ErrorDescription);
+            }
+        }
+
+        /// <summary>Compiles the C# source into an assembly that uses MEF, the Property Loader and the given assemblies.</summary>
+        private static void Compile(string path, string source, params string[] references)
+        {
+            var parameters = new CompilerParameters(new[] { "System.dll", "System.ComponentModel.Composition.dll", typeof(IPropertyLoaderPlugins).Assembly.Location }.Concat(references).ToArray(), path);
+            CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters,
+                "using System.Collections.Generic; using System.ComponentModel.Composition; using NationalInstruments.TestStand.PropertyLoader;\n" + source);
+            Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
         }
     }
 }

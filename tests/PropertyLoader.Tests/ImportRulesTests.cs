@@ -56,6 +56,22 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         }
 
         [Fact]
+        public void MissingArrayOf64BitIntegersIsCreatedWithTheirRepresentation()
+        {
+            using (var host = new TestHost())
+            {
+                host.WriteFile("limits.csv", TestHost.CsvHeader + "G,MainSequence,,Locals,Counts,Number {Signed 64-bit Integer}[],[0..1],[9007199254740993; 2]\n");
+                SequenceFile file = host.OpenSequenceFile(TestHost.Sources(TestHost.Source(true, TestHost.CsvId, "CSV", "limits.csv", 0, (int)PropertyNotPresentInDestination.Create)), kLocals);
+
+                SequenceContext context = host.RunStep(file);
+
+                Assert.False(context.Step.AsPropertyObject().GetValBoolean("Result.Error.Occurred", 0), context.Step.AsPropertyObject().GetValString("Result.Error.Msg", 0));
+                Assert.Equal(PropertyRepresentations.PropRep_Int64, context.Locals.GetPropertyObject("Counts", 0).Type.ElementType.Representation);
+                Assert.Equal(new long[] { 9007199254740993, 2 }, context.Locals.GetValVariant("Counts", 0));
+            }
+        }
+
+        [Fact]
         public void FailingSourceUndoesWhatEarlierSourcesChanged()
         {
             using (var host = new TestHost())

@@ -93,13 +93,22 @@ namespace NationalInstruments.TestStand.PropertyLoader
             mFilePath = filePath;
             Validate();
 
-            InitializeTestStandModules();
-
-            int count = Count;
-            mLabVIEWPropertyLoaderPlugins = new List<LabVIEWPropertyLoaderPlugin>();
-            for (int i = 0; i < count; ++i)
+            try
             {
-                mLabVIEWPropertyLoaderPlugins.Add(new LabVIEWPropertyLoaderPlugin(i, this));
+                InitializeTestStandModules();
+
+                int count = Count;
+                mLabVIEWPropertyLoaderPlugins = new List<LabVIEWPropertyLoaderPlugin>();
+                for (int i = 0; i < count; ++i)
+                {
+                    mLabVIEWPropertyLoaderPlugins.Add(new LabVIEWPropertyLoaderPlugin(i, this));
+                }
+            }
+            catch
+            {
+                // No object is returned to dispose: unload the modules loaded so far.
+                Dispose();
+                throw;
             }
         }
 

@@ -92,7 +92,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.AldeLor
 		internal DatabaseConnection(MetaDataManager metaDataManager)
 		{
 			mEngine = metaDataManager.Engine;
-			mConnectionProperties = new DatabaseConnectionProperties(metaDataManager.ConnectionName, metaDataManager.DbConnection.ConnectionString, metaDataManager.Provider);
+			mConnectionProperties = new DatabaseConnectionProperties(metaDataManager.ConnectionName, metaDataManager.DbConnection?.ConnectionString, metaDataManager.Provider);
 			mDbConnection = metaDataManager.DbConnection;
 			if (mDbConnection == null)
 			{

@@ -49,7 +49,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.AldeLor
 				}
 				catch
 				{
-					formattedString = "Error formatting \"" + value + "\" with args " + args;
+					formattedString = "Error formatting \"" + value + "\" with args " + string.Join(", ", args);
 				}
 				return formattedString;
 			}

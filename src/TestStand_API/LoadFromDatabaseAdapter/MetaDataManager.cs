@@ -173,7 +173,16 @@ namespace NationalInstruments.TestStand.PropertyLoader.AldeLor
 
             mDbConnection = GetDbConnection(connectionString, mProvider);
             string serverInformation = "";
-            mDBMSTypes = GetDatabaseProduct(out serverInformation);
+            try
+            {
+                mDBMSTypes = GetDatabaseProduct(out serverInformation);
+            }
+            catch
+            {
+                // No object is returned to dispose: close the connection opened above.
+                Dispose();
+                throw;
+            }
         }
 
         /// <summary>
@@ -360,7 +369,11 @@ namespace NationalInstruments.TestStand.PropertyLoader.AldeLor
             schemaParameter.Value = mDbConnection.Database ?? string.Empty;
             cmd.Parameters.Add(schemaParameter);
             DataTable dt = new DataTable();
-            dt.Load(cmd.ExecuteReader());
+            using (cmd)
+            using (DbDataReader reader = cmd.ExecuteReader())
+            {
+                dt.Load(reader);
+            }
             return dt;
         }
         /// <summary>

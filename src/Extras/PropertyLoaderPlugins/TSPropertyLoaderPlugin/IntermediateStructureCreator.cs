@@ -238,7 +238,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                             (!mShouldUseImportPropertyItems || mPropertySourceGroups.Exists(groupId)))
                         {
                             CPropertyLoaderGroup propertyLoaderGroup = propertyLoaderGroups.Insert(groupId, false) as CPropertyLoaderGroup;
-                            propertyLoaderGroup.Name = groupPropertyObject.GetValString("GroupName", 0);
+                            propertyLoaderGroup.Name = groupName;
                             propertyLoaderGroup.Description = groupPropertyObject.GetValString("GroupDescription", 0);
 
                             AddSelectedProperties(selectedProperties, propertyLoaderGroup);

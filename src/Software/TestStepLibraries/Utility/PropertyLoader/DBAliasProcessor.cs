@@ -369,15 +369,22 @@ namespace NationalInstruments.TestStand.PropertyLoader
             {
                 string aliasName = aliasTable.Rows[i][(int)Constants.AliasTableColumns.AliasName].ToString();
 
-                mAliasDictionary.Add(
-                    aliasName.ToLower(CultureInfo.CurrentCulture),
-                    i);
+                // An alias name or a lookup that stands in several rows updates the first of them.
+                if (!mAliasDictionary.ContainsKey(aliasName.ToLower(CultureInfo.CurrentCulture)))
+                {
+                    mAliasDictionary.Add(
+                        aliasName.ToLower(CultureInfo.CurrentCulture),
+                        i);
+                }
 
                 string aliasLocation = aliasTable.Rows[i][(int)Constants.AliasTableColumns.AliasLocation].ToString();
 
-                mPropertyLookupDictionary.Add(
-                    aliasLocation.ToLower(CultureInfo.CurrentCulture),
-                    i);
+                if (!mPropertyLookupDictionary.ContainsKey(aliasLocation.ToLower(CultureInfo.CurrentCulture)))
+                {
+                    mPropertyLookupDictionary.Add(
+                        aliasLocation.ToLower(CultureInfo.CurrentCulture),
+                        i);
+                }
             }
         }
 

@@ -447,6 +447,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             convertedOption.PropertyNotPresentInDestinationAction = originalOption.PropertyNotPresentInDestinationAction;
             convertedOption.PropertyNotPresentInSourceAction = originalOption.PropertyNotPresentInSourceAction;
             convertedOption.StepUniqueIdLookup = originalOption.StepUniqueIdLookup;
+            convertedOption.TargetSequence = originalOption.TargetSequence;
 
             transcribeContext.Options = convertedOption;
 

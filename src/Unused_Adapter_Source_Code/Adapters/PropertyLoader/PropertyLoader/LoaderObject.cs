@@ -341,11 +341,11 @@ namespace NationalInstruments.TestStand.PropertyLoader
             if (valueType == TSAP.PropertyValueTypes.Number)
             {
                 TSAP.PropertyRepresentations representation = TSAP.PropertyRepresentations.Default;
-                if (MiscUtil.StringEqualsIgnoreCase(importPropertyItem.TypeName, "Number {Signed 64-bit Integer}"))
+                if (MiscUtil.StringEqualsIgnoreCase(importPropertyItem.TypeName.TrimEnd('[', ']'), "Number {Signed 64-bit Integer}"))
                 {
                     representation = TSAP.PropertyRepresentations.Int64;
                 }
-                else if (MiscUtil.StringEqualsIgnoreCase(importPropertyItem.TypeName, "Number {Unsigned 64-bit Integer}"))
+                else if (MiscUtil.StringEqualsIgnoreCase(importPropertyItem.TypeName.TrimEnd('[', ']'), "Number {Unsigned 64-bit Integer}"))
                 {
                     representation = TSAP.PropertyRepresentations.UInt64;
                 }
@@ -487,7 +487,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
         internal string GetSequenceName()
         {
             string sequenceName = "";
-            if (mCategory == Category.Locals || mCategory == Category.Parameters || mCategory == Category.Step)
+            if (mCategory == Category.Locals || mCategory == Category.Parameters || mCategory == Category.SequenceAttributes || mCategory == Category.Step)
             {
                 CLoaderBaseObject parent = mParentPropertyLoaderBaseObject;
                 while (!(parent is CSequenceLoader))

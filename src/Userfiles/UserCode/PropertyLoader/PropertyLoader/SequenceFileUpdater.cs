@@ -227,8 +227,14 @@ namespace NationalInstruments.TestStand.PropertyLoader
                                 "");
                         }
                         undoItemCreator.BeginEditEx(destinationLocatorObject, "");
-                        UpdatePropertyObject(propertyLoaderObject, destinationObject, parentObject);
-                        undoItemCreator.EndEdit();
+                        try
+                        {
+                            UpdatePropertyObject(propertyLoaderObject, destinationObject, parentObject);
+                        }
+                        finally
+                        {
+                            undoItemCreator.EndEdit();
+                        }
 
                         if (undoItemCreator.HaveEditsBeenMade)
                         {
