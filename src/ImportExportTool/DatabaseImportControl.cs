@@ -457,6 +457,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 private void ValidateFilter()
                 {
                         string errorString = DatabaseUtility.GetFilterErrorString(mEngine, mFilterObject);
+                        mFilterErrorProvider.Clear();
                         if (!string.IsNullOrEmpty(errorString))
                         {
                                 mFilterErrorProvider.SetError(mWndPropertyPanel, errorString, false);
@@ -501,6 +502,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         var numChildern = mFilterObject.GetNumElements();
                         for (int i = 0; i < numChildern; i++)
                         {
+                                colmnName = string.Empty;
                                 if (mFilterObject.GetPropertyObjectByOffset(i, 0).Exists(ColumnName, 0))
                                 {
                                         colmnName = mFilterObject.GetPropertyObjectByOffset(i, 0).GetValString(ColumnName, 0);

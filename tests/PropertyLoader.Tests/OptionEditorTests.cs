@@ -190,6 +190,62 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
             }
         }
 
+        [Fact]
+        public void LegacyDatabaseEditorCutsPastesAndPicksIntoTheSelectedColumnFilter()
+        {
+            using (var host = new TestHost())
+            {
+                PropertyObject options = host.Engine.NewPropertyObject(PropertyValueTypes.PropValType_NamedType, false, "NI_PropertyLoaderLegacyDatabaseOptions", 0);
+                var editor = new LegacyDatabaseImportControl(options, host.EmptyEditContext());
+                Find<CheckBox>(editor, "mImportOnlyMatchingCombobox").Checked = true;
+                foreach (string name in new[] { "A", "B", "C" })
+                {
+                    Find<Button>(editor, "mNewButton").PerformClick();
+                    Find<TextBox>(editor, "mColNameValueTextBox").Text = name;
+                }
+                ListView filters = Find<ListView>(editor, "mColFilterListView");
+
+                filters.Items[0].Selected = true;
+                Find<Button>(editor, "mCutButton").PerformClick();
+                Assert.Equal(new[] { "\"B\"", "\"C\"" }, ColumnNames(options));
+
+                filters.Items[0].Selected = true;
+                Find<Button>(editor, "mCopyButton").PerformClick();
+                Find<Button>(editor, "mPasteButton").PerformClick();
+                Assert.Equal(new[] { "\"B\"", "\"B\"", "\"C\"" }, ColumnNames(options));
+
+                // The value and format menus write the selected filter; a database's menu entry sets the column name size.
+                Pick(editor, "mValueMacroButton", "mValueContextMenuStrip", 0);
+                Pick(editor, "mFormatButton", "mFormatContextMenuStrip", 1);
+                Pick(editor, "mMaxSizeButton", "mMaxColumnSizeContextMenuStrip", 1);
+                Assert.Equal("\"" + Find<TextBox>(editor, "mColValueTextBox").Text + "\"", options.GetValString("ColumnList[1].Data", 0));
+                Assert.Equal("\"" + Find<TextBox>(editor, "mFormatTextBox").Text + "\"", options.GetValString("ColumnList[1].FormatString", 0));
+                Assert.False(options.Exists("Data", 0) || options.Exists("FormatString", 0));
+                Assert.Equal(127, Find<NumericUpDown>(editor, "mMaxColNameSizeControl").Value);
+            }
+        }
+
+        private static string[] ColumnNames(PropertyObject options)
+        {
+            PropertyObject columns = options.GetPropertyObject("ColumnList", 0);
+            var names = new string[columns.GetNumElements()];
+            for (int i = 0; i < names.Length; i++)
+            {
+                names[i] = columns.GetPropertyObjectByOffset(i, 0).GetValString("ColumnName", 0);
+            }
+            return names;
+        }
+
+        /// <summary>Opens an editor's context menu with its button and picks the entry, as the user does.</summary>
+        private static void Pick(Control editor, string buttonName, string menuName, int index)
+        {
+            var menu = (ContextMenuStrip)editor.GetType().GetField(menuName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+            Find<Button>(editor, buttonName).PerformClick();
+            Assert.True(menu.Visible);
+            menu.Close();
+            typeof(ToolStrip).GetMethod("OnItemClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { new ToolStripItemClickedEventArgs(menu.Items[index]) });
+        }
+
         /// <summary>The error an editor's error providers show on the control.</summary>
         private static string Error(Control editor, Control control)
         {

@@ -93,14 +93,14 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             mStartMarkerContextStrip.Items[0].Tag = File;
 
             mStartMarkerContextStrip.Items.Add(MiscUtil.RString(mSequenceContext.Engine, "IMPORT_EXPORT_TOOL", "SEQUENCE_OPTION"));
-            mStartMarkerContextStrip.Items[0].Tag = Sequence;
+            mStartMarkerContextStrip.Items[1].Tag = Sequence;
 
 
             mEndMarkerContextStrip.Items.Add(MiscUtil.RString(mSequenceContext.Engine, "IMPORT_EXPORT_TOOL", "FILE_OPTION"));
             mEndMarkerContextStrip.Items[0].Tag = File;
 
             mEndMarkerContextStrip.Items.Add(MiscUtil.RString(mSequenceContext.Engine, "IMPORT_EXPORT_TOOL", "SEQUENCE_OPTION"));
-            mEndMarkerContextStrip.Items[0].Tag = Sequence;
+            mEndMarkerContextStrip.Items[1].Tag = Sequence;
 
             mStartMarkerNotFound.Items.Add(MiscUtil.RString(mSequenceContext.Engine, "LEGACY_PL_PLUGIN", "STOP_AND_ERROR"));
             mStartMarkerNotFound.Items.Add(MiscUtil.RString(mSequenceContext.Engine, "LEGACY_PL_PLUGIN", "SKIP_SEQUENCE"));

@@ -174,8 +174,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         {
             get
             {
-                if ((mSelectedSourceIndex > -1)
-            && (mSelectedSourceIndex >= mImportPropertySources.GetNumElements()))
+                if ((mSelectedSourceIndex < 0)
+            || (mSelectedSourceIndex >= mImportPropertySources.GetNumElements()))
                     return String.Empty;
                 return mImportPropertySources.GetPropertyObjectByOffset(mSelectedSourceIndex).GetValString("Options.CommonOptions.SequenceFile.Sequence", PropOption.NoOptions);
             }

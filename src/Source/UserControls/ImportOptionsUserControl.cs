@@ -148,7 +148,13 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     c.Dispose();
                 }
             }
+            Control[] leftoverControls = new Control[mSplitContainer.Panel2.Controls.Count];
+            mSplitContainer.Panel2.Controls.CopyTo(leftoverControls, 0);
             mSplitContainer.Panel2.Controls.Clear();
+            foreach (Control leftoverControl in leftoverControls)
+            {
+                leftoverControl.Dispose();
+            }
             Label label = new Label();
             label.Text = MiscUtil.RString(mSequenceContext.Engine, "IMPORT_EXPORT_TOOL", "PLUGIN_SPECIFIC_OPTIONS");
             label.Location = new System.Drawing.Point(3, 3);

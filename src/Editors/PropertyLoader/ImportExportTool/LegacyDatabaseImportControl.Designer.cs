@@ -392,7 +392,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             // 
             this.mmddyyyyToolStripMenuItem.Name = "mmddyyyyToolStripMenuItem";
             this.mmddyyyyToolStripMenuItem.Size = new System.Drawing.Size(320, 22);
-            this.mmddyyyyToolStripMenuItem.Tag = "mm/dd/yy";
+            this.mmddyyyyToolStripMenuItem.Tag = "mm/dd/yyyy";
             this.mmddyyyyToolStripMenuItem.Text = "03/05/1999 (mm/dd/yyyy)";
             // 
             // tuesdayJune11999DdddMmmmDYyyyToolStripMenuItem

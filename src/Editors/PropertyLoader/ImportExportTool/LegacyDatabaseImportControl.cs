@@ -19,6 +19,9 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             StartMarkerMacroButton.Image = TSUtils.TSImages.ImageList.Images["NI_SequenceEditor\\StepSettings\\ni_sort_arrow_down.ico"];
             StartMarkerExprBrowse.Image = TSUtils.TSImages.ImageList.Images["statement.ico"];
             mMaxSizeButton.Image = TSUtils.TSImages.ImageList.Images["NI_SequenceEditor\\StepSettings\\ni_sort_arrow_down.ico"];
+            mFormatButton.Click += (sender, e) => mFormatContextMenuStrip.Show(mFormatButton, new System.Drawing.Point(0, mFormatButton.Height));
+            mValueMacroButton.Click += (sender, e) => mValueContextMenuStrip.Show(mValueMacroButton, new System.Drawing.Point(0, mValueMacroButton.Height));
+            mMaxSizeButton.Click += (sender, e) => mMaxColumnSizeContextMenuStrip.Show(mMaxSizeButton, new System.Drawing.Point(0, mMaxSizeButton.Height));
 
             mPluginSpecificOptions = pluginObject;
             mSequenceContext = sequenceContext;
@@ -227,7 +230,6 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         void mCutButton_Click(object sender, EventArgs e)
         {
             int oldSelectedIndexInColFilter = mSelectedIndexInColFilter;
-            mPluginSpecificOptions.GetPropertyObject(ColumnList, 0).DeleteElements(oldSelectedIndexInColFilter, 1, 0);
 
             int newSelectedIndex = -1;
             if (mColFilterList.Count == 1)
@@ -246,6 +248,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             }
 
             mClipBoardColFilter = new ColFilter(mColFilterList[oldSelectedIndexInColFilter]);
+            mPluginSpecificOptions.GetPropertyObject(ColumnList, 0).DeleteElements(oldSelectedIndexInColFilter, 1, 0);
             mColFilterListView.Items.RemoveAt(oldSelectedIndexInColFilter);
             mColFilterList.RemoveAt(oldSelectedIndexInColFilter);
 
@@ -260,6 +263,11 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             colFilterItem.SubItems.Add(mClipBoardColFilter.ColValue);
 
             mPluginSpecificOptions.GetPropertyObject(ColumnList, 0).InsertElements((mSelectedIndexInColFilter+1), 1, 0);
+            // The text boxes may already show the pasted texts, so no change handler writes them to the new element.
+            PropertyObject pastedColumn = mPluginSpecificOptions.GetPropertyObject(ColumnList, 0).GetPropertyObjectByOffset(mSelectedIndexInColFilter + 1, 0);
+            pastedColumn.SetValString(ColumnName, 0, StringUtility.EscapeString(mClipBoardColFilter.ColName));
+            pastedColumn.SetValString(Data, 0, StringUtility.EscapeString(mClipBoardColFilter.ColValue));
+            pastedColumn.SetValString(FormatString, 0, StringUtility.EscapeString(mClipBoardColFilter.Format));
             mColFilterListView.Items.Insert(mSelectedIndexInColFilter+1, colFilterItem);
             mColFilterList.Insert(mSelectedIndexInColFilter+1, new ColFilter(mClipBoardColFilter));
             mColFilterListView.Items[mSelectedIndexInColFilter+1].Selected = true;
@@ -336,7 +344,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             var newMaxColumnSize = Convert.ToInt32(e.ClickedItem.Tag.ToString(), CultureInfo.InvariantCulture);
 
             mPluginSpecificOptions.SetValNumber(MaxColumnSize, 0, (double)newMaxColumnSize);
-
+            mMaxColNameSizeControl.Value = newMaxColumnSize;
         }
 
         void mValueContextMenuStrip_ItemClicked(object sender, ToolStripItemClickedEventArgs e)
@@ -350,7 +358,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             else
                 textBox.Text = textBox.Text.Insert(textBox.SelectionStart, text);
 
-            mPluginSpecificOptions.SetValString(Data, 0, StringUtility.EscapeString(textBox.Text));
+            mPluginSpecificOptions.GetPropertyObject(ColumnList, 0).GetPropertyObjectByOffset(mSelectedIndexInColFilter, 0).SetValString(Data, 0, StringUtility.EscapeString(textBox.Text));
         }
 
         void mFormatContextMenuStrip_ItemClicked(object sender, ToolStripItemClickedEventArgs e)
@@ -364,7 +372,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             else
                 textBox.Text = textBox.Text.Insert(textBox.SelectionStart, text);
 
-            mPluginSpecificOptions.SetValString(FormatString, 0, StringUtility.EscapeString(textBox.Text));
+            mPluginSpecificOptions.GetPropertyObject(ColumnList, 0).GetPropertyObjectByOffset(mSelectedIndexInColFilter, 0).SetValString(FormatString, 0, StringUtility.EscapeString(textBox.Text));
         }
     }
 }

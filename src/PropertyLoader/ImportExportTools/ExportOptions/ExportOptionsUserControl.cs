@@ -157,7 +157,13 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     controlList.Dispose();
                 }
             }
+            var leftoverControls = new Control[mSplitContainer.Panel2.Controls.Count];
+            mSplitContainer.Panel2.Controls.CopyTo(leftoverControls, 0);
             mSplitContainer.Panel2.Controls.Clear();
+            foreach (Control leftoverControl in leftoverControls)
+            {
+                leftoverControl.Dispose();
+            }
             var pluginLabel = new Label();
             pluginLabel.Text = MiscUtil.RString(mSequenceContext.Engine,
                 "IMPORT_EXPORT_TOOL", "PLUGIN_SPECIFIC_OPTIONS");

@@ -442,8 +442,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     if (mPropertyObjectFile.ReadFile(TypeConflictHandlerTypes.ConflictHandler_Prompt))
                     {
                         ReadSettingsData();
-                        InitializeDefaultSettings();
                     }
+                    InitializeDefaultSettings();
                 }
                 catch //To catch errors if the ini file is corrupted.
                 {

@@ -221,6 +221,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 catch
                 {
                     mErrMsg = mEngine.RString("IMPORT_EXPORT_TOOL", "TABLE_FETCH_ERROR");
+                    mTableNames = mTableNames ?? new List<string>();
                 }
             }
         }

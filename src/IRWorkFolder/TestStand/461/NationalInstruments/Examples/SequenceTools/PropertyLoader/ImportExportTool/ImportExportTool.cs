@@ -1479,7 +1479,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 						IPropertyLoaderPlugin propertyLoaderPlugin = EntryPointsForStepSettingsPane.GetPlugins(mSequenceContext).GetPropertyLoaderPluginForPluginId(pluginId); //fetch new reference to the plugin module so dispose on cancel or closing doesnt conflict with the new reference.
                         if (propertyLoaderPlugin != null)
                         {
-                            CPropertyLoaderContext propertyLoaderContext = new CPropertyLoaderContext(mSequenceContext, true, commonOptions, Operation.Export);
+                            CPropertyLoaderContext propertyLoaderContext = new CPropertyLoaderContext(mSequenceContext, true, commonOptions, Operation.Import);
                             propertyLoaderContext.TargetSequenceFile = mSequenceFile;
 
                             COverrideOptions overrideOptions = new COverrideOptions();
