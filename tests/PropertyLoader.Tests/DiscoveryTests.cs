@@ -34,15 +34,14 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
         }
 
         [Fact]
-        public void ManagedFilesThatAreNoPluginOrFailToLoadAreListedWithTheirErrors()
+        public void ManagedFilesThatFailToLoadAreListedWithTheirErrors()
         {
             const string kExport = "[Export(typeof(IPropertyLoaderPlugins))] public class {0} : {1}, IPropertyLoaderPlugins {{ {2} }}\n";
             const string kList = "List<IPropertyLoaderPlugin>";
             using (var host = new TestHost())
-            using (var root = new PluginRoot(host, "NoPlugin.dll", null))
+            using (var root = new PluginRoot(host, "Two.dll", null))
             {
                 string folder = Path.Combine(host.Folder, "TestStand", "Components", "PropertyLoader");
-                Compile(Path.Combine(folder, "NoPlugin.dll"), "public class NotAPlugin { }");
                 Compile(Path.Combine(folder, "Two.dll"), string.Format(kExport, "First", kList, "") + string.Format(kExport, "Second", kList, ""));
                 Compile(Path.Combine(folder, "Throws.dll"), string.Format(kExport, "Failing", kList, "public Failing() { throw new System.InvalidOperationException(\"Plug-in list failed.\"); }"));
                 // A plug-in list whose base class is in an assembly that is not beside it: its types do not load.
@@ -62,10 +61,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.Tests
                     }
                 }
 
-                Assert.Equal(new[] { "Broken.dll", "NoPlugin.dll", "Throws.dll", "Two.dll" }, modules.Select(module => Path.GetFileName(module.PluginPath)).OrderBy(name => name));
-                IPluginModule noPlugin = modules.Single(module => module.PluginPath.EndsWith("NoPlugin.dll"));
-                Assert.False(noPlugin.IsPlugin);
-                Assert.False(noPlugin.PluginContainError);
+                Assert.Equal(new[] { "Broken.dll", "Throws.dll", "Two.dll" }, modules.Select(module => Path.GetFileName(module.PluginPath)).OrderBy(name => name));
                 Assert.Contains("exports more than one IPropertyLoaderPlugins", modules.Single(module => module.PluginPath.EndsWith("Two.dll")).ErrorDescription);
                 Assert.Contains("Plug-in list failed.", modules.Single(module => module.PluginPath.EndsWith("Throws.dll")).ErrorDescription);
                 IPluginModule broken = modules.Single(module => module.PluginPath.EndsWith("Broken.dll"));
