@@ -590,16 +590,16 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 PropertyObject exportSummaryProp = NewPropertyObject(PropertyValueTypes.PropValType_String);
                 args[6].Value = exportSummaryProp;
 
-                PropertyObject exportSummaryLenlProp = NewPropertyObject(PropertyValueTypes.PropValType_Number);
-                exportSummaryLenlProp.SetValNumber("", 0, mStringBufLen);
-                args[7].Value = exportSummaryLenlProp;
+                PropertyObject exportSummaryLenProp = NewPropertyObject(PropertyValueTypes.PropValType_Number);
+                exportSummaryLenProp.SetValNumber("", 0, mStringBufLen);
+                args[7].Value = exportSummaryLenProp;
 
                 PropertyObject errorMessageProp = NewPropertyObject(PropertyValueTypes.PropValType_String);
                 args[8].Value = errorMessageProp;
 
-                PropertyObject errorLenlProp = NewPropertyObject(PropertyValueTypes.PropValType_Number);
-                errorLenlProp.SetValNumber("", 0, mStringBufLen);
-                args[9].Value = errorLenlProp;
+                PropertyObject errorLenProp = NewPropertyObject(PropertyValueTypes.PropValType_Number);
+                errorLenProp.SetValNumber("", 0, mStringBufLen);
+                args[9].Value = errorLenProp;
 
                 mNativePropertyLoaderPlugins.mExportModule.Execute(StaticProperties.TestStandSequenceContext, args);
 
@@ -1845,12 +1845,12 @@ namespace NationalInstruments.TestStand.PropertyLoader
             return dllModule;
         }
 
-        private static bool IsValidNumericParameter(NationalInstruments.TestStand.Interop.AdapterAPI.DllParameter parameter, NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions passOpitons)
+        private static bool IsValidNumericParameter(NationalInstruments.TestStand.Interop.AdapterAPI.DllParameter parameter, NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions passOptions)
         {
             bool result = false;
             if (parameter.Category == NationalInstruments.TestStand.Interop.AdapterAPI.DllParameterCategories.Return
                 && parameter.Type == NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes.C_INT
-                && parameter.AsCommonCParameter().Pass == passOpitons)
+                && parameter.AsCommonCParameter().Pass == passOptions)
             {
                 result = true;
             }
@@ -1870,14 +1870,14 @@ namespace NationalInstruments.TestStand.PropertyLoader
             return result;
         }
 
-        private bool IsValidComParameter(NationalInstruments.TestStand.Interop.AdapterAPI.DllParameter parameter, NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions passOpitons)
+        private bool IsValidComParameter(NationalInstruments.TestStand.Interop.AdapterAPI.DllParameter parameter, NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions passOptions)
         {
             bool result = false;
             NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes parameterType = mIsCVIDll ? NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes.C_COM_VARIANT
                                                                                                                 : NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes.C_COM_DISPATCH;
             if (parameter.Category == NationalInstruments.TestStand.Interop.AdapterAPI.DllParameterCategories.Initialize
                 && parameter.Type == parameterType
-                && parameter.AsCommonCParameter().Pass == passOpitons)
+                && parameter.AsCommonCParameter().Pass == passOptions)
             {
                 result = true;
             }
