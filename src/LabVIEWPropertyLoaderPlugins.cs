@@ -1331,10 +1331,10 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 pluginLoaderContextObject.SetValIDispatch("", 0, propertyLoaderContext);
                 lvArguments[pluginLoaderContextIndex].Value = pluginLoaderContextObject;
 
-                int importPropertyItemsoInIndex = GetParameterIndex(lvParameters, mImportPropertyItemsInParameterName);
+                int importPropertyItemsInIndex = GetParameterIndex(lvParameters, mImportPropertyItemsInParameterName);
                 PropertyObject importPropertyItemsIn = NewPropertyObject(PropertyValueTypes.PropValType_Reference);
                 importPropertyItemsIn.SetValIDispatch("", 0, importPropertyItems);
-                lvArguments[importPropertyItemsoInIndex].Value = importPropertyItemsIn;
+                lvArguments[importPropertyItemsInIndex].Value = importPropertyItemsIn;
 
                 int propertySourceGroupsInIndex = GetParameterIndex(lvParameters, mPropertySourceGroupsInParameterName);
                 PropertyObject propertySourceGroupsIn = NewPropertyObject(PropertyValueTypes.PropValType_Reference);

@@ -183,7 +183,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 
 				Unload();
 
-				Validateplugins();
+				ValidatePlugins();
 
 				mAllPluginModulesDiscovered = true;
 			}
@@ -284,7 +284,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 		/// Error checks the plugins for the loader. Here, this method checks if two plugins with the same plugin Id has been loaded.
 		/// If detected, it provides an error in the plugins so that they can't be used anymore, because the JobManager would not be able to decide which plugin to invoke.
 		/// </summary>
-		private void Validateplugins()
+		private void ValidatePlugins()
 		{
 			var pluginIdModuleDict = new Dictionary<String, List<IPluginModule>>();
 
