@@ -39,7 +39,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 
         public IPluginModule GetPluginModuleInFile(string filePath)
         {
-            PluginModule pluginModuleWithContainError = null;
+            PluginModule pluginModule = null;
             if (File.Exists(filePath))
             {
                 if (IsPlugin(filePath))
@@ -58,18 +58,18 @@ namespace NationalInstruments.TestStand.PropertyLoader
                         errorDescription = ex.Message;
 
                     }
-                    pluginModuleWithContainError = new PluginModule(nativePropertyLoaderPlugins, filePath, PluginType.NativePlugin);
-                    pluginModuleWithContainError.PluginContainError = pluginContainsError;
-                    pluginModuleWithContainError.ErrorDescription = errorDescription;
+                    pluginModule = new PluginModule(nativePropertyLoaderPlugins, filePath, PluginType.NativePlugin);
+                    pluginModule.PluginContainError = pluginContainsError;
+                    pluginModule.ErrorDescription = errorDescription;
 
                 }
                 else 
                 {
-                    pluginModuleWithContainError = new PluginModule(null, filePath, PluginType.NativePlugin);
-                    pluginModuleWithContainError.IsPlugin = false;
+                    pluginModule = new PluginModule(null, filePath, PluginType.NativePlugin);
+                    pluginModule.IsPlugin = false;
                 }
             }
-            return pluginModuleWithContainError;
+            return pluginModule;
         }
 
         private static bool IsPlugin(string filePath)

@@ -926,7 +926,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             InitializeImportModule();
             InitializeExportModule();
             InitializeValidateImportModule();
-            InitializeGetImportPropertyItemsFileModule();
+            InitializeGetImportPropertyItemsModule();
             InitializeViewSource();
             InitializeBrowseSource();
         }
@@ -1630,7 +1630,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             }
         }
 
-        void InitializeGetImportPropertyItemsFileModule()
+        void InitializeGetImportPropertyItemsModule()
         {
             mGetImportPropertyItemsModule = NewLoadedDllModule(mGetImportPropertyItemsFuncName);
             NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes comParameterType = mIsCVIDll ? NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes.C_COM_VARIANT
