@@ -64,8 +64,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     throw new InvalidOperationException();
                 }
 
-                int count = (int)numPLSupportActionsProp.GetValNumber("", 0);
-                return count;
+                return (int)numPLSupportActionsProp.GetValNumber("", 0);
             }
         }
 
@@ -217,8 +216,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 int resultCode = (int)resultCodeProp.GetValNumber("", 0);
                 if (resultCode != 0)
                 {              
-                    string error = errorMessageProp.GetValString("", 0);
-                    throw new InvalidOperationException(error);
+                    throw new InvalidOperationException(errorMessageProp.GetValString("", 0));
                 }
             }
 
@@ -253,8 +251,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 int resultCode = (int)resultCodeProp.GetValNumber("", 0);
                 if (resultCode != 0)
                 {
-                    string error = errorMessageProp.GetValString("", 0);
-                    throw new InvalidOperationException(error);
+                    throw new InvalidOperationException(errorMessageProp.GetValString("", 0));
                 }
 
                 PropertyObject defaultOptions = defaultOptionsProp;
@@ -303,12 +300,10 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 int resultCode = (int)resultCodeProp.GetValNumber("", 0);
                 if (resultCode != 0)
                 {
-                    string error = errorMessageProp.GetValString("", 0);
-                    throw new InvalidOperationException(error);
+                    throw new InvalidOperationException(errorMessageProp.GetValString("", 0));
                 }
 
-                string summary = summaryProp.GetValString("", 0);
-                return summary;
+                return summaryProp.GetValString("", 0);
             }
 
             public void DisplayPluginSpecificOptionsHelp(PropertyLoaderContext propertyLoaderContext, PropertyObject pluginSpecificOptions)
@@ -341,8 +336,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 int resultCode = (int)resultCodeProp.GetValNumber("", 0);
                 if (resultCode != 0)
                 {
-                    string error = errorMessageProp.GetValString("", 0);
-                    throw new InvalidOperationException(error);
+                    throw new InvalidOperationException(errorMessageProp.GetValString("", 0));
                 }
             }
 
@@ -378,8 +372,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 int resultCode = (int)resultCodeProp.GetValNumber("", 0);
                 if (resultCode != 0)
                 {
-                    string error = errorMessageProp.GetValString("", 0);
-                    throw new InvalidOperationException(error);
+                    throw new InvalidOperationException(errorMessageProp.GetValString("", 0));
                 }
             }
 
@@ -417,8 +410,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 int resultCode = (int)resultCodeProp.GetValNumber("", 0);
                 if (resultCode != 0)
                 {
-                    string error = errorMessageProp.GetValString("", 0);
-                    throw new InvalidOperationException(error);
+                    throw new InvalidOperationException(errorMessageProp.GetValString("", 0));
                 }
             }
 
@@ -459,8 +451,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 int resultCode = (int)resultCodeProp.GetValNumber("", 0);
                 if (resultCode != 0)
                 {
-                    string error = errorMessageProp.GetValString("", 0);
-                    throw new DllPluginException(error, mImportAliasFuncName);
+                    throw new DllPluginException(errorMessageProp.GetValString("", 0), mImportAliasFuncName);
                 }
             }
 
@@ -501,8 +492,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 int resultCode = (int)resultCodeProp.GetValNumber("", 0);
                 if (resultCode != 0)
                 {
-                    string error = errorMessageProp.GetValString("", 0);
-                    throw new DllPluginException(error, mExportAliasFuncName);
+                    throw new DllPluginException(errorMessageProp.GetValString("", 0), mExportAliasFuncName);
                 }
             }
 
@@ -555,8 +545,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 int resultCode = (int)resultCodeProp.GetValNumber("", 0);
                 if (resultCode != 0)
                 {
-                    string error = errorMessageProp.GetValString("", 0);
-                    throw new DllPluginException(error, mImportFuncName);
+                    throw new DllPluginException(errorMessageProp.GetValString("", 0), mImportFuncName);
                 }
             }
 
@@ -609,8 +598,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 int resultCode = (int)resultCodeProp.GetValNumber("", 0);
                 if (resultCode != 0)
                 {
-                    string error = errorMessageProp.GetValString("", 0);
-                    throw new DllPluginException(error, mExportFuncName);
+                    throw new DllPluginException(errorMessageProp.GetValString("", 0), mExportFuncName);
                 }
             }
 
@@ -654,8 +642,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 int resultCode = (int)resultCodeProp.GetValNumber("", 0);
                 if (resultCode != 0)
                 {
-                    string error = errorMessageProp.GetValString("", 0);
-                    throw new DllPluginException(error, mValidateImportFuncName);
+                    throw new DllPluginException(errorMessageProp.GetValString("", 0), mValidateImportFuncName);
                 }
             }
 
@@ -703,8 +690,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 int resultCode = (int)resultCodeProp.GetValNumber("", 0);
                 if (resultCode != 0)
                 {
-                    string error = errorMessageProp.GetValString("", 0);
-                    throw new DllPluginException(error, mGetImportPropertyItemsFuncName);
+                    throw new DllPluginException(errorMessageProp.GetValString("", 0), mGetImportPropertyItemsFuncName);
                 }
             }
 
@@ -745,8 +731,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 int resultCode = (int)resultCodeProp.GetValNumber("", 0);
                 if (resultCode != 0)
                 {
-                    string error = errorMessageProp.GetValString("", 0);
-                    throw new InvalidOperationException(error);
+                    throw new InvalidOperationException(errorMessageProp.GetValString("", 0));
                 }
             }
 
@@ -798,13 +783,10 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 int resultCode = (int)resultCodeProp.GetValNumber("", 0);
                 if (resultCode != 0)
                 {
-                    string error = errorMessageProp.GetValString("", 0);
-                    throw new InvalidOperationException(error);
+                    throw new InvalidOperationException(errorMessageProp.GetValString("", 0));
                 }
 
-                string outputSourceLocation = sourceLocationOutProp.GetValString("", 0);
-
-                return outputSourceLocation;
+                return sourceLocationOutProp.GetValString("", 0);
             }
 
             #endregion
