@@ -270,12 +270,10 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 bool hasError = failed.GetValBoolean("", 0);
                 if (hasError)
                 {
-                    string filename = source.GetValString("", 0);
-                    throw new InvalidOperationException(filename);
+                    throw new InvalidOperationException(source.GetValString("", 0));
                 }
 
-                int numFileFormats = (int)count.GetValNumber("", 0);
-                return numFileFormats;
+                return (int)count.GetValNumber("", 0);
             }
         }
 
@@ -726,8 +724,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             {
                 throw new InvalidOperationException();
             }
-            var parameter = lvModule.Parameters[index];
-            return parameter;
+            return lvModule.Parameters[index];
         }
 
         private static int GetParameterIndex(LabVIEWParameters lvParameters, string parameterName)
@@ -840,8 +837,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 bool hasError = failed.GetValBoolean("", 0);
                 if (hasError)
                 {
-                    string filename = source.GetValString("", 0);
-                    throw new InvalidOperationException(filename);
+                    throw new InvalidOperationException(source.GetValString("", 0));
                 }
             }
 
@@ -878,8 +874,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 bool hasError = failed.GetValBoolean("", 0);
                 if (hasError)
                 {
-                    string filename = source.GetValString("", 0);
-                    throw new InvalidOperationException(filename);
+                    throw new InvalidOperationException(source.GetValString("", 0));
                 }
 
                 var optionsToReturn = pluginOptions;
@@ -930,12 +925,10 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 bool hasError = failed.GetValBoolean("", 0);
                 if (hasError)
                 {
-                    string filename = source.GetValString("", 0);
-                    throw new InvalidOperationException(filename);
+                    throw new InvalidOperationException(source.GetValString("", 0));
                 }
 
-                string optionsSummary = pluginOptionsSummary.GetValString("", 0);
-                return optionsSummary;
+                return pluginOptionsSummary.GetValString("", 0);
             }
 
             public void DisplayPluginSpecificOptionsHelp(PropertyLoaderContext propertyLoaderContext, PropertyObject pluginSpecificOptions)
@@ -972,8 +965,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 bool hasError = failed.GetValBoolean("", 0);
                 if (hasError)
                 {
-                    string filename = source.GetValString("", 0);
-                    throw new InvalidOperationException(filename);
+                    throw new InvalidOperationException(source.GetValString("", 0));
                 }
             }
 
@@ -1011,8 +1003,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 bool hasError = failed.GetValBoolean("", 0);
                 if (hasError)
                 {
-                    string filename = source.GetValString("", 0);
-                    throw new InvalidOperationException(filename);
+                    throw new InvalidOperationException(source.GetValString("", 0));
                 }
             }
 
@@ -1055,8 +1046,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 bool hasError = failed.GetValBoolean("", 0);
                 if (hasError)
                 {
-                    string filename = source.GetValString("", 0);
-                    throw new InvalidOperationException(filename);
+                    throw new InvalidOperationException(source.GetValString("", 0));
                 }
             }
 
@@ -1099,8 +1089,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 bool hasError = failed.GetValBoolean("", 0);
                 if (hasError)
                 {
-                    string message = source.GetValString("", 0);
-                    throw new LVPluginException(message, Path.GetFileNameWithoutExtension(mImportAliasViName));
+                    throw new LVPluginException(source.GetValString("", 0), Path.GetFileNameWithoutExtension(mImportAliasViName));
                 }
             }
 
@@ -1143,8 +1132,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 bool hasError = failed.GetValBoolean("", 0);
                 if (hasError)
                 {
-                    string message = source.GetValString("", 0);
-                    throw new LVPluginException(message, Path.GetFileNameWithoutExtension(mExportAliasViName));
+                    throw new LVPluginException(source.GetValString("", 0), Path.GetFileNameWithoutExtension(mExportAliasViName));
                 }
             }
 
@@ -1198,8 +1186,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 bool hasError = failed.GetValBoolean("", 0);
                 if (hasError)
                 {
-                    string message = source.GetValString("", 0);
-                    throw new LVPluginException(message, Path.GetFileNameWithoutExtension(mImportViName));
+                    throw new LVPluginException(source.GetValString("", 0), Path.GetFileNameWithoutExtension(mImportViName));
                 }
             }
 
@@ -1253,8 +1240,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 bool hasError = failed.GetValBoolean("", 0);
                 if (hasError)
                 {
-                    string message = source.GetValString("", 0);
-                    throw new LVPluginException(message, Path.GetFileNameWithoutExtension(mExportViName));
+                    throw new LVPluginException(source.GetValString("", 0), Path.GetFileNameWithoutExtension(mExportViName));
                 }
             }
 
@@ -1302,8 +1288,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 bool hasError = failed.GetValBoolean("", 0);
                 if (hasError)
                 {
-                    string message = source.GetValString("", 0);
-                    throw new LVPluginException(message, Path.GetFileNameWithoutExtension(mValidateImportViName));
+                    throw new LVPluginException(source.GetValString("", 0), Path.GetFileNameWithoutExtension(mValidateImportViName));
                 }
             }
 
@@ -1356,8 +1341,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 bool hasError = failed.GetValBoolean("", 0);
                 if (hasError)
                 {
-                    string message = source.GetValString("", 0);
-                    throw new LVPluginException(message, Path.GetFileNameWithoutExtension(mGetImportPropertyItemsViName));
+                    throw new LVPluginException(source.GetValString("", 0), Path.GetFileNameWithoutExtension(mGetImportPropertyItemsViName));
                 }
             }
 
@@ -1400,8 +1384,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 bool hasError = failed.GetValBoolean("", 0);
                 if (hasError)
                 {
-                    string filename = source.GetValString("", 0);
-                    throw new InvalidOperationException(filename);
+                    throw new InvalidOperationException(source.GetValString("", 0));
                 }
             }
 
@@ -1453,12 +1436,10 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 bool hasError = failed.GetValBoolean("", 0);
                 if (hasError)
                 {
-                    string filename = source.GetValString("", 0);
-                    throw new InvalidOperationException(filename);
+                    throw new InvalidOperationException(source.GetValString("", 0));
                 }
 
-                string sourceLocationToReturn = sourceLocationOut.GetValString("", 0);
-                return sourceLocationToReturn;
+                return sourceLocationOut.GetValString("", 0);
             }
 
             #endregion
