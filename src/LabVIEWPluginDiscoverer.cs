@@ -74,9 +74,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             var labviewAdapter = StaticProperties.TestStandEngine.GetAdapterByKeyName("G Flexible VI Adapter")
                 as NationalInstruments.TestStand.Interop.AdapterAPI.LabVIEWAdapter;
 
-            var isPlugin = labviewAdapter.FileExistsInLLB(filePath + "\\PluginInformation.vi");
-
-            return isPlugin;
+            return labviewAdapter.FileExistsInLLB(filePath + "\\PluginInformation.vi");
         }
     }
 

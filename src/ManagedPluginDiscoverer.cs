@@ -71,8 +71,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     {
                         PluginModule pluginWithErrorModule = new PluginModule(null, filePath, PluginType.ManagedPlugin);
                         pluginWithErrorModule.PluginContainError = true;
-                        string errorString = MiscHelper.GetErrorDescription(StaticProperties.TestStandEngine, "MANAGED_PLUGIN_MULTIPLE_EXPORT", filePath);
-                        pluginWithErrorModule.ErrorDescription = errorString;
+                        pluginWithErrorModule.ErrorDescription = MiscHelper.GetErrorDescription(StaticProperties.TestStandEngine, "MANAGED_PLUGIN_MULTIPLE_EXPORT", filePath);
                         pluginList.Add(pluginWithErrorModule);
                     }
                     else

@@ -70,8 +70,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 }
                 catch (Exception ex)
                 {
-                    string errorMessage = ex.Message;
-                    throw new DllPluginException(errorMessage, MethodBase.GetCurrentMethod().Name);
+                    throw new DllPluginException(ex.Message, MethodBase.GetCurrentMethod().Name);
                 }
             }
 
@@ -83,8 +82,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 }
                 catch (Exception ex)
                 {
-                    string errorMessage = ex.Message;
-                    throw new DllPluginException(errorMessage, MethodBase.GetCurrentMethod().Name);
+                    throw new DllPluginException(ex.Message, MethodBase.GetCurrentMethod().Name);
                 }
             }
 
@@ -96,8 +94,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 }
                 catch (Exception ex)
                 {
-                    string errorMessage = ex.Message;
-                    throw new DllPluginException(errorMessage, MethodBase.GetCurrentMethod().Name);
+                    throw new DllPluginException(ex.Message, MethodBase.GetCurrentMethod().Name);
                 }
             }
 
@@ -109,8 +106,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 }
                 catch (Exception ex)
                 {
-                    string errorMessage = ex.Message;
-                    throw new DllPluginException(errorMessage, MethodBase.GetCurrentMethod().Name);
+                    throw new DllPluginException(ex.Message, MethodBase.GetCurrentMethod().Name);
                 }
             }
 
@@ -122,8 +118,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 }
                 catch (Exception ex)
                 {
-                    string errorMessage = ex.Message;
-                    throw new DllPluginException(errorMessage, MethodBase.GetCurrentMethod().Name);
+                    throw new DllPluginException(ex.Message, MethodBase.GetCurrentMethod().Name);
                 }
             }
 
@@ -135,8 +130,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                 }
                 catch (Exception ex)
                 {
-                    string errorMessage = ex.Message;
-                    throw new DllPluginException(errorMessage, MethodBase.GetCurrentMethod().Name);
+                    throw new DllPluginException(ex.Message, MethodBase.GetCurrentMethod().Name);
                 }
             }
 

@@ -171,8 +171,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 				{
 					foreach (var pluginDirectory in mPluginSearchDirectories)
 					{
-						List<IPluginModule> pluginModules = pluginDiscoverer.GetPluginModulesInDirectory(pluginDirectory);
-						mPluginModules.AddRange(pluginModules);
+						mPluginModules.AddRange(pluginDiscoverer.GetPluginModulesInDirectory(pluginDirectory));
 					}
 				}
 
