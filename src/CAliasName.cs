@@ -111,18 +111,18 @@ namespace NationalInstruments.TestStand.PropertyLoader
 		{
 			string completeLookupString = mLookupString;
 			string expandedLookup = mAliasNames.RemoveStartPrefixInAlias(completeLookupString, false);
-			bool sameExpandedLookupStingAsLookupString = !NationalInstruments.TestStand.TSUtils.MiscUtil.StringEqualsIgnoreCase(expandedLookup, completeLookupString);
-			while (!sameExpandedLookupStingAsLookupString)
+			bool lookupStartsWithPrefix = !NationalInstruments.TestStand.TSUtils.MiscUtil.StringEqualsIgnoreCase(expandedLookup, completeLookupString);
+			while (!lookupStartsWithPrefix)
 			{
 				// Aliases would always appear at the beginning of the lookup string. The following code
 				// fills out the interior alias
 				int closingBracketIndex = completeLookupString.IndexOf(']');
 				string innerAliasName = completeLookupString.Substring(1, closingBracketIndex - 1);
-				AliasName innerAliasNames = mAliasNames.GetItemByAlias(innerAliasName);
-				string innerLookupString = innerAliasNames.Lookup;
+				AliasName innerAlias = mAliasNames.GetItemByAlias(innerAliasName);
+				string innerLookupString = innerAlias.Lookup;
 				completeLookupString = completeLookupString.Replace("[" + innerAliasName + "]", innerLookupString);
 				expandedLookup = mAliasNames.RemoveStartPrefixInAlias(completeLookupString, false);
-				sameExpandedLookupStingAsLookupString = !NationalInstruments.TestStand.TSUtils.MiscUtil.StringEqualsIgnoreCase(expandedLookup, completeLookupString);
+				lookupStartsWithPrefix = !NationalInstruments.TestStand.TSUtils.MiscUtil.StringEqualsIgnoreCase(expandedLookup, completeLookupString);
 			}
 			mCompleteLookupString = completeLookupString;
 		}
