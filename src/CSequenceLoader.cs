@@ -13,7 +13,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
         {
             mSequence = testStandSequence;
             mStepsPropertyLoaderObjects = new CStepLoaders(this);
-            mSequenceAttriutesPropertyLoaderObjects = new CLoaderObjects(testStandSequence.AsPropertyObject().Attributes, 
+            mSequenceAttributesPropertyLoaderObjects = new CLoaderObjects(testStandSequence.AsPropertyObject().Attributes, 
                                                                             Category.SequenceAttributes, this);
             mLocalsPropertyLoaderObjects = new CLoaderObjects(testStandSequence.Locals, Category.Locals, this);
             mParametersPropertyLoaderObjects = new CLoaderObjects(testStandSequence.Parameters, Category.Parameters, this);
@@ -23,7 +23,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
         #region Member Variables
         private Sequence mSequence;
         private CStepLoaders mStepsPropertyLoaderObjects;
-        private CLoaderObjects mSequenceAttriutesPropertyLoaderObjects;
+        private CLoaderObjects mSequenceAttributesPropertyLoaderObjects;
         private CLoaderObjects mLocalsPropertyLoaderObjects;
         private CLoaderObjects mParametersPropertyLoaderObjects;
         #endregion
@@ -43,7 +43,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
         {
             get
             {
-                return mSequenceAttriutesPropertyLoaderObjects;
+                return mSequenceAttributesPropertyLoaderObjects;
             }
         }
 
@@ -87,10 +87,10 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     totalCount += (mStepsPropertyLoaderObjects[i] as CStepLoader).BasicTypeLoaderObjectCount;
                 }
 
-                count = mSequenceAttriutesPropertyLoaderObjects.Count;
+                count = mSequenceAttributesPropertyLoaderObjects.Count;
                 for (int i = 0; i < count; i++)
                 {
-                    totalCount += (mSequenceAttriutesPropertyLoaderObjects[i] as CLoaderObject).BasicTypeLoaderObjectCount;
+                    totalCount += (mSequenceAttributesPropertyLoaderObjects[i] as CLoaderObject).BasicTypeLoaderObjectCount;
                 }
 
                 count = mLocalsPropertyLoaderObjects.Count;
