@@ -39,13 +39,13 @@ namespace NationalInstruments.TestStand.PropertyLoader
 			this.ID = groupId;
 			mSequenceFileLoader = sequenceFilePropertyLoaderObjects;
 
-			PropertyObject pfileGlobals = mPropertyLoaderContext.ExecutionHierarchyHelper.GetFileGlobals(sequenceFilePropertyLoaderObjects.SequenceFile.Path);
-			if (pfileGlobals == null)
+			PropertyObject fileGlobals = mPropertyLoaderContext.ExecutionHierarchyHelper.GetFileGlobals(sequenceFilePropertyLoaderObjects.SequenceFile.Path);
+			if (fileGlobals == null)
 			{
-				pfileGlobals = sequenceFilePropertyLoaderObjects.SequenceFile.FileGlobalsDefaultValues;
+				fileGlobals = sequenceFilePropertyLoaderObjects.SequenceFile.FileGlobalsDefaultValues;
 			}
 			mSequenceFileAttributeLoaders = new CLoaderObjects(sequenceFilePropertyLoaderObjects.SequenceFile.AsPropertyObject().GetPropertyObject("Data", 0).Attributes, Category.SequenceFileAttributes, this);
-			mFileGlobalLoaders = new CLoaderObjects(pfileGlobals, Category.FileGlobals, this);
+			mFileGlobalLoaders = new CLoaderObjects(fileGlobals, Category.FileGlobals, this);
 			mStationGlobalLoaders = new CLoaderObjects( mPropertyLoaderContext.SequenceContext.StationGlobals , Category.StationGlobals, this);
 			mSequenceLoaders = new CSequenceLoaders(this);
 		}
@@ -128,14 +128,14 @@ namespace NationalInstruments.TestStand.PropertyLoader
 			CReadOnlyLoaderObjects destinationPropertyLoaderObjects = new CReadOnlyLoaderObjects();
 
 			string lookupString = lookupOrAlias;
-			bool lookupStringStartWithAlias = true;
+			bool lookupStringWithoutAlias = true;
 			bool isValid = true;
 			if (lookupOrAlias.Contains("<") && lookupOrAlias.Contains(">"))
 			{
-				lookupStringStartWithAlias = false;
+				lookupStringWithoutAlias = false;
 			}
 
-			if (!lookupStringStartWithAlias)
+			if (!lookupStringWithoutAlias)
 			{
 				CAliasNames localAliasNames = (CAliasNames)mSequenceFileLoader.AliasNames;
 				string expandedLookupString = localAliasNames.GetExpandedPropertyLookup(lookupOrAlias);
