@@ -116,7 +116,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 
 		System.Collections.Generic.IEnumerator<PropertyLoaderGroup> System.Collections.Generic.IEnumerable<PropertyLoaderGroup>.GetEnumerator()
 		{
-			return (System.Collections.Generic.IEnumerator<PropertyLoaderGroup>)mPropertyLoaderGroups.GetEnumerator();
+			return mPropertyLoaderGroups.GetEnumerator();
 		}
 
 		public PropertyLoaderGroup Insert(string groupId)

@@ -108,7 +108,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 
 		System.Collections.Generic.IEnumerator<SequenceLoader> System.Collections.Generic.IEnumerable<SequenceLoader>.GetEnumerator()
 		{
-			return (System.Collections.Generic.IEnumerator<SequenceLoader>)mListOfSequencePropertyLoaderObjects.GetEnumerator();
+			return mListOfSequencePropertyLoaderObjects.GetEnumerator();
 		}
 
 		public SequenceLoader Insert(string sequenceName)

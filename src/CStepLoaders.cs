@@ -235,7 +235,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     try
                     {
                         object ignoreNull = "";
-                        evaluatedUniqueId = ((IEngine)mPropertyLoaderContext.Engine).NewEditContext(step.AsPropertyObject(), Type.Missing, out ignoreNull).AsPropertyObject().
+                        evaluatedUniqueId = mPropertyLoaderContext.Engine.NewEditContext(step.AsPropertyObject(), Type.Missing, out ignoreNull).AsPropertyObject().
                                                         EvaluateEx(stepIdLookup, (int)PropertyOptions.PropOption_NoOptions).GetValString("", (int)(PropertyOptions.PropOption_EvaluateJIT | PropertyOptions.PropOption_CoerceToType));
                     }
                     catch

@@ -562,7 +562,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                         continue;
                     }
 
-                    SequenceLoader sequenceLoader = sequenceLoaders.Insert(propertyLoaderSequenceName, false) as SequenceLoader;
+                    SequenceLoader sequenceLoader = sequenceLoaders.Insert(propertyLoaderSequenceName, false);
 
                     if (propertyLoaderCategory == Category.Locals)
                     {
@@ -982,7 +982,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             else
             {
                 object objContext = "";
-                PropertyObject stepPropVal = (mPropertyLoaderContext.Engine as Engine).NewEditContext(step.AsPropertyObject(), Type.Missing, out objContext).AsPropertyObject();
+                PropertyObject stepPropVal = mPropertyLoaderContext.Engine.NewEditContext(step.AsPropertyObject(), Type.Missing, out objContext).AsPropertyObject();
                 stepUniqueId = stepPropVal.EvaluateEx(uniqueIdLookupString, 0).GetValString(string.Empty, 0x000301F8);
             }
 
