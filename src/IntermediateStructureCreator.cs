@@ -330,7 +330,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             for (int onExpression = 0; onExpression < numExpressions; onExpression++)
             {
                 string expression = selectedExpressions.GetValStringByOffset(onExpression, 0);
-                string propertyLookup = mPropertyLoaderContext.SequenceContext.AsPropertyObject().EvaluateEx(expression, 0x00000002).GetValString(string.Empty, 0x000301F8);
+                string propertyLookup = mPropertyLoaderContext.SequenceContext.AsPropertyObject().EvaluateEx(expression, (int)EvaluationOptions.DoNotAlterValues).GetValString(string.Empty, 0x000301F8);
                 AddPropertyLookupWithLocationToGroup(propertyLookup, propertyLoaderGroup, true);
             }
 
