@@ -130,8 +130,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
         {
             get
             {
-                LoaderObject loaderObject = mParentPropertyLoaderBaseObject as LoaderObject;
-                return loaderObject;
+                return mParentPropertyLoaderBaseObject as LoaderObject;
             }
 
         }

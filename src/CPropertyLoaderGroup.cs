@@ -185,20 +185,17 @@ namespace NationalInstruments.TestStand.PropertyLoader
 				{
 					case Category.FileGlobals:
 						{
-							LoaderObjects propertyLoaderObjects = FileGlobalLoaders;
-							AddPropertyLoaderObject(propertyLoaderObjects, lookupString, destinationPropertyLoaderObjects);
+							AddPropertyLoaderObject(FileGlobalLoaders, lookupString, destinationPropertyLoaderObjects);
 							break;
 						}
 					case Category.StationGlobals:
 						{
-							LoaderObjects propertyLoaderObjects = StationGlobalLoaders;
-							AddPropertyLoaderObject(propertyLoaderObjects, lookupString, destinationPropertyLoaderObjects);
+							AddPropertyLoaderObject(StationGlobalLoaders, lookupString, destinationPropertyLoaderObjects);
 							break;
 						}
 					case Category.SequenceFileAttributes:
 						{
-							LoaderObjects propertyLoaderObjects = SequenceFileAttributeLoaders;
-							AddPropertyLoaderObject(propertyLoaderObjects, lookupString, destinationPropertyLoaderObjects);
+							AddPropertyLoaderObject(SequenceFileAttributeLoaders, lookupString, destinationPropertyLoaderObjects);
 							break;
 						}
 					case Category.Locals:
@@ -232,8 +229,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 				int count = this.SequenceLoaders.Count;
 				for (int index = 0; index < count; index++)
 				{
-					SequenceLoader sequencePropertyLoaderObjects = this.SequenceLoaders[index];
-					AddSequencesPropertyLoaderObject(category, lookup, sequencePropertyLoaderObjects, stepId, destinationPropertyLoaderObjects);
+					AddSequencesPropertyLoaderObject(category, lookup, this.SequenceLoaders[index], stepId, destinationPropertyLoaderObjects);
 				}
 			}
 			else
@@ -241,8 +237,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 				// Only get property loader objects from the given sequence
 				if (this.SequenceLoaders.Exists(sequenceName))
 				{
-					SequenceLoader sequencePropertyLoaderObjects = this.SequenceLoaders[sequenceName];
-					AddSequencesPropertyLoaderObject(category, lookup, sequencePropertyLoaderObjects, stepId, destinationPropertyLoaderObjects);
+					AddSequencesPropertyLoaderObject(category, lookup, this.SequenceLoaders[sequenceName], stepId, destinationPropertyLoaderObjects);
 				}
 			}
 		}
@@ -262,20 +257,17 @@ namespace NationalInstruments.TestStand.PropertyLoader
 				{
 					case Category.SequenceAttributes:
 						{
-							LoaderObjects propertyLoaderObjects = sequencePropertyLoaderObjects.AttributeLoaders;
-							AddPropertyLoaderObject(propertyLoaderObjects, lookup, destinationPropertyLoaderObjects);
+							AddPropertyLoaderObject(sequencePropertyLoaderObjects.AttributeLoaders, lookup, destinationPropertyLoaderObjects);
 							break;
 						}
 					case Category.Locals:
 						{
-							LoaderObjects propertyLoaderObjects = sequencePropertyLoaderObjects.LocalLoaders;
-							AddPropertyLoaderObject(propertyLoaderObjects, lookup, destinationPropertyLoaderObjects);
+							AddPropertyLoaderObject(sequencePropertyLoaderObjects.LocalLoaders, lookup, destinationPropertyLoaderObjects);
 							break;
 						}
 					case Category.Parameters:
 						{
-							LoaderObjects propertyLoaderObjects = sequencePropertyLoaderObjects.ParameterLoaders;
-							AddPropertyLoaderObject(propertyLoaderObjects, lookup, destinationPropertyLoaderObjects);
+							AddPropertyLoaderObject(sequencePropertyLoaderObjects.ParameterLoaders, lookup, destinationPropertyLoaderObjects);
 							break;
 						}
 					case Category.Step:
@@ -290,8 +282,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 								}
 								if (stepLoader != null)
 								{
-									LoaderObjects propertyLoaderObjects = stepLoader.LoaderObjects;
-									AddPropertyLoaderObject(propertyLoaderObjects, lookup, destinationPropertyLoaderObjects);
+									AddPropertyLoaderObject(stepLoader.LoaderObjects, lookup, destinationPropertyLoaderObjects);
 								}
 							}
 							else
@@ -299,8 +290,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 								int count = sequencePropertyLoaderObjects.StepLoaders.Count;
 								for (int index = 0; index < count; index++)
 								{
-									LoaderObjects propertyLoaderObjects = sequencePropertyLoaderObjects.StepLoaders[index].LoaderObjects;
-									AddPropertyLoaderObject(propertyLoaderObjects, lookup, destinationPropertyLoaderObjects);
+									AddPropertyLoaderObject(sequencePropertyLoaderObjects.StepLoaders[index].LoaderObjects, lookup, destinationPropertyLoaderObjects);
 								}
 							}
 							break;
@@ -318,8 +308,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 		{
 			if (sourcePropertyLoaderObjects.ExistsLookup(lookupString))
 			{
-				LoaderObject loaderObject = sourcePropertyLoaderObjects.GetItemByLookup(lookupString);
-				destinationPropertyLoaderObjects.Add(loaderObject);
+				destinationPropertyLoaderObjects.Add(sourcePropertyLoaderObjects.GetItemByLookup(lookupString));
 			}
 		}
 		#endregion

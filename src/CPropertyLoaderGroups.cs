@@ -166,8 +166,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 
 		public void Remove(string groupId)
 		{
-			PropertyLoaderGroup group = GetItem(groupId);
-			mPropertyLoaderGroups.Remove((CPropertyLoaderGroup)group);
+			mPropertyLoaderGroups.Remove((CPropertyLoaderGroup)GetItem(groupId));
 		}
 
 		public bool Exists(string groupId)

@@ -182,8 +182,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 
 		public void Remove(string sequenceName)
 		{
-			SequenceLoader propertyLoaderObject = GetItem(sequenceName);
-			mListOfSequencePropertyLoaderObjects.Remove((CSequenceLoader)propertyLoaderObject);
+			mListOfSequencePropertyLoaderObjects.Remove((CSequenceLoader)GetItem(sequenceName));
 		}
 
 		public bool Exists(string sequenceName)

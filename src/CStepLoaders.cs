@@ -105,8 +105,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
         // Remove a particular StepLoader with the specified UniqueStepId.
         public void Remove(string uniqueStepId)
         {
-            StepLoader stepPropertyLoaderObject = GetItem(uniqueStepId);
-            mListOfStepPropertyLoaderObjects.Remove(stepPropertyLoaderObject as CStepLoader);
+            mListOfStepPropertyLoaderObjects.Remove(GetItem(uniqueStepId) as CStepLoader);
         }
 
         // Determines if StepLoader with the given UniqueStepId exists.
@@ -143,8 +142,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             string tsUniqueStepId = ConvertUniqueStepIdToTestStandStepId(uniqueStepId);
             if (!string.IsNullOrEmpty(tsUniqueStepId))
             {
-                Step  step = mSequence.GetStepByUniqueId(tsUniqueStepId);
-                propertyLoaderObject = new CStepLoader(uniqueStepId, step, (mParentPropertyLoaderBaseObject as CSequenceLoader));
+                propertyLoaderObject = new CStepLoader(uniqueStepId, mSequence.GetStepByUniqueId(tsUniqueStepId), (mParentPropertyLoaderBaseObject as CSequenceLoader));
                 mListOfStepPropertyLoaderObjects.Add(propertyLoaderObject);
             }
             else

@@ -146,8 +146,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             for (int i = 0; i < propertyCount; i++)
             {
                 CImportPropertyItem importPropertyItem = mImportPropertyItems[i] as CImportPropertyItem;
-                string groupId = importPropertyItem.GroupId;
-                CPropertyLoaderGroup propertyLoaderGroup = propertyLoaderGroups.Insert(groupId, false) as CPropertyLoaderGroup;
+                CPropertyLoaderGroup propertyLoaderGroup = propertyLoaderGroups.Insert(importPropertyItem.GroupId, false) as CPropertyLoaderGroup;
 
                 AddPropertyLookupToGroup(importPropertyItem.InternalCategory, importPropertyItem.InternalSequenceName, importPropertyItem.InternalStepId,
                             importPropertyItem.InternalPropertyLookup, propertyLoaderGroup);
@@ -223,8 +222,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                         {
                             CPropertySourceGroup sourceGroup = mPropertySourceGroups[i] as CPropertySourceGroup;
 
-                            string importGroupId = sourceGroup.ID;
-                            CPropertyLoaderGroup propertyLoaderGroup = propertyLoaderGroups.Insert(importGroupId, false) as CPropertyLoaderGroup;
+                            CPropertyLoaderGroup propertyLoaderGroup = propertyLoaderGroups.Insert(sourceGroup.ID, false) as CPropertyLoaderGroup;
                             propertyLoaderGroup.Name = sourceGroup.Name;
                             propertyLoaderGroup.Description = sourceGroup.Description;
 
@@ -778,8 +776,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                                             continue;
                                     }
 
-                                    List<string> subPropattributesLookups = GetAttributesSubPropertiesLookup(subPropVal, lookup + "." + subPropValName);
-                                    subPropertiesLookup.AddRange(subPropattributesLookups);
+                                    subPropertiesLookup.AddRange(GetAttributesSubPropertiesLookup(subPropVal, lookup + "." + subPropValName));
                                 }
                             }
                             break;
@@ -800,8 +797,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     }
                     
                     // Add the sub properties of Attributes as well.
-                    List<string> attributesSubPropertiesLookup = GetAttributesSubPropertiesLookup(propVal, lookup);
-                    subPropertiesLookup.AddRange(attributesSubPropertiesLookup);
+                    subPropertiesLookup.AddRange(GetAttributesSubPropertiesLookup(propVal, lookup));
                 }
             }
             
