@@ -591,16 +591,16 @@ namespace NationalInstruments.TestStand.PropertyLoader
                         {
                             // Iterate over all the steps in the sequence to extract the step unique id.
                             Sequence tsSequence = sequenceLoader.Sequence;
-                            StepGroups[] stepTypes = new StepGroups[3] { StepGroups.StepGroup_Main, StepGroups.StepGroup_Setup, StepGroups.StepGroup_Cleanup };
+                            StepGroups[] stepGroups = new StepGroups[3] { StepGroups.StepGroup_Main, StepGroups.StepGroup_Setup, StepGroups.StepGroup_Cleanup };
 
                             string uniqueIdLookupString = mPropertyLoaderContext.Options.StepUniqueIdLookup;
                             
-                            for (int onStepType = 0; onStepType < stepTypes.Length; onStepType++)
+                            for (int onStepGroup = 0; onStepGroup < stepGroups.Length; onStepGroup++)
                             {
-                                int numSteps = tsSequence.GetNumSteps(stepTypes[onStepType]);
+                                int numSteps = tsSequence.GetNumSteps(stepGroups[onStepGroup]);
                                 for (int onStep = 0; onStep < numSteps; onStep++)
                                 {
-                                    Step step = tsSequence.GetStep(onStep, stepTypes[onStepType]);
+                                    Step step = tsSequence.GetStep(onStep, stepGroups[onStepGroup]);
 
                                     // Check whether the Step.Name or step.UniqueStepId or combination of both has been selected.
                                     string uniqueId = null;
