@@ -108,7 +108,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 
 		System.Collections.Generic.IEnumerator<SequenceLoader> System.Collections.Generic.IEnumerable<SequenceLoader>.GetEnumerator()
 		{
-			return (System.Collections.Generic.IEnumerator<SequenceLoader>)mListOfSequencePropertyLoaderObjects.GetEnumerator();
+			return mListOfSequencePropertyLoaderObjects.GetEnumerator();
 		}
 
 		public SequenceLoader Insert(string sequenceName)
@@ -182,8 +182,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 
 		public void Remove(string sequenceName)
 		{
-			SequenceLoader propertyLoaderObject = GetItem(sequenceName);
-			mListOfSequencePropertyLoaderObjects.Remove((CSequenceLoader)propertyLoaderObject);
+			mListOfSequencePropertyLoaderObjects.Remove((CSequenceLoader)GetItem(sequenceName));
 		}
 
 		public bool Exists(string sequenceName)

@@ -146,8 +146,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             for (int i = 0; i < propertyCount; i++)
             {
                 CImportPropertyItem importPropertyItem = mImportPropertyItems[i] as CImportPropertyItem;
-                string groupId = importPropertyItem.GroupId;
-                CPropertyLoaderGroup propertyLoaderGroup = propertyLoaderGroups.Insert(groupId, false) as CPropertyLoaderGroup;
+                CPropertyLoaderGroup propertyLoaderGroup = propertyLoaderGroups.Insert(importPropertyItem.GroupId, false) as CPropertyLoaderGroup;
 
                 AddPropertyLookupToGroup(importPropertyItem.InternalCategory, importPropertyItem.InternalSequenceName, importPropertyItem.InternalStepId,
                             importPropertyItem.InternalPropertyLookup, propertyLoaderGroup);
@@ -223,8 +222,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                         {
                             CPropertySourceGroup sourceGroup = mPropertySourceGroups[i] as CPropertySourceGroup;
 
-                            string importGroupId = sourceGroup.ID;
-                            CPropertyLoaderGroup propertyLoaderGroup = propertyLoaderGroups.Insert(importGroupId, false) as CPropertyLoaderGroup;
+                            CPropertyLoaderGroup propertyLoaderGroup = propertyLoaderGroups.Insert(sourceGroup.ID, false) as CPropertyLoaderGroup;
                             propertyLoaderGroup.Name = sourceGroup.Name;
                             propertyLoaderGroup.Description = sourceGroup.Description;
 
@@ -330,7 +328,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             for (int onExpression = 0; onExpression < numExpressions; onExpression++)
             {
                 string expression = selectedExpressions.GetValStringByOffset(onExpression, 0);
-                string propertyLookup = mPropertyLoaderContext.SequenceContext.AsPropertyObject().EvaluateEx(expression, 0x00000002).GetValString(string.Empty, 0x000301F8);
+                string propertyLookup = mPropertyLoaderContext.SequenceContext.AsPropertyObject().EvaluateEx(expression, (int)EvaluationOptions.DoNotAlterValues).GetValString(string.Empty, 0x000301F8);
                 AddPropertyLookupWithLocationToGroup(propertyLookup, propertyLoaderGroup, true);
             }
 
@@ -562,7 +560,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                         continue;
                     }
 
-                    SequenceLoader sequenceLoader = sequenceLoaders.Insert(propertyLoaderSequenceName, false) as SequenceLoader;
+                    SequenceLoader sequenceLoader = sequenceLoaders.Insert(propertyLoaderSequenceName, false);
 
                     if (propertyLoaderCategory == Category.Locals)
                     {
@@ -593,16 +591,16 @@ namespace NationalInstruments.TestStand.PropertyLoader
                         {
                             // Iterate over all the steps in the sequence to extract the step unique id.
                             Sequence tsSequence = sequenceLoader.Sequence;
-                            StepGroups[] stepTypes = new StepGroups[3] { StepGroups.StepGroup_Main, StepGroups.StepGroup_Setup, StepGroups.StepGroup_Cleanup };
+                            StepGroups[] stepGroups = new StepGroups[3] { StepGroups.StepGroup_Main, StepGroups.StepGroup_Setup, StepGroups.StepGroup_Cleanup };
 
                             string uniqueIdLookupString = mPropertyLoaderContext.Options.StepUniqueIdLookup;
                             
-                            for (int onStepType = 0; onStepType < stepTypes.Length; onStepType++)
+                            for (int onStepGroup = 0; onStepGroup < stepGroups.Length; onStepGroup++)
                             {
-                                int numSteps = tsSequence.GetNumSteps(stepTypes[onStepType]);
+                                int numSteps = tsSequence.GetNumSteps(stepGroups[onStepGroup]);
                                 for (int onStep = 0; onStep < numSteps; onStep++)
                                 {
-                                    Step step = tsSequence.GetStep(onStep, stepTypes[onStepType]);
+                                    Step step = tsSequence.GetStep(onStep, stepGroups[onStepGroup]);
 
                                     // Check whether the Step.Name or step.UniqueStepId or combination of both has been selected.
                                     string uniqueId = null;
@@ -778,8 +776,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                                             continue;
                                     }
 
-                                    List<string> subPropattributesLookups = GetAttributesSubPropertiesLookup(subPropVal, lookup + "." + subPropValName);
-                                    subPropertiesLookup.AddRange(subPropattributesLookups);
+                                    subPropertiesLookup.AddRange(GetAttributesSubPropertiesLookup(subPropVal, lookup + "." + subPropValName));
                                 }
                             }
                             break;
@@ -800,8 +797,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     }
                     
                     // Add the sub properties of Attributes as well.
-                    List<string> attributesSubPropertiesLookup = GetAttributesSubPropertiesLookup(propVal, lookup);
-                    subPropertiesLookup.AddRange(attributesSubPropertiesLookup);
+                    subPropertiesLookup.AddRange(GetAttributesSubPropertiesLookup(propVal, lookup));
                 }
             }
             
@@ -982,7 +978,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             else
             {
                 object objContext = "";
-                PropertyObject stepPropVal = (mPropertyLoaderContext.Engine as Engine).NewEditContext(step.AsPropertyObject(), Type.Missing, out objContext).AsPropertyObject();
+                PropertyObject stepPropVal = mPropertyLoaderContext.Engine.NewEditContext(step.AsPropertyObject(), Type.Missing, out objContext).AsPropertyObject();
                 stepUniqueId = stepPropVal.EvaluateEx(uniqueIdLookupString, 0).GetValString(string.Empty, 0x000301F8);
             }
 
