@@ -179,7 +179,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             int propertyLoaderObjectCount = propertyLoaderObjects.Count;
             var cLoaderObjects = propertyLoaderObjects as CLoaderObjects;
 
-            bool undo = (undoStackContext.PropertyObjectForUndo == mPropertyLoaderContext.SequenceContext.StationGlobals);
+            bool isStationGlobals = (undoStackContext.PropertyObjectForUndo == mPropertyLoaderContext.SequenceContext.StationGlobals);
 
             for (int propertyLoaderObjectIndex = 0; propertyLoaderObjectIndex < propertyLoaderObjectCount; propertyLoaderObjectIndex++)
             {
@@ -208,11 +208,11 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     }
                     string propObjLocation = destinationLocatorObject.GetLocation(mSequenceFilePropertyLoaderObjects.SequenceFile.AsPropertyObject());
 
-                    if ((undo && mPropertyLoaderContext.SequenceContext.StationGlobals.Parent != null) ||
+                    if ((isStationGlobals && mPropertyLoaderContext.SequenceContext.StationGlobals.Parent != null) ||
                         propObjLocation.StartsWith("Data.", StringComparison.OrdinalIgnoreCase))
                     {
                         TSAPI.UndoItemCreator undoItemCreator = null;
-                        if (undo)
+                        if (isStationGlobals)
                         {
                             undoItemCreator = mPropertyLoaderContext.Engine.NewUndoItemCreator(
                                 TSAPI.EditKinds.EditKindOperationState,
@@ -238,7 +238,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 
                         if (undoItemCreator.HaveEditsBeenMade)
                         {
-                            if (!undo)
+                            if (!isStationGlobals)
                             {
                                 mSequenceFilePropertyLoaderObjects.SequenceFile.IncChangeCount();
                             }
