@@ -13,7 +13,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 
         private CPropertyLoaderContext mPropertyLoaderContext;
         private CSequenceFileLoader mSequenceFilePropertyLoaderObjects;
-        private CPropertyLoaderGroup mCurrentPropertyloaderObjectGroup;
+        private CPropertyLoaderGroup mCurrentPropertyLoaderObjectGroup;
         private ExecutionHierarchyHelper mExecutionHierarchyHelper;
         private TSAPI.UndoStack mStationGlobalsUndoStack;
         private TSAPI.UndoStack mSequenceFileEditTimeUndoStack;
@@ -33,15 +33,15 @@ namespace NationalInstruments.TestStand.PropertyLoader
 
         internal void Update()
         {
-            int propertyloaderGroupCount = mSequenceFilePropertyLoaderObjects.PropertyLoaderGroups.Count;
-            for (int propertyLoaderGroupIndex = 0; propertyLoaderGroupIndex < propertyloaderGroupCount; propertyLoaderGroupIndex++)
+            int propertyLoaderGroupCount = mSequenceFilePropertyLoaderObjects.PropertyLoaderGroups.Count;
+            for (int propertyLoaderGroupIndex = 0; propertyLoaderGroupIndex < propertyLoaderGroupCount; propertyLoaderGroupIndex++)
             {
-                mCurrentPropertyloaderObjectGroup = mSequenceFilePropertyLoaderObjects.PropertyLoaderGroups[propertyLoaderGroupIndex] as CPropertyLoaderGroup;
+                mCurrentPropertyLoaderObjectGroup = mSequenceFilePropertyLoaderObjects.PropertyLoaderGroups[propertyLoaderGroupIndex] as CPropertyLoaderGroup;
 
                 //import file gloabls, station globals and seq file attributes
                 ImportGlobalsAndSequenceFileAttributes();
 
-                SequenceLoaders sequenceLoaders = mCurrentPropertyloaderObjectGroup.SequenceLoaders;
+                SequenceLoaders sequenceLoaders = mCurrentPropertyLoaderObjectGroup.SequenceLoaders;
 
                 int sequenceLoaderCount = sequenceLoaders.Count;
                 for (int sequenceLoaderIndex = 0; sequenceLoaderIndex < sequenceLoaderCount; sequenceLoaderIndex++)
@@ -154,12 +154,12 @@ namespace NationalInstruments.TestStand.PropertyLoader
         {
             //import function station globals
             var stationGlobals = new UndoStackContext(mPropertyLoaderContext.SequenceContext.StationGlobals, mStationGlobalsUndoStack);
-            LoaderObjects stationGlobalLoaders = mCurrentPropertyloaderObjectGroup.StationGlobalLoaders;
+            LoaderObjects stationGlobalLoaders = mCurrentPropertyLoaderObjectGroup.StationGlobalLoaders;
             ImportPropertyLoaderObjects(stationGlobalLoaders, mPropertyLoaderContext.SequenceContext.StationGlobals, stationGlobals);
 
             //import files globals
             var fileGlobals = new UndoStackContext(mSequenceFilePropertyLoaderObjects.SequenceFile.FileGlobalsDefaultValues, mSequenceFileEditTimeUndoStack);
-            LoaderObjects fileGlobalLoaders = mCurrentPropertyloaderObjectGroup.FileGlobalLoaders;
+            LoaderObjects fileGlobalLoaders = mCurrentPropertyLoaderObjectGroup.FileGlobalLoaders;
             TSAPI.PropertyObject currentFileGlobals = mPropertyLoaderContext.ExecutionHierarchyHelper.GetFileGlobals(mSequenceFilePropertyLoaderObjects.SequenceFile.Path);
             if (currentFileGlobals == null)
             {
@@ -170,7 +170,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             //import seq file attributes
             TSAPI.PropertyObject seqFileAttributes = mSequenceFilePropertyLoaderObjects.SequenceFile.AsPropertyObject().GetPropertyObject("Data", 0).Attributes;
             var fileAttribs = new UndoStackContext(seqFileAttributes, mSequenceFileEditTimeUndoStack);
-            LoaderObjects fileAttribLoaders = mCurrentPropertyloaderObjectGroup.SequenceFileAttributeLoaders;
+            LoaderObjects fileAttribLoaders = mCurrentPropertyLoaderObjectGroup.SequenceFileAttributeLoaders;
             ImportPropertyLoaderObjects(fileAttribLoaders, seqFileAttributes, fileAttribs);
         }
 
