@@ -160,19 +160,19 @@ namespace NationalInstruments.TestStand.PropertyLoader
 				element.Name = results.SequenceFilePath;
 				
 				int totalLoadedValues = results.ResultCollection.Count;
-				PropertyObject propertyPropertyArray = element.GetPropertyObject("ListOfUpdatedProperties", 0);
+				PropertyObject updatedPropertiesArray = element.GetPropertyObject("ListOfUpdatedProperties", 0);
 				if (mLogDataInResult == LogDataInResult.SourceInformationOnly)
 				{
 					//Removing the property if the user doesn't want to log other details about the Results.
-					propertyPropertyArray.SetFlags("", 0, 2048);
+					updatedPropertiesArray.SetFlags("", 0, 2048);
 
 				}
 				else
 				{
-    				propertyPropertyArray.SetNumElements(totalLoadedValues, 0);
+    				updatedPropertiesArray.SetNumElements(totalLoadedValues, 0);
 					for (int j = 0; j < totalLoadedValues; j++)
 					{
-					   PropertyObject propertyValue = propertyPropertyArray.GetPropertyObjectByOffset(j, 0);
+					   PropertyObject propertyValue = updatedPropertiesArray.GetPropertyObjectByOffset(j, 0);
                        Results.Result result = ((Collection<Results.Result>)results.ResultCollection)[j];
 					   propertyValue.SetValString("PropertyLookup", 1, result.Lookup);					   
 					   if (result.NewPropertyObject == null)
