@@ -76,7 +76,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 		String sequenceFilePath = sequenceFileLoader.SequenceFile.Path;
 		if (String.IsNullOrEmpty(sequenceFilePath))
 		{
-		    PropertyObjectFile pObjectFile = sequenceFileLoader.SequenceFile.AsPropertyObjectFile() as PropertyObjectFile;
+		    PropertyObjectFile pObjectFile = sequenceFileLoader.SequenceFile.AsPropertyObjectFile();
 		    sequenceFilePath = pObjectFile.DisplayName;
 		}
 
@@ -89,7 +89,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 			
 			for(int i = 0; i < sequenceFileLoader.PropertyLoaderGroups.Count; i++)
 			{
-				PropertyLoaderGroup propertyLoaderGroup = (PropertyLoaderGroup)sequenceFileLoader.PropertyLoaderGroups[i];
+				PropertyLoaderGroup propertyLoaderGroup = sequenceFileLoader.PropertyLoaderGroups[i];
 
 				String lookupPrefix = "StationGlobals";
 				//Add Station globals.
@@ -103,7 +103,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 				for(int j = 0; j < propertyLoaderGroup.SequenceLoaders.Count; j++)
 				{
 					//Add sequence result.
-					SequenceLoader sequenceLoader = (SequenceLoader)propertyLoaderGroup.SequenceLoaders[j];
+					SequenceLoader sequenceLoader = propertyLoaderGroup.SequenceLoaders[j];
 					String sequenceName = sequenceLoader.Sequence.Name;
 					String sequenceLookup = "Sequence['" + sequenceName + "']";
 					lookupPrefix = sequenceLookup  + ".Locals";
@@ -115,7 +115,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 					//adding the property loader for the steps in the sequence.
 					for(int k = 0; k < sequenceLoader.StepLoaders.Count; k++)
 					{
-						StepLoader stepLoader = (StepLoader)sequenceLoader.StepLoaders[k];
+						StepLoader stepLoader = sequenceLoader.StepLoaders[k];
 						Step step = stepLoader.Step;
 						String stepName = step.Name;
 						String group = "";
@@ -173,7 +173,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 					for (int j = 0; j < totalLoadedValues; j++)
 					{
 					   PropertyObject propertyValue = updatedPropertiesArray.GetPropertyObjectByOffset(j, 0);
-                       Results.Result result = ((Collection<Results.Result>)results.ResultCollection)[j];
+                       Results.Result result = results.ResultCollection[j];
 					   propertyValue.SetValString("PropertyLookup", 1, result.Lookup);					   
 					   if (result.NewPropertyObject == null)
 					   {
@@ -228,7 +228,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 					existingResults.Sources.AddRange(results.Sources);
 					for(int i = 0; i < results.ResultCollection.Count; i++)
 					{
-                        Results.Result result = ((Collection<Results.Result>)results.ResultCollection)[i];
+                        Results.Result result = results.ResultCollection[i];
 						Results.Result existingResult = null;
 						if(existingResults.ResultCollection.Contains(result.Lookup))
 						{
