@@ -118,7 +118,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             {
                 API.Engine engine = null;
                 if (SequenceContext !=
-                    null) { engine = (API.Engine) SequenceContext.Engine; }
+                    null) { engine = SequenceContext.Engine; }
                 return engine;
             }
         }
@@ -158,7 +158,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             {
                 API.Execution execution = null;
                 if (SequenceContext !=
-                    null) { execution = (API.Execution)SequenceContext.Execution; }
+                    null) { execution = SequenceContext.Execution; }
                 return execution;
             }
         }

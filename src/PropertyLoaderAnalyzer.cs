@@ -56,7 +56,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 			for (int sourceIndex = 0; sourceIndex < numSources; sourceIndex++)
 			{
 				API.PropertyObject propertyLoaderSourceObject = propertyLoaderSources.GetPropertyObjectByOffset(sourceIndex, 0);		
-				API.EvaluationTypes validValueTypes = ((TestStand.Interop.API.Engine)mAnalysisContext.Engine).NewEvaluationTypes(4);
+				API.EvaluationTypes validValueTypes = mAnalysisContext.Engine.NewEvaluationTypes(4);
 				if(!propertyLoaderSourceObject.GetValBoolean("Options.CommonOptions.SequenceFile.UseCurrentFile", 0))
 				{
 					API.PropertyObject sequenceFilePathObject = propertyLoaderSourceObject.GetPropertyObject("Options.CommonOptions.SequenceFile.SequenceFilePath", 0);
