@@ -353,12 +353,12 @@ namespace NationalInstruments.TestStand.PropertyLoader
                                 using (SequenceFileLoadHelper sourceSequenceFileLoadHelper = new SequenceFileLoadHelper(sequenceFilePathName, mAnalysisContext.EditContext, null, false, Operation.ValidateImport))
                                 {
                                     API.SequenceFile sourceSequenceFile = sourceSequenceFileLoadHelper.SequenceFile;
-                                    CImportOptions ImportOptions = GetImportOptions(propertyLoaderSourceObject);
-                                    CPropertyLoaderContext context = GetPropertyLoaderContext(propertyLoaderSourceObject, sourceSequenceFile, ImportOptions);
+                                    CImportOptions importOptions = GetImportOptions(propertyLoaderSourceObject);
+                                    CPropertyLoaderContext context = GetPropertyLoaderContext(propertyLoaderSourceObject, sourceSequenceFile, importOptions);
                                     CSequenceFileLoader sequenceFileLoader = GetSequenceFileLoader(propertyLoaderSourceObject, context, plugin);
                                     try
                                     {
-                                        plugin.ValidateImport(context, sequenceFileLoader, ImportOptions, ImportOptions.PluginSpecificOptions);
+                                        plugin.ValidateImport(context, sequenceFileLoader, importOptions, importOptions.PluginSpecificOptions);
                                     }
                                     catch (Exception e)
                                     {
