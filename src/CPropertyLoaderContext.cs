@@ -48,7 +48,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             if (!String.IsNullOrEmpty(sourceLocation))
             {
                 SourceLocation = sequenceContext.AsPropertyObject().EvaluateEx(sourceLocation,
-                    2).GetValString(String.Empty,
+                    (int)API.EvaluationOptions.DoNotAlterValues).GetValString(String.Empty,
                     128);
             }
 
@@ -56,7 +56,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             if (!String.IsNullOrEmpty(aliasLocation))
             {
                 API.PropertyObject aliasProp = sequenceContext.AsPropertyObject().EvaluateEx(aliasLocation,
-                    2);
+                    (int)API.EvaluationOptions.DoNotAlterValues);
                 AliasLocation = aliasProp.GetValString(String.Empty,
                     128);
             }

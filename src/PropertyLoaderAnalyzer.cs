@@ -77,7 +77,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 				string aliasLocation = aliasLocationObject.GetValString(null, 0);
 				if (!string.IsNullOrEmpty(aliasLocation))
 				{
-					ValidateExpression(aliasLocationObject, validValueTypes, 0, 2);
+					ValidateExpression(aliasLocationObject, validValueTypes, 0, (int)API.EvaluationOptions.DoNotAlterValues);
 				}
 			}
 		}
@@ -276,7 +276,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     string sequenceName = propertyLoaderSourceObject.GetValString("Options.CommonOptions.SequenceFile.Sequence", 0);
                     if (!string.IsNullOrEmpty(sequenceName))
                     {
-                    sequenceName = mAnalysisContext.EditContext.AsPropertyObject().EvaluateEx(sequenceName, 2).GetValString(null, 197112);
+                    sequenceName = mAnalysisContext.EditContext.AsPropertyObject().EvaluateEx(sequenceName, (int)API.EvaluationOptions.DoNotAlterValues).GetValString(null, 197112);
                     if (!MiscUtil.StringEqualsIgnoreCase(sequenceName, "<CurrentSequence>")
                         && !MiscUtil.StringEqualsIgnoreCase(sequenceName, "<Current Sequence>")
                         && !MiscUtil.StringEqualsIgnoreCase(sequenceName, "<AllSequences>")
@@ -290,7 +290,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 						}
 						if(!string.IsNullOrEmpty(sequenceFilePathName))
 						{
-							sequenceFilePathName = mAnalysisContext.EditContext.AsPropertyObject().EvaluateEx(sequenceFilePathName, 2).GetValString(null, 197112);
+							sequenceFilePathName = mAnalysisContext.EditContext.AsPropertyObject().EvaluateEx(sequenceFilePathName, (int)API.EvaluationOptions.DoNotAlterValues).GetValString(null, 197112);
 							using (SequenceFileLoadHelper sourceSequenceFileLoadHelper = new SequenceFileLoadHelper(sequenceFilePathName, mAnalysisContext.EditContext, null,false, Operation.ValidateImport))
 							{
 								API.SequenceFile sourceSequenceFile = sourceSequenceFileLoadHelper.SequenceFile;
@@ -348,7 +348,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                             }
                             if (!string.IsNullOrEmpty(sequenceFilePathName))
                             {
-                                sequenceFilePathName = mAnalysisContext.EditContext.AsPropertyObject().EvaluateEx(sequenceFilePathName, 2).GetValString(null, 197112);
+                                sequenceFilePathName = mAnalysisContext.EditContext.AsPropertyObject().EvaluateEx(sequenceFilePathName, (int)API.EvaluationOptions.DoNotAlterValues).GetValString(null, 197112);
 
                                 using (SequenceFileLoadHelper sourceSequenceFileLoadHelper = new SequenceFileLoadHelper(sequenceFilePathName, mAnalysisContext.EditContext, null, false, Operation.ValidateImport))
                                 {
@@ -433,7 +433,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             string sequenceNameExpression = propertyLoaderSourceObject.GetValString("Options.CommonOptions.SequenceFile.Sequence", 0);
             if(!string.IsNullOrEmpty(sequenceNameExpression))
             {
-                sequenceName = mAnalysisContext.EditContext.AsPropertyObject().EvaluateEx(sequenceNameExpression, 2).GetValString(null, 197112);
+                sequenceName = mAnalysisContext.EditContext.AsPropertyObject().EvaluateEx(sequenceNameExpression, (int)API.EvaluationOptions.DoNotAlterValues).GetValString(null, 197112);
             }
             return sequenceName;
         }
