@@ -174,11 +174,11 @@ namespace NationalInstruments.TestStand.PropertyLoader
 					{
 					   PropertyObject propertyValue = updatedPropertiesArray.GetPropertyObjectByOffset(j, 0);
                        Results.Result result = results.ResultCollection[j];
-					   propertyValue.SetValString("PropertyLookup", 1, result.Lookup);					   
+					   propertyValue.SetValString("PropertyLookup", (int)PropertyOptions.PropOption_InsertIfMissing, result.Lookup);					   
 					   if (result.NewPropertyObject == null)
 					   {
-						   propertyValue.SetValString("OldValue", 1, result.OldValue);
-						   propertyValue.SetValString("NewValue", 1, result.NewValue);
+						   propertyValue.SetValString("OldValue", (int)PropertyOptions.PropOption_InsertIfMissing, result.OldValue);
+						   propertyValue.SetValString("NewValue", (int)PropertyOptions.PropOption_InsertIfMissing, result.NewValue);
 					   }
 					   else
 					   {

@@ -306,7 +306,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     // Create empty and insert before so that children can be created
                     destinationObject = sourceObject.Clone("", 0);
                     destinationParentObject.InsertSubProperty(subPropertyName,
-                        1,
+                        (int)TSAPI.PropertyOptions.PropOption_InsertIfMissing,
                         0, destinationObject);
                 }
                 else if (action == PropertyNotPresentInDestination.Error)
