@@ -115,7 +115,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
         internal const string EnabledLookup = "Enabled";
 
         //Lookup for ImportAllData
-        internal const string ImportAllDataFromSourceLoookup = "Options.CommonOptions.ImportAllDataInSource";
+        internal const string ImportAllDataFromSourceLookup = "Options.CommonOptions.ImportAllDataInSource";
 
         //Lookup for PropertyLoaderGroups
         internal const string PropertyLoaderGroupsLookup = "Options.CommonOptions.SequenceFile.PropertyLoaderGroups";
