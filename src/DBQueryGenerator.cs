@@ -15,8 +15,8 @@ namespace NationalInstruments.TestStand.PropertyLoader
 
         #region Constants
         private DatabaseConnection mDatabaseConnection;
-        internal const char EncapsulateAcessSQLServerStart  = '[';
-        internal const char EncapsulateAcessSQLServerEnd    = ']';
+        internal const char EncapsulateAccessSQLServerStart = '[';
+        internal const char EncapsulateAccessSQLServerEnd   = ']';
         internal const char EncapsulateMySQL                = '`';
         internal const char EncapsulateOracleSybase         = '\"';
         internal const char EncapsulateEscapeCharacter = '\\';
@@ -76,10 +76,10 @@ namespace NationalInstruments.TestStand.PropertyLoader
             return SQLStatement;
         }
 
-        private string CreateColumnTypeDefinition(int columIndex)
+        private string CreateColumnTypeDefinition(int columnIndex)
         {
-            String columnType = GetDataType(columIndex);
-            if (columIndex == 0)
+            String columnType = GetDataType(columnIndex);
+            if (columnIndex == 0)
             {
                 columnType += " NOT NULL PRIMARY KEY";
             }
@@ -132,7 +132,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             {
                 case DBMSTypes.DBMSTypes_Access:
                 case DBMSTypes.DBMSTypes_SQLServer:
-                    encapsulatedString = EncapsulateAcessSQLServerStart + EscapeName(columnName, EncapsulateAcessSQLServerEnd) + EncapsulateAcessSQLServerEnd;
+                    encapsulatedString = EncapsulateAccessSQLServerStart + EscapeName(columnName, EncapsulateAccessSQLServerEnd) + EncapsulateAccessSQLServerEnd;
                     break;
 
                 case DBMSTypes.DBMSTypes_MySQL:
@@ -167,7 +167,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 				{
 					case DBMSTypes.DBMSTypes_Access:
 					case DBMSTypes.DBMSTypes_SQLServer:
-						return EncapsulateAcessSQLServerStart.ToString();
+						return EncapsulateAccessSQLServerStart.ToString();
 					case DBMSTypes.DBMSTypes_Oracle:
 					case DBMSTypes.DBMSTypes_Sybase:
 						return EncapsulateOracleSybase.ToString();
@@ -187,7 +187,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 				{
 					case DBMSTypes.DBMSTypes_Access:
 					case DBMSTypes.DBMSTypes_SQLServer:
-						return EncapsulateAcessSQLServerEnd.ToString();
+						return EncapsulateAccessSQLServerEnd.ToString();
 					case DBMSTypes.DBMSTypes_Oracle:
 					case DBMSTypes.DBMSTypes_Sybase:
 						return EncapsulateOracleSybase.ToString();
