@@ -74,7 +74,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     CreateAliasDictionary(aliasTable);
 
                     //Add all the alias items inside the table
-                    for (int aliasItemIndex = aliasList.AliasItems.Count, i = 0; i < aliasItemIndex; i++)
+                    for (int aliasItemCount = aliasList.AliasItems.Count, i = 0; i < aliasItemCount; i++)
                     {
                         UpdateAliasTable(aliasList.AliasItems[i], aliasTable);
                     }
@@ -107,7 +107,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 
                         using (DataTable aliasTable = dbDataProcessor.GetAliasDataTable(aliasTableName))
                         {
-                            for (int aliasItemIndex = aliasTable.Rows.Count, i = 0; i < aliasItemIndex; i++)
+                            for (int aliasItemCount = aliasTable.Rows.Count, i = 0; i < aliasItemCount; i++)
                             {
                                 aliasName = aliasTable.Rows[i][(int)Constants.AliasTableColumns.AliasName].ToString();
                                 propertyName = aliasTable.Rows[i][(int)Constants.AliasTableColumns.AliasLocation].ToString();
@@ -243,7 +243,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             }
             else
             {
-                for (int rowIndex = foundRows.Length, i = 0; i < rowIndex && !columnStatus; i++)
+                for (int rowCount = foundRows.Length, i = 0; i < rowCount && !columnStatus; i++)
                 {
                     DataRow row = foundRows[i];
                     string checkType = row.ItemArray[dataTypeColIndex].ToString();
@@ -339,18 +339,18 @@ namespace NationalInstruments.TestStand.PropertyLoader
             if (rowIndex >= 0)
             {
                 //Change the parameters with the line data
-                for (int columnValues = 0; columnValues < row.Length; columnValues++)
+                for (int columnIndex = 0; columnIndex < row.Length; columnIndex++)
                 {
-                    aliasTable.Rows[rowIndex][columnValues] = row[columnValues];
+                    aliasTable.Rows[rowIndex][columnIndex] = row[columnIndex];
                 }
             }
             else
             {
                 //Add new row with values
                 DataRow newRow = aliasTable.NewRow();
-                for (int columnValues = 0; columnValues < row.Length; columnValues++)
+                for (int columnIndex = 0; columnIndex < row.Length; columnIndex++)
                 {
-                    newRow[columnValues] = row[columnValues];
+                    newRow[columnIndex] = row[columnIndex];
                 }
                 aliasTable.Rows.Add(newRow);
             }
