@@ -377,12 +377,12 @@ namespace NationalInstruments.TestStand.PropertyLoader
                         i);
                 }
 
-                string aliasLocation = aliasTable.Rows[i][(int)Constants.AliasTableColumns.AliasLocation].ToString();
+                string propertyLookup = aliasTable.Rows[i][(int)Constants.AliasTableColumns.AliasLocation].ToString();
 
-                if (!mPropertyLookupDictionary.ContainsKey(aliasLocation.ToLower(CultureInfo.CurrentCulture)))
+                if (!mPropertyLookupDictionary.ContainsKey(propertyLookup.ToLower(CultureInfo.CurrentCulture)))
                 {
                     mPropertyLookupDictionary.Add(
-                        aliasLocation.ToLower(CultureInfo.CurrentCulture),
+                        propertyLookup.ToLower(CultureInfo.CurrentCulture),
                         i);
                 }
             }
