@@ -103,11 +103,11 @@ namespace NationalInstruments.TestStand.PropertyLoader.AldeLor
         //Returns the data
         internal DataTable GetData()
         {
-            DataTable schemaTable = new DataTable();
-            schemaTable.Locale = CultureInfo.InvariantCulture;
+            DataTable dataTable = new DataTable();
+            dataTable.Locale = CultureInfo.InvariantCulture;
             try
             {
-                mDataAdapter.Fill(schemaTable);
+                mDataAdapter.Fill(dataTable);
             }
             catch (DbException e)
             {
@@ -121,7 +121,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.AldeLor
                 string errStr = ErrorString.GetErrorDescription(mDatabaseConnection.Engine, "ERROR_MSG", e.Message);
                 throw new ArgumentException(errMsg + errStr);
             }
-            return schemaTable;
+            return dataTable;
         }
 
 
