@@ -160,12 +160,12 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     int numGroup = sourceGroups.Count;
                     for (int i = 0; i < numGroup; ++i)
                     {
-                        PropertyLoaderUI.PropertySourceGroupInSouce groupInSouce
+                        PropertyLoaderUI.PropertySourceGroupInSouce groupInSource
                             = new NationalInstruments.TestStand.PropertyLoaderUI.PropertySourceGroupInSouce();
-                        groupInSouce.Name = (sourceGroups[i] as CPropertySourceGroup).Name;
-                        groupInSouce.ID = (sourceGroups[i] as CPropertySourceGroup).ID;
-                        groupInSouce.Description = (sourceGroups[i] as CPropertySourceGroup).Description;
-                        propertySourceGroupsInSource.Add(groupInSouce);
+                        groupInSource.Name = (sourceGroups[i] as CPropertySourceGroup).Name;
+                        groupInSource.ID = (sourceGroups[i] as CPropertySourceGroup).ID;
+                        groupInSource.Description = (sourceGroups[i] as CPropertySourceGroup).Description;
+                        propertySourceGroupsInSource.Add(groupInSource);
                     }
                 }
             }
