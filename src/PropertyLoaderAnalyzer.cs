@@ -407,8 +407,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             COverrideOptions overrideOptions = new COverrideOptions();
             plugin.GetOverrideOption(propertyLoaderContext, overrideOptions);
             IntermediateStructureCreator intermediateStructureCreator = new IntermediateStructureCreator(targetSequenceSettings, propertyLoaderContext, plugin, allPropertyItems, propSourceGroups, targetSequenceName, propertyLoaderContext.TargetSequenceFile, overrideOptions.SupportsImportAllData);
-            CSequenceFileLoader sequenceFileLoader = intermediateStructureCreator.IntermediateStructure;
-            return sequenceFileLoader;
+            return intermediateStructureCreator.IntermediateStructure;
         }
 
         /// <summary>
@@ -419,9 +418,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             API.PropertyObject toolOptions = propertyLoaderSourceObject.GetPropertyObject("Options.CommonOptions", 0);
             API.PropertyObject pluginSpecificOptions = propertyLoaderSourceObject.GetPropertyObject("Options.PluginSpecific", 0);
             string sequenceName = GetTargetSequenceName(propertyLoaderSourceObject);
-            CImportOptions options = new CImportOptions(toolOptions, pluginSpecificOptions, sequenceName);
-
-            return options;
+            return new CImportOptions(toolOptions, pluginSpecificOptions, sequenceName);
         }
 
         /// <summary>

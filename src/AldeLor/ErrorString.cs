@@ -21,8 +21,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.AldeLor
 		/// <returns>The error description or the key</returns>
 		public static string GetErrorDescription(Engine engine, string key, params object[] args)
 		{
-			string errorDescription = RStringFormat(engine, "PL_PLUGIN", key, args);
-			return errorDescription;			
+			return RStringFormat(engine, "PL_PLUGIN", key, args);
 		}
 
 		/// <summary>
