@@ -48,7 +48,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             if (!String.IsNullOrEmpty(sourceLocation))
             {
                 SourceLocation = sequenceContext.AsPropertyObject().EvaluateEx(sourceLocation,
-                    2).GetValString(String.Empty,
+                    (int)API.EvaluationOptions.DoNotAlterValues).GetValString(String.Empty,
                     128);
             }
 
@@ -56,7 +56,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             if (!String.IsNullOrEmpty(aliasLocation))
             {
                 API.PropertyObject aliasProp = sequenceContext.AsPropertyObject().EvaluateEx(aliasLocation,
-                    2);
+                    (int)API.EvaluationOptions.DoNotAlterValues);
                 AliasLocation = aliasProp.GetValString(String.Empty,
                     128);
             }
@@ -118,7 +118,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             {
                 API.Engine engine = null;
                 if (SequenceContext !=
-                    null) { engine = (API.Engine) SequenceContext.Engine; }
+                    null) { engine = SequenceContext.Engine; }
                 return engine;
             }
         }
@@ -158,7 +158,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             {
                 API.Execution execution = null;
                 if (SequenceContext !=
-                    null) { execution = (API.Execution)SequenceContext.Execution; }
+                    null) { execution = SequenceContext.Execution; }
                 return execution;
             }
         }

@@ -56,7 +56,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 			for (int sourceIndex = 0; sourceIndex < numSources; sourceIndex++)
 			{
 				API.PropertyObject propertyLoaderSourceObject = propertyLoaderSources.GetPropertyObjectByOffset(sourceIndex, 0);		
-				API.EvaluationTypes validValueTypes = ((TestStand.Interop.API.Engine)mAnalysisContext.Engine).NewEvaluationTypes(4);
+				API.EvaluationTypes validValueTypes = mAnalysisContext.Engine.NewEvaluationTypes(4);
 				if(!propertyLoaderSourceObject.GetValBoolean("Options.CommonOptions.SequenceFile.UseCurrentFile", 0))
 				{
 					API.PropertyObject sequenceFilePathObject = propertyLoaderSourceObject.GetPropertyObject("Options.CommonOptions.SequenceFile.SequenceFilePath", 0);
@@ -77,7 +77,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 				string aliasLocation = aliasLocationObject.GetValString(null, 0);
 				if (!string.IsNullOrEmpty(aliasLocation))
 				{
-					ValidateExpression(aliasLocationObject, validValueTypes, 0, 2);
+					ValidateExpression(aliasLocationObject, validValueTypes, 0, (int)API.EvaluationOptions.DoNotAlterValues);
 				}
 			}
 		}
@@ -276,7 +276,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     string sequenceName = propertyLoaderSourceObject.GetValString("Options.CommonOptions.SequenceFile.Sequence", 0);
                     if (!string.IsNullOrEmpty(sequenceName))
                     {
-                    sequenceName = mAnalysisContext.EditContext.AsPropertyObject().EvaluateEx(sequenceName, 2).GetValString(null, 197112);
+                    sequenceName = mAnalysisContext.EditContext.AsPropertyObject().EvaluateEx(sequenceName, (int)API.EvaluationOptions.DoNotAlterValues).GetValString(null, 197112);
                     if (!MiscUtil.StringEqualsIgnoreCase(sequenceName, "<CurrentSequence>")
                         && !MiscUtil.StringEqualsIgnoreCase(sequenceName, "<Current Sequence>")
                         && !MiscUtil.StringEqualsIgnoreCase(sequenceName, "<AllSequences>")
@@ -290,7 +290,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 						}
 						if(!string.IsNullOrEmpty(sequenceFilePathName))
 						{
-							sequenceFilePathName = mAnalysisContext.EditContext.AsPropertyObject().EvaluateEx(sequenceFilePathName, 2).GetValString(null, 197112);
+							sequenceFilePathName = mAnalysisContext.EditContext.AsPropertyObject().EvaluateEx(sequenceFilePathName, (int)API.EvaluationOptions.DoNotAlterValues).GetValString(null, 197112);
 							using (SequenceFileLoadHelper sourceSequenceFileLoadHelper = new SequenceFileLoadHelper(sequenceFilePathName, mAnalysisContext.EditContext, null,false, Operation.ValidateImport))
 							{
 								API.SequenceFile sourceSequenceFile = sourceSequenceFileLoadHelper.SequenceFile;
@@ -348,17 +348,17 @@ namespace NationalInstruments.TestStand.PropertyLoader
                             }
                             if (!string.IsNullOrEmpty(sequenceFilePathName))
                             {
-                                sequenceFilePathName = mAnalysisContext.EditContext.AsPropertyObject().EvaluateEx(sequenceFilePathName, 2).GetValString(null, 197112);
+                                sequenceFilePathName = mAnalysisContext.EditContext.AsPropertyObject().EvaluateEx(sequenceFilePathName, (int)API.EvaluationOptions.DoNotAlterValues).GetValString(null, 197112);
 
                                 using (SequenceFileLoadHelper sourceSequenceFileLoadHelper = new SequenceFileLoadHelper(sequenceFilePathName, mAnalysisContext.EditContext, null, false, Operation.ValidateImport))
                                 {
                                     API.SequenceFile sourceSequenceFile = sourceSequenceFileLoadHelper.SequenceFile;
-                                    CImportOptions ImportOptions = GetImportOptions(propertyLoaderSourceObject);
-                                    CPropertyLoaderContext context = GetPropertyLoaderContext(propertyLoaderSourceObject, sourceSequenceFile, ImportOptions);
+                                    CImportOptions importOptions = GetImportOptions(propertyLoaderSourceObject);
+                                    CPropertyLoaderContext context = GetPropertyLoaderContext(propertyLoaderSourceObject, sourceSequenceFile, importOptions);
                                     CSequenceFileLoader sequenceFileLoader = GetSequenceFileLoader(propertyLoaderSourceObject, context, plugin);
                                     try
                                     {
-                                        plugin.ValidateImport(context, sequenceFileLoader, ImportOptions, ImportOptions.PluginSpecificOptions);
+                                        plugin.ValidateImport(context, sequenceFileLoader, importOptions, importOptions.PluginSpecificOptions);
                                     }
                                     catch (Exception e)
                                     {
@@ -407,8 +407,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             COverrideOptions overrideOptions = new COverrideOptions();
             plugin.GetOverrideOption(propertyLoaderContext, overrideOptions);
             IntermediateStructureCreator intermediateStructureCreator = new IntermediateStructureCreator(targetSequenceSettings, propertyLoaderContext, plugin, allPropertyItems, propSourceGroups, targetSequenceName, propertyLoaderContext.TargetSequenceFile, overrideOptions.SupportsImportAllData);
-            CSequenceFileLoader sequenceFileLoader = intermediateStructureCreator.IntermediateStructure;
-            return sequenceFileLoader;
+            return intermediateStructureCreator.IntermediateStructure;
         }
 
         /// <summary>
@@ -419,9 +418,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             API.PropertyObject toolOptions = propertyLoaderSourceObject.GetPropertyObject("Options.CommonOptions", 0);
             API.PropertyObject pluginSpecificOptions = propertyLoaderSourceObject.GetPropertyObject("Options.PluginSpecific", 0);
             string sequenceName = GetTargetSequenceName(propertyLoaderSourceObject);
-            CImportOptions options = new CImportOptions(toolOptions, pluginSpecificOptions, sequenceName);
-
-            return options;
+            return new CImportOptions(toolOptions, pluginSpecificOptions, sequenceName);
         }
 
         /// <summary>
@@ -433,7 +430,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
             string sequenceNameExpression = propertyLoaderSourceObject.GetValString("Options.CommonOptions.SequenceFile.Sequence", 0);
             if(!string.IsNullOrEmpty(sequenceNameExpression))
             {
-                sequenceName = mAnalysisContext.EditContext.AsPropertyObject().EvaluateEx(sequenceNameExpression, 2).GetValString(null, 197112);
+                sequenceName = mAnalysisContext.EditContext.AsPropertyObject().EvaluateEx(sequenceNameExpression, (int)API.EvaluationOptions.DoNotAlterValues).GetValString(null, 197112);
             }
             return sequenceName;
         }

@@ -76,7 +76,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 		String sequenceFilePath = sequenceFileLoader.SequenceFile.Path;
 		if (String.IsNullOrEmpty(sequenceFilePath))
 		{
-		    PropertyObjectFile pObjectFile = sequenceFileLoader.SequenceFile.AsPropertyObjectFile() as PropertyObjectFile;
+		    PropertyObjectFile pObjectFile = sequenceFileLoader.SequenceFile.AsPropertyObjectFile();
 		    sequenceFilePath = pObjectFile.DisplayName;
 		}
 
@@ -89,7 +89,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 			
 			for(int i = 0; i < sequenceFileLoader.PropertyLoaderGroups.Count; i++)
 			{
-				PropertyLoaderGroup propertyLoaderGroup = (PropertyLoaderGroup)sequenceFileLoader.PropertyLoaderGroups[i];
+				PropertyLoaderGroup propertyLoaderGroup = sequenceFileLoader.PropertyLoaderGroups[i];
 
 				String lookupPrefix = "StationGlobals";
 				//Add Station globals.
@@ -103,7 +103,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 				for(int j = 0; j < propertyLoaderGroup.SequenceLoaders.Count; j++)
 				{
 					//Add sequence result.
-					SequenceLoader sequenceLoader = (SequenceLoader)propertyLoaderGroup.SequenceLoaders[j];
+					SequenceLoader sequenceLoader = propertyLoaderGroup.SequenceLoaders[j];
 					String sequenceName = sequenceLoader.Sequence.Name;
 					String sequenceLookup = "Sequence['" + sequenceName + "']";
 					lookupPrefix = sequenceLookup  + ".Locals";
@@ -115,7 +115,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 					//adding the property loader for the steps in the sequence.
 					for(int k = 0; k < sequenceLoader.StepLoaders.Count; k++)
 					{
-						StepLoader stepLoader = (StepLoader)sequenceLoader.StepLoaders[k];
+						StepLoader stepLoader = sequenceLoader.StepLoaders[k];
 						Step step = stepLoader.Step;
 						String stepName = step.Name;
 						String group = "";
@@ -160,25 +160,25 @@ namespace NationalInstruments.TestStand.PropertyLoader
 				element.Name = results.SequenceFilePath;
 				
 				int totalLoadedValues = results.ResultCollection.Count;
-				PropertyObject propertyPropertyArray = element.GetPropertyObject("ListOfUpdatedProperties", 0);
+				PropertyObject updatedPropertiesArray = element.GetPropertyObject("ListOfUpdatedProperties", 0);
 				if (mLogDataInResult == LogDataInResult.SourceInformationOnly)
 				{
 					//Removing the property if the user doesn't want to log other details about the Results.
-					propertyPropertyArray.SetFlags("", 0, 2048);
+					updatedPropertiesArray.SetFlags("", 0, 2048);
 
 				}
 				else
 				{
-    				propertyPropertyArray.SetNumElements(totalLoadedValues, 0);
+    				updatedPropertiesArray.SetNumElements(totalLoadedValues, 0);
 					for (int j = 0; j < totalLoadedValues; j++)
 					{
-					   PropertyObject propertyValue = propertyPropertyArray.GetPropertyObjectByOffset(j, 0);
-                       Results.Result result = ((Collection<Results.Result>)results.ResultCollection)[j];
-					   propertyValue.SetValString("PropertyLookup", 1, result.Lookup);					   
+					   PropertyObject propertyValue = updatedPropertiesArray.GetPropertyObjectByOffset(j, 0);
+                       Results.Result result = results.ResultCollection[j];
+					   propertyValue.SetValString("PropertyLookup", (int)PropertyOptions.PropOption_InsertIfMissing, result.Lookup);					   
 					   if (result.NewPropertyObject == null)
 					   {
-						   propertyValue.SetValString("OldValue", 1, result.OldValue);
-						   propertyValue.SetValString("NewValue", 1, result.NewValue);
+						   propertyValue.SetValString("OldValue", (int)PropertyOptions.PropOption_InsertIfMissing, result.OldValue);
+						   propertyValue.SetValString("NewValue", (int)PropertyOptions.PropOption_InsertIfMissing, result.NewValue);
 					   }
 					   else
 					   {
@@ -228,7 +228,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 					existingResults.Sources.AddRange(results.Sources);
 					for(int i = 0; i < results.ResultCollection.Count; i++)
 					{
-                        Results.Result result = ((Collection<Results.Result>)results.ResultCollection)[i];
+                        Results.Result result = results.ResultCollection[i];
 						Results.Result existingResult = null;
 						if(existingResults.ResultCollection.Contains(result.Lookup))
 						{
