@@ -26,7 +26,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             if (mSettingsData.Exists(name, 0))
             {
                 propertyObj = mSettingsData.GetPropertyObject(name, 0);
-                if (IdentiferFromSetting.Length > 0 && IdentiferFromSetting == mIdentifier)
+                if (IdentifierFromSetting.Length > 0 && IdentifierFromSetting == mIdentifier)
                 {
 
                     return propertyObj;
@@ -51,7 +51,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             }
         }
 
-        internal string IdentiferFromSetting
+        internal string IdentifierFromSetting
         {
             get
             {
@@ -378,7 +378,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             }
         }
 
-        private static string GetSequenceFileIndentifier(SequenceFile selectedSequenceFile)
+        private static string GetSequenceFileIdentifier(SequenceFile selectedSequenceFile)
         {
             string identifier = string.Empty;
             string path = selectedSequenceFile.Path;
@@ -397,7 +397,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         public static void Initialize(Engine engine, SequenceFile seqFile)
         {
             string testStandAppDataPath = engine.GetTestStandPath(TestStandPaths.LocalAppData);
-            mInstance = new ImportExportToolSettingsFile(engine, testStandAppDataPath + ImportExportToolIniName, GetSequenceFileIndentifier(seqFile));
+            mInstance = new ImportExportToolSettingsFile(engine, testStandAppDataPath + ImportExportToolIniName, GetSequenceFileIdentifier(seqFile));
         }
 
         private ImportExportToolSettingsFile(Engine engine, string settingsFilePath, string identifier)
