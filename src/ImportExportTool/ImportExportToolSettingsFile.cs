@@ -470,12 +470,12 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
                     for (int i = 0; i < numItems; i++)
                     {
-                        PropertyObject onePab = settings.GetPropertyObjectByOffset(i, 0);
-                        string idString = onePab.GetValString("Identifier", 0);
+                        PropertyObject sequenceFileSettings = settings.GetPropertyObjectByOffset(i, 0);
+                        string idString = sequenceFileSettings.GetValString("Identifier", 0);
 
                         if (MiscUtil.StringEqualsIgnoreCase(idString, mIdentifier))
                         {
-                            this.mSettingsData = onePab;
+                            this.mSettingsData = sequenceFileSettings;
                             break;
                         }
                     }
@@ -517,8 +517,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
             for (int i = 0; i < numItems; i++)
             {
-                PropertyObject onePab = settings.GetPropertyObjectByOffset(i, 0);
-                string idString = onePab.GetValString("Identifier", 0);
+                PropertyObject sequenceFileSettings = settings.GetPropertyObjectByOffset(i, 0);
+                string idString = sequenceFileSettings.GetValString("Identifier", 0);
 
                 if (MiscUtil.StringEqualsIgnoreCase(idString, mIdentifier))
                 {
@@ -563,9 +563,9 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     mPropertyObjectFile.Data.DeleteSubProperty("Settings", 0);
                 }
 
-                PropertyObject newBoolOption = mEngine.NewPropertyObject(PropertyValueTypes.PropValType_Container, true, "", 0);
-                newBoolOption.Name = "Settings";
-                mPropertyObjectFile.Data.InsertSubProperty("", 0, 0, newBoolOption);
+                PropertyObject newSettings = mEngine.NewPropertyObject(PropertyValueTypes.PropValType_Container, true, "", 0);
+                newSettings.Name = "Settings";
+                mPropertyObjectFile.Data.InsertSubProperty("", 0, 0, newSettings);
             }
         }
 
