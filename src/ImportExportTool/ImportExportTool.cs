@@ -69,12 +69,12 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
             //create the propertySource
             bool propertySourceObjectPresentInSettingsFile = false;
-            PropertyObject propertySoucePropertiesImport = ImportExportToolSettingsFile.Instance.PropertySourceImportObject;
-            mImportPropertySource = new PropertySourceImport(mSequenceContext, propertySoucePropertiesImport);
-            if (propertySoucePropertiesImport != null) propertySourceObjectPresentInSettingsFile = true;
+            PropertyObject propertySourcePropertiesImport = ImportExportToolSettingsFile.Instance.PropertySourceImportObject;
+            mImportPropertySource = new PropertySourceImport(mSequenceContext, propertySourcePropertiesImport);
+            if (propertySourcePropertiesImport != null) propertySourceObjectPresentInSettingsFile = true;
 
-            PropertyObject propertySouceExportObject = ImportExportToolSettingsFile.Instance.PropertySourceExportObject;
-		    mExportPropertySource = new PropertySourceExport(engine, propertySouceExportObject);
+            PropertyObject propertySourceExportObject = ImportExportToolSettingsFile.Instance.PropertySourceExportObject;
+		    mExportPropertySource = new PropertySourceExport(engine, propertySourceExportObject);
 
             ImportTabControlInfo importInfo = CreateTabControlForImport(mImportPropertySource, mSplitContainer.Panel2);
 		    mImportTabs.Add(importInfo);
@@ -180,7 +180,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         /// <param name="e">event arguments</param>
         private void PluginChangedForImport(object source, PluginChangedEventArgs e)
         {
-            UpdateVisiblityOfPropertySelector(e.PluginId,Operation.Import, ImportSelectedIndex);
+            UpdateVisibilityOfPropertySelector(e.PluginId,Operation.Import, ImportSelectedIndex);
             mImportTabs[ImportSelectedIndex].PluginChangedAfterRefreshPropertySelector = true;
         }
 
@@ -191,7 +191,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         /// <param name="e">event arguments</param>
         private void PluginChangedForExport(object source, PluginChangedEventArgs e)
         {
-            UpdateVisiblityOfPropertySelector(e.PluginId, Operation.Export, 0);
+            UpdateVisibilityOfPropertySelector(e.PluginId, Operation.Export, 0);
             mExportTabs.PluginChangedAfterRefreshPropertySelector = true;
         }
 
@@ -199,7 +199,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         /// Updates the property selector visibility , based on whether the selected plugin , requires a property selector
         /// </summary>
         /// <param name="pluginId">plugin id</param>
-        private void UpdateVisiblityOfPropertySelector(string pluginId, Operation operation, int selectedIndex)
+        private void UpdateVisibilityOfPropertySelector(string pluginId, Operation operation, int selectedIndex)
         {
             //show property selector by default
             bool showPropertySelector = true; 
@@ -330,12 +330,12 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             mTreeView.Nodes.Add(importTreeNode);
             mImportTreeNode = importTreeNode;
 
-            TreeNode exportTreenode = new TreeNode();
-            exportTreenode.Name = Export;
-            exportTreenode.Text = Export;
-            exportTreenode.Checked = false;
-            mTreeView.Nodes.Add(exportTreenode);
-            mExportTreeNode = exportTreenode;
+            TreeNode exportTreeNode = new TreeNode();
+            exportTreeNode.Name = Export;
+            exportTreeNode.Text = Export;
+            exportTreeNode.Checked = false;
+            mTreeView.Nodes.Add(exportTreeNode);
+            mExportTreeNode = exportTreeNode;
 
             mTreeView.AfterSelect += mTreeView_AfterSelect;
             mTreeView.SelectedNode = importTreeNode;
@@ -376,7 +376,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     }
                 }
 
-                UpdateVisiblityOfPropertySelector(mExportPropertySource.PluginId,Operation.Export,0);
+                UpdateVisibilityOfPropertySelector(mExportPropertySource.PluginId,Operation.Export,0);
             }
             else if (operation == Operation.Import)
             {
@@ -403,7 +403,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     mImportTabs[selectedIndex].PropertySelector.SplitterSize = ImportExportToolLayoutData.PropertySelectorSplitterSize;
                     mImportTabs[selectedIndex].PropertySelector.SplitterDistance = ImportExportToolLayoutData.PropertySelectorSplitterDistance;
                     mImportTabs[selectedIndex].OptionsUserControl.OptionsPanel.KeyColumnWidth = ImportExportToolLayoutData.OptionsUserControlKeyColumnWidth;
-                    mImportTabs[selectedIndex].OptionsUserControl.OptionsPanel.ValueColumnWidth = ImportExportToolLayoutData.OtionsUserControlValueColumnWidth;
+                    mImportTabs[selectedIndex].OptionsUserControl.OptionsPanel.ValueColumnWidth = ImportExportToolLayoutData.OptionsUserControlValueColumnWidth;
                     mImportTabs[selectedIndex].OptionsUserControl.SplitterSize = ImportExportToolLayoutData.OptionsUserControlSplitterSize;
                     mImportTabs[selectedIndex].OptionsUserControl.SplitterDistance = ImportExportToolLayoutData.OptionsUserControlSplitterDistance;
                     mImportTabs[selectedIndex].OptionsUserControl.OptionPanelSize = ImportExportToolLayoutData.OptionsUserControlOptionPanelSize;
@@ -437,7 +437,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         mImportTabs[i].OptionsUserControl.OptionsPanel.RemoveStaticEventHandler();
                     }
                 }    
-                UpdateVisiblityOfPropertySelector(mImportPropertySource.PluginId, Operation.Import, selectedIndex);
+                UpdateVisibilityOfPropertySelector(mImportPropertySource.PluginId, Operation.Import, selectedIndex);
             }
         }
 
@@ -448,7 +448,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 ImportExportToolLayoutData.PropertySelectorSplitterSize = mCurrentImportTabInfo.PropertySelector.SplitterSize;
                 ImportExportToolLayoutData.PropertySelectorSplitterDistance = mCurrentImportTabInfo.PropertySelector.SplitterDistance;
                 ImportExportToolLayoutData.OptionsUserControlKeyColumnWidth = mCurrentImportTabInfo.OptionsUserControl.OptionsPanel.KeyColumnWidth;
-                ImportExportToolLayoutData.OtionsUserControlValueColumnWidth = mCurrentImportTabInfo.OptionsUserControl.OptionsPanel.ValueColumnWidth;
+                ImportExportToolLayoutData.OptionsUserControlValueColumnWidth = mCurrentImportTabInfo.OptionsUserControl.OptionsPanel.ValueColumnWidth;
                 ImportExportToolLayoutData.OptionsUserControlSplitterSize = mCurrentImportTabInfo.OptionsUserControl.SplitterSize;
                 ImportExportToolLayoutData.OptionsUserControlSplitterDistance = mCurrentImportTabInfo.OptionsUserControl.SplitterDistance;
                 ImportExportToolLayoutData.OptionsUserControlOptionPanelSize = mCurrentImportTabInfo.OptionsUserControl.OptionPanelSize;
@@ -461,7 +461,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             internal static Size PropertySelectorSplitterSize = new Size(855, 474);
             internal static int PropertySelectorSplitterDistance = 235;
             internal static int OptionsUserControlKeyColumnWidth = 265;
-            internal static int OtionsUserControlValueColumnWidth = 470;
+            internal static int OptionsUserControlValueColumnWidth = 470;
             internal static Size OptionsUserControlSplitterSize = new Size(743, 490);
             internal static int OptionsUserControlSplitterDistance = 260;
             internal static Size OptionsUserControlOptionPanelSize = new Size(675, 258);
@@ -931,7 +931,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             UpdateButtonStatus(); //updating the add, remove, moveup, movedown button visibility status
 
             // Update the visibility of the Property Selector tab based on the operation.
-            UpdateVisiblityOfPropertySelector(mExportPropertySource.PluginId, Operation.Export, 0);
+            UpdateVisibilityOfPropertySelector(mExportPropertySource.PluginId, Operation.Export, 0);
 
             mImportExportButton.Text = mSequenceContext.Engine.RString(ImportExportToolSectionName, "EXPORT");
             mPreviewAllButton.Visible = false;
