@@ -1514,8 +1514,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
                         loadLogList[index] = loadLog;
 
-                        object var;
-                        string summaryString = mSequenceContext.Engine.GetResourceString("PROPERTY_LOADER", "UNDO_DESCRIPTION", Type.Missing, out var);
+                        object found;
+                        string summaryString = mSequenceContext.Engine.GetResourceString("PROPERTY_LOADER", "UNDO_DESCRIPTION", Type.Missing, out found);
 
                         //collapse undo objects from plugin list into a single undo object.
                         if (undoStackOutputImport.UndoItems.Count > 0)
@@ -2032,7 +2032,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         private PropertyObject CreateAliasObject(Dictionary<string, string> aliasObjects)
         {
             int counter = 0;
-            PropertyObject mAliasObject = mSequenceContext.Engine.NewPropertyObject(PropertyValueTypes.PropValType_Container, true, "", 0);
+            PropertyObject aliasNameObject = mSequenceContext.Engine.NewPropertyObject(PropertyValueTypes.PropValType_Container, true, "", 0);
             foreach (var kvp in aliasObjects)
             {
                 if (!string.IsNullOrEmpty(kvp.Value))
@@ -2040,12 +2040,12 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     PropertyObject aliasPropObj = mSequenceContext.Engine.NewPropertyObject(PropertyValueTypes.PropValType_Container, false, "", 0);
                     aliasPropObj.SetValString("PropertyLookUp", 5, kvp.Key);
                     aliasPropObj.SetValString("AliasName", 5, kvp.Value);
-                    mAliasObject.SetNumElements(mAliasObject.GetNumElements() + 1, 0);
-                    mAliasObject.SetPropertyObjectByOffset(counter, 0, aliasPropObj);
+                    aliasNameObject.SetNumElements(aliasNameObject.GetNumElements() + 1, 0);
+                    aliasNameObject.SetPropertyObjectByOffset(counter, 0, aliasPropObj);
                     counter++;
                 }
             }
-            return mAliasObject;
+            return aliasNameObject;
         }
 
         #region Static Methods
