@@ -107,17 +107,17 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
         private void ReInitializePluginControl(object source, PluginChangedEventArgs e)
         {
-            var obj = PluginModules.Instance.GetPropertyLoaderPluginForPluginId(e.PluginId);
-            if (obj == null)
+            var plugin = PluginModules.Instance.GetPropertyLoaderPluginForPluginId(e.PluginId);
+            if (plugin == null)
             {
                 return;
             }
             Control control = null;
-            foreach (Control controlList in mSplitContainer.Panel2.Controls)
+            foreach (Control panelControl in mSplitContainer.Panel2.Controls)
             {
-                if (controlList.Name.Equals("PluginOptions"))
+                if (panelControl.Name.Equals("PluginOptions"))
                 {
-                    control = controlList;
+                    control = panelControl;
                 }
             }
 
@@ -149,12 +149,12 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 return;
             }
 
-            foreach (Control controlList in mSplitContainer.Panel2.Controls)
+            foreach (Control panelControl in mSplitContainer.Panel2.Controls)
             {
-                if (controlList.Name.Equals("PluginOptions") & recreateCustomControl)
+                if (panelControl.Name.Equals("PluginOptions") & recreateCustomControl)
                 {
-                    mSplitContainer.Panel2.Controls.Remove(controlList);
-                    controlList.Dispose();
+                    mSplitContainer.Panel2.Controls.Remove(panelControl);
+                    panelControl.Dispose();
                 }
             }
             var leftoverControls = new Control[mSplitContainer.Panel2.Controls.Count];
