@@ -257,8 +257,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         private void SetErrorProvider(object source, EventArgs e)
         {
             bool errorFound = false;
-            string errorPluginToCopy = ErrorProviderMessageToCopy; // Preserve the message to copy before it gets reset on the next line. The message is used in the operation below.
-            if (!MiscUtil.IsEmpty(errorPluginToCopy))
+            if (!MiscUtil.IsEmpty(ErrorProviderMessageToCopy))
             {
                 mErrorIsPresent = true;
             }

@@ -152,8 +152,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         private void SetErrorProvider(Object source, EventArgs e)
         {
             bool errorFound = false;
-            string msgToCpy = ErrorProviderMessageToCopy;
-            if (!MiscUtil.IsEmpty(msgToCpy))
+            if (!MiscUtil.IsEmpty(ErrorProviderMessageToCopy))
             {
                 mErrorIsPresent = true;
             }
