@@ -122,12 +122,12 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         {
             get
             {
-                return mWndPropertyPanel.Columns.GetColumnById(0).Width;
+                return mWndPropertyPanel.Columns.GetColumnById((int)ColumnIDs.Key).Width;
             }
 
             set
             {
-                mWndPropertyPanel.Columns.GetColumnById(0).Width = value;
+                mWndPropertyPanel.Columns.GetColumnById((int)ColumnIDs.Key).Width = value;
             }
         }
 
@@ -138,12 +138,12 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         {
             get
             {
-                return mWndPropertyPanel.Columns.GetColumnById(1).Width;
+                return mWndPropertyPanel.Columns.GetColumnById((int)ColumnIDs.Value).Width;
             }
 
             set
             {
-                mWndPropertyPanel.Columns.GetColumnById(1).Width = value;
+                mWndPropertyPanel.Columns.GetColumnById((int)ColumnIDs.Value).Width = value;
             }
         }
 
@@ -173,9 +173,9 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         /// </summary>
         internal void SaveSettings()
         {
-            ImportExportToolSettingsFile.Instance.ExportPanelKeyNameColumnWidth = mWndPropertyPanel.Columns.GetColumnById(0).Width;
+            ImportExportToolSettingsFile.Instance.ExportPanelKeyNameColumnWidth = mWndPropertyPanel.Columns.GetColumnById((int)ColumnIDs.Key).Width;
 
-            int valueColumnWidth = mWndPropertyPanel.Columns.GetColumnById(1).Width;
+            int valueColumnWidth = mWndPropertyPanel.Columns.GetColumnById((int)ColumnIDs.Value).Width;
             ImportExportToolSettingsFile.Instance.ExportPanelValueNameColumnWidth = mErrorIsPresent ? valueColumnWidth + ErrorProviderSpace : valueColumnWidth;
         }
 
@@ -188,8 +188,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             InitializeComponent();
             mErrorIsPresent = false;
             mWndPropertyPanel.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.Nonclickable;
-            mWndPropertyPanel.Columns.Add("Option", 265, false, 0);
-            mWndPropertyPanel.Columns.Add("Value", 470, true, 1);
+            mWndPropertyPanel.Columns.Add("Option", 265, false, (int)ColumnIDs.Key);
+            mWndPropertyPanel.Columns.Add("Value", 470, true, (int)ColumnIDs.Value);
             this.AddStaticEventHandler();
         }
 

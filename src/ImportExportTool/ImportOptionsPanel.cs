@@ -26,14 +26,14 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
         internal int KeyColumnWidth
         {
-            get { return this.mWndPropertyPanel.Columns.GetColumnById(0).Width; }
-            set { this.mWndPropertyPanel.Columns.GetColumnById(0).Width = value; }
+            get { return this.mWndPropertyPanel.Columns.GetColumnById((int)ColumnIDs.Key).Width; }
+            set { this.mWndPropertyPanel.Columns.GetColumnById((int)ColumnIDs.Key).Width = value; }
         }
 
         internal int ValueColumnWidth
         {
-            get { return this.mWndPropertyPanel.Columns.GetColumnById(1).Width; }
-            set { this.mWndPropertyPanel.Columns.GetColumnById(1).Width = value; }
+            get { return this.mWndPropertyPanel.Columns.GetColumnById((int)ColumnIDs.Value).Width; }
+            set { this.mWndPropertyPanel.Columns.GetColumnById((int)ColumnIDs.Value).Width = value; }
         }
 
         internal SequenceFile TargetSequenceFile
@@ -122,8 +122,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             InitializeComponent();
             mErrorIsPresent = false;
             mWndPropertyPanel.HeaderStyle = ColumnHeaderStyle.Nonclickable;
-            mWndPropertyPanel.Columns.Add("Option", 265, false, 0);
-            mWndPropertyPanel.Columns.Add("Value", 470, true, 1);
+            mWndPropertyPanel.Columns.Add("Option", 265, false, (int)ColumnIDs.Key);
+            mWndPropertyPanel.Columns.Add("Value", 470, true, (int)ColumnIDs.Value);
             AddStaticEventHandler();
         }
 
@@ -132,8 +132,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         /// </summary>
         internal void SaveSettings()
         {
-            ImportExportToolSettingsFile.Instance.ImportPanelKeyNameColumnWidth = this.mWndPropertyPanel.Columns.GetColumnById(0).Width;
-            int width = this.mWndPropertyPanel.Columns.GetColumnById(1).Width;
+            ImportExportToolSettingsFile.Instance.ImportPanelKeyNameColumnWidth = this.mWndPropertyPanel.Columns.GetColumnById((int)ColumnIDs.Key).Width;
+            int width = this.mWndPropertyPanel.Columns.GetColumnById((int)ColumnIDs.Value).Width;
             ImportExportToolSettingsFile.Instance.ImportPanelValueNameColumnWidth = mErrorIsPresent ? width + ErrorProviderSpace : width;
         }
 
