@@ -101,7 +101,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             PluginSpecificOptionsControl tempPluginControl = new PluginSpecificOptionsControl(e.PluginId, e.PluginSpecificPropertyObject, mSequenceContext, Operation.Import);
             this.mSplitContainer.Panel2.Controls.Add(tempPluginControl);
             tempPluginControl.AutoScroll = true;
-            tempPluginControl.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            tempPluginControl.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left;
             tempPluginControl.Location = new System.Drawing.Point(3, 20);
             tempPluginControl.Name = "PluginOptions";
             return tempPluginControl;
@@ -170,7 +170,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 CSVandTXTImportControl tempPluginControl = new CSVandTXTImportControl(e.PluginSpecificPropertyObject, mSequenceContext.Engine);
                 this.mSplitContainer.Panel2.Controls.Add(tempPluginControl);
                 tempPluginControl.AutoScroll = true;
-                tempPluginControl.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+                tempPluginControl.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left;
                 tempPluginControl.Location = new System.Drawing.Point(3, 20);
                 tempPluginControl.Name = "PluginOptions";
             }
@@ -179,7 +179,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 ExcelImportControl tempPluginControl = new ExcelImportControl(e.PluginSpecificPropertyObject, mSequenceContext.Engine, mSequenceContext);
                 this.mSplitContainer.Panel2.Controls.Add(tempPluginControl);
                 tempPluginControl.AutoScroll = true;
-                tempPluginControl.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+                tempPluginControl.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left;
                 tempPluginControl.Location = new System.Drawing.Point(3, 20);
                 tempPluginControl.Name = "PluginOptions";
             }
@@ -188,7 +188,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 DatabaseImportControl tempPluginControl = new DatabaseImportControl(e.PluginSpecificPropertyObject, mSequenceContext);
                 this.mSplitContainer.Panel2.Controls.Add(tempPluginControl);
                 tempPluginControl.AutoScroll = true;
-                tempPluginControl.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+                tempPluginControl.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left;
                 tempPluginControl.Location = new System.Drawing.Point(3, 20);
                 tempPluginControl.Name = "PluginOptions";
             }
