@@ -26,7 +26,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             if (mSettingsData.Exists(name, 0))
             {
                 propertyObj = mSettingsData.GetPropertyObject(name, 0);
-                if (IdentiferFromSetting.Length > 0 && IdentiferFromSetting == mIdentifier)
+                if (IdentifierFromSetting.Length > 0 && IdentifierFromSetting == mIdentifier)
                 {
 
                     return propertyObj;
@@ -51,7 +51,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             }
         }
 
-        internal string IdentiferFromSetting
+        internal string IdentifierFromSetting
         {
             get
             {
@@ -378,7 +378,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             }
         }
 
-        private static string GetSequenceFileIndentifier(SequenceFile selectedSequenceFile)
+        private static string GetSequenceFileIdentifier(SequenceFile selectedSequenceFile)
         {
             string identifier = string.Empty;
             string path = selectedSequenceFile.Path;
@@ -397,7 +397,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         public static void Initialize(Engine engine, SequenceFile seqFile)
         {
             string testStandAppDataPath = engine.GetTestStandPath(TestStandPaths.LocalAppData);
-            mInstance = new ImportExportToolSettingsFile(engine, testStandAppDataPath + ImportExportToolIniName, GetSequenceFileIndentifier(seqFile));
+            mInstance = new ImportExportToolSettingsFile(engine, testStandAppDataPath + ImportExportToolIniName, GetSequenceFileIdentifier(seqFile));
         }
 
         private ImportExportToolSettingsFile(Engine engine, string settingsFilePath, string identifier)
@@ -470,12 +470,12 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
                     for (int i = 0; i < numItems; i++)
                     {
-                        PropertyObject onePab = settings.GetPropertyObjectByOffset(i, 0);
-                        string idString = onePab.GetValString("Identifier", 0);
+                        PropertyObject sequenceFileSettings = settings.GetPropertyObjectByOffset(i, 0);
+                        string idString = sequenceFileSettings.GetValString("Identifier", 0);
 
                         if (MiscUtil.StringEqualsIgnoreCase(idString, mIdentifier))
                         {
-                            this.mSettingsData = onePab;
+                            this.mSettingsData = sequenceFileSettings;
                             break;
                         }
                     }
@@ -517,8 +517,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
             for (int i = 0; i < numItems; i++)
             {
-                PropertyObject onePab = settings.GetPropertyObjectByOffset(i, 0);
-                string idString = onePab.GetValString("Identifier", 0);
+                PropertyObject sequenceFileSettings = settings.GetPropertyObjectByOffset(i, 0);
+                string idString = sequenceFileSettings.GetValString("Identifier", 0);
 
                 if (MiscUtil.StringEqualsIgnoreCase(idString, mIdentifier))
                 {
@@ -563,9 +563,9 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     mPropertyObjectFile.Data.DeleteSubProperty("Settings", 0);
                 }
 
-                PropertyObject newBoolOption = mEngine.NewPropertyObject(PropertyValueTypes.PropValType_Container, true, "", 0);
-                newBoolOption.Name = "Settings";
-                mPropertyObjectFile.Data.InsertSubProperty("", 0, 0, newBoolOption);
+                PropertyObject newSettings = mEngine.NewPropertyObject(PropertyValueTypes.PropValType_Container, true, "", 0);
+                newSettings.Name = "Settings";
+                mPropertyObjectFile.Data.InsertSubProperty("", 0, 0, newSettings);
             }
         }
 
