@@ -498,23 +498,23 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 /// <param name="e"></param>
                 private void mFilterErrorProvider_Press(object sender, System.EventArgs e)
                 {
-                        var colmnName = string.Empty;
-                        var numChildern = mFilterObject.GetNumElements();
-                        for (int i = 0; i < numChildern; i++)
+                        var columnName = string.Empty;
+                        var numChildren = mFilterObject.GetNumElements();
+                        for (int i = 0; i < numChildren; i++)
                         {
-                                colmnName = string.Empty;
+                                columnName = string.Empty;
                                 if (mFilterObject.GetPropertyObjectByOffset(i, 0).Exists(ColumnName, 0))
                                 {
-                                        colmnName = mFilterObject.GetPropertyObjectByOffset(i, 0).GetValString(ColumnName, 0);
+                                        columnName = mFilterObject.GetPropertyObjectByOffset(i, 0).GetValString(ColumnName, 0);
                                 }
 
-                                if (NationalInstruments.TestStand.TSUtils.MiscUtil.StringEqualsIgnoreCase("SEQUENCE_NAME", colmnName)
-                                        || NationalInstruments.TestStand.TSUtils.MiscUtil.StringEqualsIgnoreCase("SEQUENCE_FILE_NAME", colmnName))
+                                if (NationalInstruments.TestStand.TSUtils.MiscUtil.StringEqualsIgnoreCase("SEQUENCE_NAME", columnName)
+                                        || NationalInstruments.TestStand.TSUtils.MiscUtil.StringEqualsIgnoreCase("SEQUENCE_FILE_NAME", columnName))
                                 {
                                         mFilterObject.DeleteElements(i, 1, 0);
                                         mWndPropertyPanel.RootObject = new DatabaseFilterData(mFilterObject, mWndPropertyPanel, true);
                                         i--;
-                                        numChildern = mFilterObject.GetNumElements();
+                                        numChildren = mFilterObject.GetNumElements();
                                 }
                         }
 

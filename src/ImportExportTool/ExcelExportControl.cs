@@ -153,10 +153,10 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             categoryListViewItem.Tag = CSVandTXTExportControl.OptionalColumns.Category;
             mOptionalColumnsListView.Items.Add(categoryListViewItem);
 
-            ListViewItem typealistViewItem = new ListViewItem();
-            typealistViewItem.Text = MiscUtil.RString(mEngine, "IMPORT_EXPORT_TOOL", "OPTIONAL_COLUMN_TYPE");
-            typealistViewItem.Tag = CSVandTXTExportControl.OptionalColumns.Type;
-            mOptionalColumnsListView.Items.Add(typealistViewItem);
+            ListViewItem typeListViewItem = new ListViewItem();
+            typeListViewItem.Text = MiscUtil.RString(mEngine, "IMPORT_EXPORT_TOOL", "OPTIONAL_COLUMN_TYPE");
+            typeListViewItem.Tag = CSVandTXTExportControl.OptionalColumns.Type;
+            mOptionalColumnsListView.Items.Add(typeListViewItem);
             mOptionalColumnsListView.Columns[0].Width = mOptionalColumnsListView.Width - 5;
         }
 

@@ -37,9 +37,9 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             {
                 IPropertyLoaderPlugin plugin = EntryPointsForStepSettingsPane.GetPlugins(sequenceContext).GetPropertyLoaderPluginForPluginId(pluginId);
                 PropertyLoaderContext context = new CPropertyLoaderContext(sequenceContext, true, sourceObject.GetPropertyObject("Options.CommonOptions", 0), operation);
-                COverrideOptions poverrideOptions = null;
-                poverrideOptions = OverrideOptionsManager.GetOverrideOptionsForPluginId(pluginId, context);
-                if ((null != poverrideOptions) && (poverrideOptions.SupportsBrowseSource))
+                COverrideOptions overrideOptions = null;
+                overrideOptions = OverrideOptionsManager.GetOverrideOptionsForPluginId(pluginId, context);
+                if ((null != overrideOptions) && (overrideOptions.SupportsBrowseSource))
                 {
                     string expandedLocationForBrowseSource = StringUtility.StripEscapedString(locationObject.GetValString("", 0));
                     string selectedLocation = plugin.BrowsePropertyLoaderSource(context, expandedLocationForBrowseSource,
@@ -117,9 +117,9 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     sourceObject.GetPropertyObject("Options.CommonOptions", 
                     0), operation
                     );
-                COverrideOptions poverrideOptions = null;
-                poverrideOptions = OverrideOptionsManager.GetOverrideOptionsForPluginId(pluginId, context);
-                if (null != poverrideOptions && poverrideOptions.SupportsViewSource)
+                COverrideOptions overrideOptions = null;
+                overrideOptions = OverrideOptionsManager.GetOverrideOptionsForPluginId(pluginId, context);
+                if (null != overrideOptions && overrideOptions.SupportsViewSource)
                 {
                     plugin.ViewPropertyLoaderSource(context, sourceObject.GetPropertyObject("Options.PluginSpecific", 0));
                 }

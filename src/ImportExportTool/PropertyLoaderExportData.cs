@@ -154,7 +154,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                             ImportExportUtil.UpdatePluginSpecificObject(mPropertyObject.Parent, mSequenceContext, plugin, Operation.Export);
                             mPropertyObject.Parent.SetValString("PluginName", 0, System.IO.Path.GetFileName(pluginModule.PluginPath));
                             pluginSettingsApplied = true;
-                            SetPropertyObjectBaseOnPluginOption(pluginId);
+                            SetPropertyObjectBasedOnPluginOption(pluginId);
                         }
                         if (pluginFound & pluginSettingsApplied)
                             break;
@@ -267,7 +267,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             return (new TextInputWindow(createStruct, new TIWEditorArgs(false, false)));
         }
 
-        private void SetPropertyObjectBaseOnPluginOption(string pluginId)
+        private void SetPropertyObjectBasedOnPluginOption(string pluginId)
         {
             if (!string.IsNullOrWhiteSpace(pluginId))
             {

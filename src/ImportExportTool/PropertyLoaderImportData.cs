@@ -264,7 +264,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 string pluginId = string.Empty;
                 string extension = string.Empty;
                 PropertySelectorSourceType sourceType = PropertySelectorSourceType.File;
-                PropertySelectorSourceType orginalPluginType = PropertySelectorSourceType.File;
+                PropertySelectorSourceType originalPluginType = PropertySelectorSourceType.File;
                 bool matchFound = false;
                 bool pluginFormatFound = false;
                 if (mPluginsList == null)
@@ -280,7 +280,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         if (info.Id.Equals(propExtId))
                         {
                             matchFound = true;
-                            orginalPluginType = info.Type;
+                            originalPluginType = info.Type;
                         }
                         if (info.FormatDescription.Equals(str))
                         {
@@ -295,7 +295,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                             ImportExportUtil.UpdatePluginSpecificObject(mPropertyObject.Parent, mSequenceContext, plugin, Operation.Import);
                             mPropertyObject.Parent.SetValString("PluginName", 0, Path.GetFileName(moduleinfo.PluginPath));
                             pluginFormatFound = true;
-                            SetPropertyObjectBaseOnPluginOption(pluginId);
+                            SetPropertyObjectBasedOnPluginOption(pluginId);
                         }
                         if (matchFound && pluginFormatFound)
                         {
@@ -310,7 +310,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 }
 
                 string pplSourcePath = mPropertyObject.Parent.GetPropertyObject("Options.CommonOptions.Source.Location", 0).GetValString("", 0);
-                string pplNewSourcePath = PropertyLoaderMiscUtil.GetDestinationPath(mSequenceContext.Engine, pplSourcePath, extension, sourceType, orginalPluginType);
+                string pplNewSourcePath = PropertyLoaderMiscUtil.GetDestinationPath(mSequenceContext.Engine, pplSourcePath, extension, sourceType, originalPluginType);
                 mPropertyObject.Parent.GetPropertyObject("Options.CommonOptions.Source.Location", 0).SetValString("", 0, pplNewSourcePath);
 
                 if (!MiscUtil.IsEmpty(pluginId))
@@ -360,7 +360,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         /// Applies the override options of the selected plugin to the common options.
         /// </summary>
         /// <param name="pluginId"> new plugin id </param>
-        private void SetPropertyObjectBaseOnPluginOption(string pluginId)
+        private void SetPropertyObjectBasedOnPluginOption(string pluginId)
         {
             if (!string.IsNullOrWhiteSpace(pluginId))
             {

@@ -36,15 +36,15 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 mExportPropertySource.SetValString("Format",
                     (int)PropertyOptions.PropOption_NoOptions, "NI Comma Delimited Text (*.csv)");
 
-                var exportPropertyObje = mEngine.NewPropertyObject(
+                var pluginSpecific = mEngine.NewPropertyObject(
                     PropertyValueTypes.PropValType_Container, false,
                     "NI_CSVFileExportOptions", (int)PropertyOptions.PropOption_NoOptions);
-                exportPropertyObje.Name = "PluginSpecific";
+                pluginSpecific.Name = "PluginSpecific";
                 mExportPropertySource.DeleteSubProperty("Options.PluginSpecific",
                    (int)PropertyOptions.PropOption_NoOptions);
                 mExportPropertySource.InsertSubProperty("Options",
                    (int)PropertyOptions.PropOption_NoOptions,
-                   1, exportPropertyObje);
+                   1, pluginSpecific);
                 return;
             }
             mExportPropertySource = exportPropertyObject;
