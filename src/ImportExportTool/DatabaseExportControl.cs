@@ -465,18 +465,18 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
 		void mOptionalColumnsListView_ItemChecked(object sender, System.Windows.Forms.ItemCheckedEventArgs e)
 		{
-			int OptionalLabelOption = 0;
+			int optionalColumnsValue = 0;
 
 			foreach (System.Windows.Forms.ListViewItem item in mOptionalColumnsListView.Items)
 			{
 				if (item.Checked)
 				{
 					CSVandTXTExportControl.OptionalColumns col = (CSVandTXTExportControl.OptionalColumns)item.Tag;
-					OptionalLabelOption |= (int)col;
+					optionalColumnsValue |= (int)col;
 				}
 			}
 
-			mPluginSpecificObject.SetValNumber(ExportOptionalColumnValues, 0, (double)OptionalLabelOption);
+			mPluginSpecificObject.SetValNumber(ExportOptionalColumnValues, 0, (double)optionalColumnsValue);
 		}
 
 		void mGroupTable_TextChanged(object sender, EventArgs e)

@@ -574,18 +574,18 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         Cursor = Cursors.Default;
                         if (mTableNames.Count > 0)
                         {
-                                string mResultString = string.Empty;
+                                string resultString = string.Empty;
                                 if (string.IsNullOrEmpty(mGroupTableErrorProvider.GetError(mGroupTable))
                                         && string.IsNullOrEmpty(mPropertyTableErrorProvider.GetError(mPropertiesTable)))
                                 {
-                                        mResultString += NationalInstruments.TestStand.TSUtils.MiscUtil.RString(mEngine, "IMPORT_EXPORT_TOOL", "NO_ERROR_DETECTED");
+                                        resultString += NationalInstruments.TestStand.TSUtils.MiscUtil.RString(mEngine, "IMPORT_EXPORT_TOOL", "NO_ERROR_DETECTED");
                                 }
                                 else
                                 {
-                                        mResultString += NationalInstruments.TestStand.TSUtils.MiscUtil.RString(mEngine, "IMPORT_EXPORT_TOOL", "FOUND_ERROR");
+                                        resultString += NationalInstruments.TestStand.TSUtils.MiscUtil.RString(mEngine, "IMPORT_EXPORT_TOOL", "FOUND_ERROR");
                                 }
 
-                                NationalInstruments.TestStand.TSUtils.TSMessageBox.Show(mEngine, this, mResultString, NationalInstruments.TestStand.TSUtils.MiscUtil.RString(mEngine, "PROPERTY_LOADER_ERROR_PROVIDER", "ERROR"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                                NationalInstruments.TestStand.TSUtils.TSMessageBox.Show(mEngine, this, resultString, NationalInstruments.TestStand.TSUtils.MiscUtil.RString(mEngine, "PROPERTY_LOADER_ERROR_PROVIDER", "ERROR"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                                 return;
                         }
 

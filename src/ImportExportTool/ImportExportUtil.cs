@@ -63,7 +63,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         "",
                         "",
                         out string[] filePaths,
-                        out string[] relativeFilePaths,
+                        out string[] absoluteFilePaths,
                         dialogOptions,
                         "",
                         4,

@@ -113,8 +113,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         {
             mStartOfDataMarker.Text = StringUtility.EvaluateString(mPluginSpecificOptions.GetValString(StartMarkerExpr, 0), mSequenceContext);
             mEndOfDataMarker.Text = StringUtility.EvaluateString(mPluginSpecificOptions.GetValString(EndMarkerExpr, 0), mSequenceContext);
-            int lStartMarker = (int)mPluginSpecificOptions.GetValNumber(StartMarkerMissingAction, 0);
-            mStartMarkerNotFound.SelectedIndex = lStartMarker - 1;
+            int startMarkerMissingAction = (int)mPluginSpecificOptions.GetValNumber(StartMarkerMissingAction, 0);
+            mStartMarkerNotFound.SelectedIndex = startMarkerMissingAction - 1;
             mSkipRowsThatBeginWith.Text = mPluginSpecificOptions.GetValString(Skip, 0);
             mFirstRowOfData.Checked = mPluginSpecificOptions.GetValBoolean(MapColumnsUsingFirstRow, 0);
             if (!mFirstRowOfData.Checked)

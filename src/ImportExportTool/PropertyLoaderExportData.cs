@@ -278,18 +278,18 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
                 if (null != overrideOptions)
                 {
-                    PropertyObject commonOptions = mPropertyObject.Parent;
+                    PropertyObject sourceObject = mPropertyObject.Parent;
 
                     if (!String.IsNullOrEmpty(overrideOptions.StepUniqueId))
                     {
-                        commonOptions.SetValString("Options.CommonOptions.StepUniqueIdLookup", 0, overrideOptions.StepUniqueId);
+                        sourceObject.SetValString("Options.CommonOptions.StepUniqueIdLookup", 0, overrideOptions.StepUniqueId);
                         if (StepIdChanged != null)
                             StepIdChanged(this, new SelectedStepId(overrideOptions.StepUniqueId));
                     }
                     if (!String.IsNullOrEmpty(overrideOptions.SourceLocation))
                     {
                         var escapedStr = mSequenceContext.Engine.Utility.Escape(overrideOptions.SourceLocation, 1);
-                        commonOptions.SetValString("Options.CommonOptions.Source.Location", 0, escapedStr);
+                        sourceObject.SetValString("Options.CommonOptions.Source.Location", 0, escapedStr);
                     }
                 }
             }
@@ -328,27 +328,27 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         {
                             if (pluginInfo.Type == PropertySelectorSourceType.FileSource)
                             {
-                                string[] dirNamesArray, fileNamesArray;
-                                Object multiSelect = Type.Missing;
-                                Object filesInDirMask = Type.Missing;
-                                Object initialDir = Type.Missing;
+                                string[] selectedPaths, absolutePaths;
+                                Object filterIndex = Type.Missing;
+                                Object sequenceFile = Type.Missing;
+                                Object filterDescription = Type.Missing;
                                 Int32 dialogOptions = 131;
-                                int filterIndex = 4;
+                                int win32Flags = 4;
                                 var initialDirectory = "";
 
                                 var supportedFormats = String.Empty;
                                 supportedFormats += "Alias Files (*.pla) |*.pla|" + "All files (*.*)|*.*" + "||";
 
                                 bool ret = mSequenceContext.Engine.DisplayFileDialog("", "", initialDirectory,
-                                                                                     out dirNamesArray,
-                                                                                     out fileNamesArray,
-                                                                                     dialogOptions, "", filterIndex,
+                                                                                     out selectedPaths,
+                                                                                     out absolutePaths,
+                                                                                     dialogOptions, "", win32Flags,
                                                                                      supportedFormats,
-                                                                                     filesInDirMask, ref multiSelect,
-                                                                                     ref initialDir);
+                                                                                     sequenceFile, ref filterIndex,
+                                                                                     ref filterDescription);
                                 if (ret)
                                 {
-                                    string path = dirNamesArray[0];
+                                    string path = selectedPaths[0];
                                     mPropertyObject.SetValString("", 0, StringUtility.EscapeString(path));
                                 }
                             }

@@ -271,13 +271,13 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 {
                     mPluginsList = EntryPointsForStepSettingsPane.GetPluginsInformation(mSequenceContext, false);
                 }
-                string propExtId = mPropertyObject.Parent.GetValString("PluginId", 0);
+                string currentPluginId = mPropertyObject.Parent.GetValString("PluginId", 0);
 
                 foreach (PluginModuleInformation moduleinfo in mPluginsList)
                 {
                     foreach (PropertyLoaderPluginInformation info in moduleinfo.PluginInformations)
                     {
-                        if (info.Id.Equals(propExtId))
+                        if (info.Id.Equals(currentPluginId))
                         {
                             matchFound = true;
                             originalPluginType = info.Type;
@@ -370,16 +370,16 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 options = OverrideOptionsManager.GetOverrideOptionsForPluginId(pluginId, context);
                 if (options != null)
                 {
-                    PropertyObject commonOptionsObject = mPropertyObject.Parent;
+                    PropertyObject sourceObject = mPropertyObject.Parent;
                     if (!options.SupportsImportAllData)
                     {
-                        commonOptionsObject.SetValBoolean("Options.CommonOptions.ImportAllDataInSource", 0, false);
-                        commonOptionsObject.SetValNumber("Options.CommonOptions.PropertiesMissingInSourceAction", 0, 1);
+                        sourceObject.SetValBoolean("Options.CommonOptions.ImportAllDataInSource", 0, false);
+                        sourceObject.SetValNumber("Options.CommonOptions.PropertiesMissingInSourceAction", 0, 1);
 
                     }
                     if (!string.IsNullOrEmpty(options.StepUniqueId))
                     {
-                        commonOptionsObject.SetValString("Options.CommonOptions.StepUniqueIdLookup", 0, options.StepUniqueId);
+                        sourceObject.SetValString("Options.CommonOptions.StepUniqueIdLookup", 0, options.StepUniqueId);
                         if (StepIdChanged != null)
                         {
                             StepIdChanged.Invoke(this, new SelectedStepId(options.StepUniqueId));
@@ -387,30 +387,30 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     }
                     if (!string.IsNullOrEmpty(options.TargetSequenceName))
                     {
-                        commonOptionsObject.SetValString("Options.CommonOptions.SequenceFile.Sequence", 0, options.TargetSequenceName);
+                        sourceObject.SetValString("Options.CommonOptions.SequenceFile.Sequence", 0, options.TargetSequenceName);
                     }
                     if (!options.RequiresPropertySelector)
                     {
-                        commonOptionsObject.SetValBoolean("Options.CommonOptions.ImportAllDataInSource", 0, true);
+                        sourceObject.SetValBoolean("Options.CommonOptions.ImportAllDataInSource", 0, true);
                     }
                     if (options.OverridePropertyNotPresentInSource)
                     {
-                        commonOptionsObject.SetValNumber("Options.CommonOptions.PropertiesMissingInSourceAction", 0,
+                        sourceObject.SetValNumber("Options.CommonOptions.PropertiesMissingInSourceAction", 0,
                             (double)options.PropertyNotPresentInSourceAction);
                     }
                     if (options.OverridePropertyNotPresentInDestination)
                     {
-                        commonOptionsObject.SetValNumber("Options.CommonOptions.PropertiesMissingInDestinationAction", 0,
+                        sourceObject.SetValNumber("Options.CommonOptions.PropertiesMissingInDestinationAction", 0,
                             (double)options.PropertyNotPresentInDestinationAction);
                     }
                     if (!string.IsNullOrEmpty(options.SourceLocation))
                     {
                         string sourceLocation = mSequenceContext.Engine.Utility.Escape(options.SourceLocation, TSEngineEscapeOptions.TSEscapeOptionEntireString);
-                        commonOptionsObject.SetValString("Options.CommonOptions.Source.Location", 0, sourceLocation);
+                        sourceObject.SetValString("Options.CommonOptions.Source.Location", 0, sourceLocation);
                     }
                     if (!options.SupportsGroups)
                     {
-                        PropertyObject groupsContainer = commonOptionsObject.GetPropertyObject("Options.CommonOptions.SequenceFile.PropertyLoaderGroups", 0);
+                        PropertyObject groupsContainer = sourceObject.GetPropertyObject("Options.CommonOptions.SequenceFile.PropertyLoaderGroups", 0);
                         if (groupsContainer.GetNumElements() > 1)
                         {
                             groupsContainer.SetNumElements(1, 0);
@@ -446,7 +446,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         mPluginsList = EntryPointsForStepSettingsPane.GetPluginsInformation(mSequenceContext, false);
                     }
 
-                    List<DragonNet.ValuePair> implicitDropList = new List<DragonNet.ValuePair>();
+                    List<DragonNet.ValuePair> dropListValues = new List<DragonNet.ValuePair>();
                     List<DragonNet.ValuePair> legacyDropList = new List<DragonNet.ValuePair>();
 
                     foreach (PluginModuleInformation module in mPluginsList)
@@ -461,14 +461,14 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                                 }
                                 else
                                 {
-                                    implicitDropList.Add(new DragonNet.ValuePair(info.FormatDescription, info.FormatDescription));
+                                    dropListValues.Add(new DragonNet.ValuePair(info.FormatDescription, info.FormatDescription));
                                 }
 
                             }
                         }
                     }
-                    implicitDropList.AddRange(legacyDropList);
-                    DragonNet.ValuePair[] dropList = implicitDropList.ToArray();
+                    dropListValues.AddRange(legacyDropList);
+                    DragonNet.ValuePair[] dropList = dropListValues.ToArray();
 
                     return new VariableComboBoxInputWindowEx(createStruct, new DragonNet.TIWDropListArgs(dropList), new DragonNet.TIWElementArgs(1, 1, 0));
                 case PropertyLoaderImportDataType.PropertiesNotPresentInSource:
@@ -487,13 +487,13 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     return new VariableTextInputWindowEx(createStruct, new DragonNet.TIWEditorArgs(false, false), new DragonNet.TIWElementArgs(0, 1, 2));
                 case PropertyLoaderImportDataType.StepUniqueId:
                     {
-                        VariableExpressionTextInputWindowEx exprWindows =
+                        VariableExpressionTextInputWindowEx exprWindow =
                          new VariableExpressionTextInputWindowEx(createStruct, new TIWExpressionEditArgs(mSequenceContext.AsPropertyObject(), ExpressionEditStyles.ExpressionEditStyle_EditCombo, false, false),
                           new DragonNet.TIWElementArgs(0, 1, 0));
-                        ExprTextBoxEx allControls = ((exprWindows.ActiveControl as ExprTextBoxEx));
-                        allControls.TextType = TextTypes.TextTypePlain;
-                        ImportExportUtil.AddComboboxItemsForStepUniqueId(allControls, mSequenceContext);
-                        return exprWindows;
+                        ExprTextBoxEx exprTextBox = ((exprWindow.ActiveControl as ExprTextBoxEx));
+                        exprTextBox.TextType = TextTypes.TextTypePlain;
+                        ImportExportUtil.AddComboboxItemsForStepUniqueId(exprTextBox, mSequenceContext);
+                        return exprWindow;
                     }
                 case PropertyLoaderImportDataType.AliasPath:
                     string pluginId = mParentObject.GetValString("PluginId", 0);
@@ -569,19 +569,19 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         if (pluginInfo != null && pluginInfo.Type == PropertySelectorSourceType.File)
                         {
                             string[] filePathsSelected;
-                            string[] fileNamesSelected;
-                            object titleToUse = Type.Missing;
-                            object resultPathToUse = Type.Missing;
-                            object missingFileNameInParentFolder = Type.Missing;
-                            int curInitialFolder = 2;
-                            int curButtonType = 4;
+                            string[] absolutePathsSelected;
+                            object filterIndex = Type.Missing;
+                            object filterDescription = Type.Missing;
+                            object sequenceFile = Type.Missing;
+                            int dialogOptions = 2;
+                            int win32Flags = 4;
                             string folderPathToUse = "";
-                            string customFilter1 = string.Empty;
-                            customFilter1 += "Alias Files (*.pla) |*.pla|All files (*.*)|*.*||";
+                            string fileFilter = string.Empty;
+                            fileFilter += "Alias Files (*.pla) |*.pla|All files (*.*)|*.*||";
                             bool ok = mSequenceContext.Engine.DisplayFileDialog("", "", folderPathToUse, out filePathsSelected,
-                                                                              out fileNamesSelected, curInitialFolder, "",
-                                                                              curButtonType, customFilter1, missingFileNameInParentFolder,
-                                                                              ref titleToUse, ref resultPathToUse);
+                                                                              out absolutePathsSelected, dialogOptions, "",
+                                                                              win32Flags, fileFilter, sequenceFile,
+                                                                              ref filterIndex, ref filterDescription);
                             if (ok)
                             {
                                 string pathSelected = filePathsSelected[0];
@@ -597,10 +597,10 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     {
                         try
                         {
-                            using (ImportPreviewSourceInfo pluginInfo = new ImportPreviewSourceInfo(mPropertyObject, mSequenceContext))
+                            using (ImportPreviewSourceInfo previewInfo = new ImportPreviewSourceInfo(mPropertyObject, mSequenceContext))
                             {
                                 List<ImportPreviewSourceInfo> allInfo = new List<ImportPreviewSourceInfo>();
-                                allInfo.Add(pluginInfo);
+                                allInfo.Add(previewInfo);
 
                                 EntryPointsForStepSettingsPane.ImportPreview(allInfo, mSequenceContext);
                             }
