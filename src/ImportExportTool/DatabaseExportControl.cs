@@ -100,17 +100,17 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
 			int optionalColumnsValues = (int)mPluginSpecificObject.GetValNumber("OptionalColumnsToExport", 0);
 
-			if ((optionalColumnsValues & 1) != 0)
+			if ((optionalColumnsValues & (int)OptionalColumns.Sequence) != 0)
 			{
 				mOptionalColumnsListView.Items[0].Checked = true;
 			}
 
-			if ((optionalColumnsValues & 2) != 0)
+			if ((optionalColumnsValues & (int)OptionalColumns.Type) != 0)
 			{
 				mOptionalColumnsListView.Items[1].Checked = true;
 			}
 
-			if ((optionalColumnsValues & 4) != 0)
+			if ((optionalColumnsValues & (int)OptionalColumns.SequenceFile) != 0)
 			{
 				mOptionalColumnsListView.Items[2].Checked = true;
 			}

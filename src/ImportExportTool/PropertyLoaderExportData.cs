@@ -124,8 +124,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             {
                 String pluginId = String.Empty;
                 String pluginExtension = String.Empty;
-                PropertySelectorSourceType propertySelectorSourceType = 0;
-                PropertySelectorSourceType currentPropertySelectorSourceType = 0;
+                PropertySelectorSourceType propertySelectorSourceType = PropertySelectorSourceType.File;
+                PropertySelectorSourceType currentPropertySelectorSourceType = PropertySelectorSourceType.File;
                 bool pluginFound = false;
                 bool pluginSettingsApplied = false;
 
@@ -242,9 +242,9 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 case PropertyLoaderExportDataType.SourcePath:
                     return new VariableTextInputWindowEx(createStruct, new TIWEditorArgs(false, false), new TIWElementArgs(0, 1, 2));
                 case PropertyLoaderExportDataType.StepUniqueId:
-                    var uniqueIdExpEditor = new VariableExpressionTextInputWindowEx(createStruct, new TIWExpressionEditArgs(mSequenceContext.AsPropertyObject(), (ExpressionEditStyles)1, false, false), new TIWElementArgs(0, 1, 0));
+                    var uniqueIdExpEditor = new VariableExpressionTextInputWindowEx(createStruct, new TIWExpressionEditArgs(mSequenceContext.AsPropertyObject(), ExpressionEditStyles.ExpressionEditStyle_EditCombo, false, false), new TIWElementArgs(0, 1, 0));
                     var uniqueIdExprTextBox = uniqueIdExpEditor.ActiveControl as ExprTextBoxEx;
-                    uniqueIdExprTextBox.TextType = (TextTypes)0;
+                    uniqueIdExprTextBox.TextType = TextTypes.TextTypePlain;
                     ImportExportUtil.AddComboboxItemsForStepUniqueId(uniqueIdExprTextBox, mSequenceContext);
                     return uniqueIdExpEditor;
                 case PropertyLoaderExportDataType.AliasPath:
@@ -254,9 +254,9 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         return new VariableTextInputWindowEx(createStruct, new TIWEditorArgs(false, false), new TIWElementArgs(0, 1, 1));
                     else if (null != pluginInfo && pluginInfo.Type == PropertySelectorSourceType.ModelSource)
                     {
-                        var aliasLocationExpEditor = new VariableExpressionTextInputWindowEx(createStruct, new TIWExpressionEditArgs(mSequenceContext.AsPropertyObject(), (ExpressionEditStyles)1, false, false), new TIWElementArgs(0, 1, 0));
+                        var aliasLocationExpEditor = new VariableExpressionTextInputWindowEx(createStruct, new TIWExpressionEditArgs(mSequenceContext.AsPropertyObject(), ExpressionEditStyles.ExpressionEditStyle_EditCombo, false, false), new TIWElementArgs(0, 1, 0));
                         var aliasLocationExprTextBox = aliasLocationExpEditor.ActiveControl as ExprTextBoxEx;
-                        aliasLocationExprTextBox.TextType = (TextTypes)0;
+                        aliasLocationExprTextBox.TextType = TextTypes.TextTypePlain;
                         var aliasTableNames = ImportExportUtil.GetAliasTableNames(mSequenceContext, mParentWindow, mParentObject);
                         for (var ii = 0; ii < aliasTableNames.Length; ii++)
                             aliasLocationExprTextBox.ComboBoxItems.Insert(ii, ((aliasTableNames[ii].Value).ToString()), aliasTableNames[ii].Name, null);

@@ -374,7 +374,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     if (!options.SupportsImportAllData)
                     {
                         sourceObject.SetValBoolean("Options.CommonOptions.ImportAllDataInSource", 0, false);
-                        sourceObject.SetValNumber("Options.CommonOptions.PropertiesMissingInSourceAction", 0, 1);
+                        sourceObject.SetValNumber("Options.CommonOptions.PropertiesMissingInSourceAction", 0, (double)PropertyNotPresentInSource.Skip);
 
                     }
                     if (!string.IsNullOrEmpty(options.StepUniqueId))
