@@ -250,9 +250,9 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 case PropertyLoaderExportDataType.AliasPath:
                     var pluginId = mParentObject.GetValString("PluginId", 0);
                     var pluginInfo = ImportExportUtil.GetPluginInformation(pluginId, mPluginsList);
-                    if (null != pluginInfo && pluginInfo.Type == PropertySelectorSourceType.FileSource)
+                    if (null != pluginInfo && pluginInfo.Type == PropertySelectorSourceType.File)
                         return new VariableTextInputWindowEx(createStruct, new TIWEditorArgs(false, false), new TIWElementArgs(0, 1, 1));
-                    else if (null != pluginInfo && pluginInfo.Type == PropertySelectorSourceType.ModelSource)
+                    else if (null != pluginInfo && pluginInfo.Type == PropertySelectorSourceType.Database)
                     {
                         var aliasLocationExpEditor = new VariableExpressionTextInputWindowEx(createStruct, new TIWExpressionEditArgs(mSequenceContext.AsPropertyObject(), ExpressionEditStyles.ExpressionEditStyle_EditCombo, false, false), new TIWElementArgs(0, 1, 0));
                         var aliasLocationExprTextBox = aliasLocationExpEditor.ActiveControl as ExprTextBoxEx;
@@ -326,7 +326,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         var pluginInfo = ImportExportUtil.GetPluginInformation(pluginId, mPluginsList);
                         if (null != pluginInfo)
                         {
-                            if (pluginInfo.Type == PropertySelectorSourceType.FileSource)
+                            if (pluginInfo.Type == PropertySelectorSourceType.File)
                             {
                                 string[] selectedPaths, absolutePaths;
                                 Object filterIndex = Type.Missing;
@@ -387,9 +387,9 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     case PropertyLoaderExportDataType.AliasPath:
                         var pluginId = mParentObject.GetValString("PluginId", 0);
                         var pluginInfo = ImportExportUtil.GetPluginInformation(pluginId, mPluginsList);
-                        if (null != pluginInfo && pluginInfo.Type == PropertySelectorSourceType.FileSource)
+                        if (null != pluginInfo && pluginInfo.Type == PropertySelectorSourceType.File)
                             VariableTextInputWindow.GetSink().Message(ref msg, new TIWElementArgs(0, 1, 1));
-                        else if (null != pluginInfo && pluginInfo.Type == PropertySelectorSourceType.ModelSource)
+                        else if (null != pluginInfo && pluginInfo.Type == PropertySelectorSourceType.Database)
                             VariableExpressionTextInputWindow.GetSink().Message(ref msg, new TIWElementArgs(0, 1, 0));
                         else
                             TextInputWindow.GetSink().Message(ref msg);
@@ -420,9 +420,9 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     if (null != pluginInfo)
                     {
                         args.ImageList = TSImages.ImageList;
-                        if (pluginInfo.Type == PropertySelectorSourceType.FileSource)
+                        if (pluginInfo.Type == PropertySelectorSourceType.File)
                             args.ImageIndices.Add(TSImages.ImageList.Images.IndexOfKey("ni_file.ico"));
-                        else if (pluginInfo.Type == PropertySelectorSourceType.ModelSource)
+                        else if (pluginInfo.Type == PropertySelectorSourceType.Database)
                             args.ImageIndices.Add(TSImages.ImageList.Images.IndexOfKey("PropertyLoader\\ViewDatabase.ico"));
                     }
                     else
@@ -484,7 +484,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     if (null != pluginInfo)
                     {
                         args.ImageList = TSImages.ImageList;
-                        if (pluginInfo.Type == PropertySelectorSourceType.FileSource)
+                        if (pluginInfo.Type == PropertySelectorSourceType.File)
                             args.ImageIndices.Add(TSImages.ImageList.Images.IndexOfKey("NI_SequenceEditor\\StepSettings\\ni_Browse.ico"));
                         else if (mDataType == PropertyLoaderExportDataType.AliasPath)
                             args.ImageIndices.Add(TSImages.ImageList.Images.IndexOfKey("PropertyLoader\\NoPluginSelected.ico"));
@@ -527,7 +527,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         catch { }
                         if (string.IsNullOrWhiteSpace(sourcePath))
                             return false;
-                        if (pluginInfo.Type == PropertySelectorSourceType.FileSource)
+                        if (pluginInfo.Type == PropertySelectorSourceType.File)
                         {
                             string sourceLocation = null;
                             bool foundInBase;
