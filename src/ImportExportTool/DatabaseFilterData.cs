@@ -104,8 +104,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         /// <returns></returns>
         public override bool SetObjectValue(DragonNet.TIWValueArgs args, object itemData)
         {
-            string str = itemData.ToString();
-            return this.SetStringValue(args, str);
+            return this.SetStringValue(args, itemData.ToString());
         }
 
         /// <summary>

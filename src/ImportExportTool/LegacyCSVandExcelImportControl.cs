@@ -353,8 +353,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         /// <param name="e"></param>
         private void mStartMarkerContextStrip_ItemClicked(object sender, ToolStripItemClickedEventArgs e)
         {
-            string lResult = HandleClickForMarkerContextMenuItem(mStartOfDataMarker, e.ClickedItem.Text);
-            mPluginSpecificOptions.SetValString(StartMarkerExpr, 0, lResult);
+            mPluginSpecificOptions.SetValString(StartMarkerExpr, 0, HandleClickForMarkerContextMenuItem(mStartOfDataMarker, e.ClickedItem.Text));
         }
         /// <summary>
         /// Inserts the selecetd macro selected from the context menu.
@@ -363,8 +362,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         /// <param name="e"></param>
         private void mEndMarkerContextStrip_ItemClicked(object sender, ToolStripItemClickedEventArgs e)
         {
-            string lResult = HandleClickForMarkerContextMenuItem(mEndOfDataMarker, e.ClickedItem.Text);
-            mPluginSpecificOptions.SetValString(EndMarkerExpr, 0, lResult);
+            mPluginSpecificOptions.SetValString(EndMarkerExpr, 0, HandleClickForMarkerContextMenuItem(mEndOfDataMarker, e.ClickedItem.Text));
         }
 
         private static string HandleClickForMarkerContextMenuItem(TextBox textbox, string macro)

@@ -206,8 +206,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
         public override bool SetObjectValue(TIWValueArgs args, object itemData)
         {
-            var str = itemData.ToString();
-            return SetStringValue(args, str);
+            return SetStringValue(args, itemData.ToString());
         }
 
         public override InputWindow CreateInputWindow(TIWCreate createStruct)
@@ -237,8 +236,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                             }
                         }
                     }
-                    ValuePair[] values = dropListValues.ToArray();
-                    return new VariableComboBoxInputWindowEx(createStruct, new TIWDropListArgs(values), new TIWElementArgs(1, 1, 0));
+                    return new VariableComboBoxInputWindowEx(createStruct, new TIWDropListArgs(dropListValues.ToArray()), new TIWElementArgs(1, 1, 0));
                 case PropertyLoaderExportDataType.SourcePath:
                     return new VariableTextInputWindowEx(createStruct, new TIWEditorArgs(false, false), new TIWElementArgs(0, 1, 2));
                 case PropertyLoaderExportDataType.StepUniqueId:

@@ -59,57 +59,48 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         {
             if (num == 0)
             {
-                DragonNet.Data newData = new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Format", 0), mPropertyObject, mPropertyLoaderSourcesObject,
+                return new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Format", 0), mPropertyObject, mPropertyLoaderSourcesObject,
                     mSequenceContext, PropertyLoaderImportDataType.PluginFormat, mSelectedSequenceFile, mPluginsList, mImportOptionsPanel);
-                return newData;
             }
             else if (num == 1)
             {
-                DragonNet.Data newData = new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.Source.Location", 0), mPropertyObject,
+                return new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.Source.Location", 0), mPropertyObject,
                     mPropertyLoaderSourcesObject, mSequenceContext, PropertyLoaderImportDataType.SourcePath, mSelectedSequenceFile, mPluginsList, mImportOptionsPanel);
-                return newData;
             }
             else if (num == 2)
             {
-                DragonNet.Data newData = new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.SequenceFile.Sequence", 0), mPropertyObject,
+                return new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.SequenceFile.Sequence", 0), mPropertyObject,
                     mPropertyLoaderSourcesObject, mSequenceContext, PropertyLoaderImportDataType.Sequence, mSelectedSequenceFile, mPluginsList, mImportOptionsPanel);
-                return newData;
             }
             else if (num == 3)
             {
-                DragonNet.Data newData = new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.ImportAllDataInSource", 0), mPropertyObject,
+                return new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.ImportAllDataInSource", 0), mPropertyObject,
                     mPropertyLoaderSourcesObject, mSequenceContext, PropertyLoaderImportDataType.ImportAllData, mSelectedSequenceFile, mPluginsList, mImportOptionsPanel);
-                return newData;
             }
             else if (num == 4)
             {
-                DragonNet.Data newData = new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.PropertiesMissingInSourceAction", 0), mPropertyObject,
+                return new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.PropertiesMissingInSourceAction", 0), mPropertyObject,
                     mPropertyLoaderSourcesObject, mSequenceContext, PropertyLoaderImportDataType.PropertiesNotPresentInSource, mSelectedSequenceFile, mPluginsList, mImportOptionsPanel);
-                return newData;
             }
             else if (num == 5)
             {
-                DragonNet.Data newData = new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.PropertiesMissingInDestinationAction", 0), mPropertyObject,
+                return new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.PropertiesMissingInDestinationAction", 0), mPropertyObject,
                     mPropertyLoaderSourcesObject, mSequenceContext, PropertyLoaderImportDataType.PropertiesNotPresentInDestination, mSelectedSequenceFile, mPluginsList, mImportOptionsPanel);
-                return newData;
             }
             else if (num == 6)
             {
-                DragonNet.Data newData = new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.StepUniqueIdLookup", 0), mPropertyObject,
+                return new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.StepUniqueIdLookup", 0), mPropertyObject,
                     mPropertyLoaderSourcesObject, mSequenceContext, PropertyLoaderImportDataType.StepUniqueId, mSelectedSequenceFile, mPluginsList, mImportOptionsPanel);
-                return newData;
             }
             else if (num == 7)
             {
-                DragonNet.Data newData = new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.Source.AliasLocation", 0), mPropertyObject,
+                return new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.Source.AliasLocation", 0), mPropertyObject,
                     mPropertyLoaderSourcesObject, mSequenceContext, PropertyLoaderImportDataType.AliasPath, mSelectedSequenceFile, mPluginsList, mImportOptionsPanel);
-                return newData;
             }
             else if (num == 8)
             {
-                DragonNet.Data newData = new PropertyLoaderImportData(mParentWindow, mPropertyObject, mPropertyObject, mPropertyLoaderSourcesObject,
+                return new PropertyLoaderImportData(mParentWindow, mPropertyObject, mPropertyObject, mPropertyLoaderSourcesObject,
                     mSequenceContext, PropertyLoaderImportDataType.ImportPreview, mSelectedSequenceFile, mPluginsList, mImportOptionsPanel);
-                return newData;
             }
             else
             {
@@ -422,8 +413,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
         public override bool SetObjectValue(DragonNet.TIWValueArgs args, Object itemData)
         {
-            string value = itemData.ToString();
-            return SetStringValue(args, value);
+            return SetStringValue(args, itemData.ToString());
         }
 
 
@@ -468,9 +458,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         }
                     }
                     dropListValues.AddRange(legacyDropList);
-                    DragonNet.ValuePair[] dropList = dropListValues.ToArray();
 
-                    return new VariableComboBoxInputWindowEx(createStruct, new DragonNet.TIWDropListArgs(dropList), new DragonNet.TIWElementArgs(1, 1, 0));
+                    return new VariableComboBoxInputWindowEx(createStruct, new DragonNet.TIWDropListArgs(dropListValues.ToArray()), new DragonNet.TIWElementArgs(1, 1, 0));
                 case PropertyLoaderImportDataType.PropertiesNotPresentInSource:
                     DragonNet.ValuePair[] notPresentInSourceDropList = {new DragonNet.ValuePair(MiscUtil.RString(mSequenceContext.Engine, "IMPORT_EXPORT_TOOL", "ERROR"), 0),
                     new DragonNet.ValuePair(MiscUtil.RString(mSequenceContext.Engine, "IMPORT_EXPORT_TOOL", "SKIP"), 1) };
@@ -481,8 +470,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     new DragonNet.ValuePair(MiscUtil.RString(mSequenceContext.Engine, "IMPORT_EXPORT_TOOL", "CREATE"), 2) };
                     return new DragonNet.DropDownComboBoxInputWindow(createStruct, new DragonNet.TIWDropListArgs(notPresentInDestDropList));
                 case PropertyLoaderImportDataType.Sequence:
-                    DragonNet.ValuePair[] dropListSeq = GetAllSequences();
-                    return new DragonNet.DropDownComboBoxInputWindow(createStruct, new DragonNet.TIWDropListArgs(dropListSeq));
+                    return new DragonNet.DropDownComboBoxInputWindow(createStruct, new DragonNet.TIWDropListArgs(GetAllSequences()));
                 case PropertyLoaderImportDataType.SourcePath:
                     return new VariableTextInputWindowEx(createStruct, new DragonNet.TIWEditorArgs(false, false), new DragonNet.TIWElementArgs(0, 1, 2));
                 case PropertyLoaderImportDataType.StepUniqueId:

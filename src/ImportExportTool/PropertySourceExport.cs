@@ -193,9 +193,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     var selectedPropertyList = selectedGroups.GetGroupSelectedPropertiesByIndex(indx);
                     var properties = propertyObject.GetPropertyObject("SelectedProperties",
                        (int)PropertyOptions.PropOption_NoOptions);
-                    string[] wrtitePorperties = selectedPropertyList.ToArray();
                     properties.SetValVariant("",
-                        (int)PropertyOptions.PropOption_NoOptions, wrtitePorperties);
+                        (int)PropertyOptions.PropOption_NoOptions, selectedPropertyList.ToArray());
                 }
             }
         }

@@ -375,13 +375,11 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
                     StringKeyedCollection selectedPropertyLookupStrings = groups.GetGroupSelectedPropertiesByIndex(i);
                     PropertyObject selectedlookupStrings = group.GetPropertyObject("SelectedProperties");
-                    string[] selectedlookupStringsArray = selectedPropertyLookupStrings.ToArray();
-                    selectedlookupStrings.SetValVariant("", 0, selectedlookupStringsArray);
+                    selectedlookupStrings.SetValVariant("", 0, selectedPropertyLookupStrings.ToArray());
 
                     StringKeyedCollection allPropertyLookupStrings = groups.GetGroupAllPropertiesByIndex(i);
                     PropertyObject alllookupStrings = group.GetPropertyObject("AllProperties");
-                    string[] alllookupStringsArray = allPropertyLookupStrings.ToArray();
-                    alllookupStrings.SetValVariant("", 0, alllookupStringsArray);
+                    alllookupStrings.SetValVariant("", 0, allPropertyLookupStrings.ToArray());
                 }
             }
 
