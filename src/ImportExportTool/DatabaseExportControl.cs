@@ -476,7 +476,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 				}
 			}
 
-			mPluginSpecificObject.SetValNumber(ExportOptionalColumnValues, 0, (double)optionalColumnsValue);
+			mPluginSpecificObject.SetValNumber(ExportOptionalColumnValues, 0, optionalColumnsValue);
 		}
 
 		void mGroupTable_TextChanged(object sender, EventArgs e)

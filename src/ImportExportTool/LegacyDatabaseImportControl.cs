@@ -343,7 +343,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         {
             var newMaxColumnSize = Convert.ToInt32(e.ClickedItem.Tag.ToString(), CultureInfo.InvariantCulture);
 
-            mPluginSpecificOptions.SetValNumber(MaxColumnSize, 0, (double)newMaxColumnSize);
+            mPluginSpecificOptions.SetValNumber(MaxColumnSize, 0, newMaxColumnSize);
             mMaxColNameSizeControl.Value = newMaxColumnSize;
         }
 
