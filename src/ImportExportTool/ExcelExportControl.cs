@@ -114,12 +114,12 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             // Resolve file relative to file containing interface definition
             string fileLocationSelected = StringUtility.EvaluateString(mPluginSpecificOptions.Parent.Parent.GetValString("Options.CommonOptions.Source.Location", (int)PropOption.NoOptions), mSequenceContext);
             string fullFilename = null;
-            bool wasFile;
+            bool userCancelled;
 
             bool success = mEngine.FindFile(
                 fileLocationSelected,
                 out fullFilename,
-                out wasFile,
+                out userCancelled,
                 FindFilePromptOptions.FindFile_PromptHonorUserPreference,
                 FindFileSearchListOptions.FindFile_AddDirToSrchList_Ask,
                 false,

@@ -80,12 +80,12 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             string fileLocationSelected = StringUtility.EvaluateString(mPluginSpecificOptions.Parent.Parent.GetValString("Options.CommonOptions.Source.Location", (int)PropOption.NoOptions),mSequenceContext);
             List<string> workSheetNames = new List<string>();
             string fullFilename = null;
-            bool wasFile = false;
+            bool userCancelled = false;
 
             bool success = mEngine.FindFile(
                 fileLocationSelected,
                 out fullFilename,
-                out wasFile,
+                out userCancelled,
                 FindFilePromptOptions.FindFile_PromptHonorUserPreference,
                 FindFileSearchListOptions.FindFile_AddDirToSrchList_Ask,
                 false,

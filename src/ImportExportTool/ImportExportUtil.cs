@@ -140,8 +140,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         }
 
                         string absolutePath = null;
-                        bool useDefaultPath = false;
-                        bool found = sequenceContext.Engine.FindFile(path, out absolutePath, out useDefaultPath, FindFilePromptOptions.FFPO_DoNotPromptUserToBrowseIfFileIsMissing,
+                        bool userCancelled = false;
+                        bool found = sequenceContext.Engine.FindFile(path, out absolutePath, out userCancelled, FindFilePromptOptions.FFPO_DoNotPromptUserToBrowseIfFileIsMissing,
                                                             FindFileSearchListOptions.FFSLO_DoNotIncludeFileContainingSequence, false, sequenceContext.SequenceFile);
                         if (found)
                         {
@@ -359,8 +359,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         if (!File.Exists(sourcePath))
                         {
                             string absolutePath = null;
-                            bool useDefaultPath = false;
-                            bool found = sequenceContext.Engine.FindFile(sourcePath, out absolutePath, out useDefaultPath, FindFilePromptOptions.FFPO_DoNotPromptUserToBrowseIfFileIsMissing,
+                            bool userCancelled = false;
+                            bool found = sequenceContext.Engine.FindFile(sourcePath, out absolutePath, out userCancelled, FindFilePromptOptions.FFPO_DoNotPromptUserToBrowseIfFileIsMissing,
                                 FindFileSearchListOptions.FFSLO_DoNotIncludeFileContainingSequence, false, sequenceContext.SequenceFile);
                             if (!found)
                             {
@@ -397,8 +397,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         if (!File.Exists(aliasPath))
                         {
                             string absolutePath = null;
-                            bool useDefaultPath = false;
-                            bool found = sequenceContext.Engine.FindFile(aliasPath, out absolutePath, out useDefaultPath, FindFilePromptOptions.FFPO_DoNotPromptUserToBrowseIfFileIsMissing,
+                            bool userCancelled = false;
+                            bool found = sequenceContext.Engine.FindFile(aliasPath, out absolutePath, out userCancelled, FindFilePromptOptions.FFPO_DoNotPromptUserToBrowseIfFileIsMissing,
                                 FindFileSearchListOptions.FFSLO_DoNotIncludeFileContainingSequence, false, sequenceContext.SequenceFile);
                             if (!found)
                             {

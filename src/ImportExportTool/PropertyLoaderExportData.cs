@@ -528,10 +528,10 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         if (pluginInfo.Type == PropertySelectorSourceType.File)
                         {
                             string sourceLocation = null;
-                            bool foundInBase;
+                            bool userCancelled;
                             var sourceFileFound = mSequenceContext.Engine.FindFile(sourcePath,
                                                                                  out sourceLocation,
-                                                                                 out foundInBase,
+                                                                                 out userCancelled,
                                                                                  (FindFilePromptOptions)3,
                                                                                  (FindFileSearchListOptions)3,
                                                                                  false,

@@ -837,8 +837,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         }
 
                         string resolvedFilePath = null;
-                        bool versionExists;
-                        bool success = mSequenceContext.Engine.FindFile(valueToEvaluate, out resolvedFilePath, out versionExists, (FindFilePromptOptions.TSFindFilePromptTryDatabaseFilesFolder | FindFilePromptOptions.TSFindFilePromptTryWorkingDirectory),
+                        bool userCancelled;
+                        bool success = mSequenceContext.Engine.FindFile(valueToEvaluate, out resolvedFilePath, out userCancelled, (FindFilePromptOptions.TSFindFilePromptTryDatabaseFilesFolder | FindFilePromptOptions.TSFindFilePromptTryWorkingDirectory),
                                                               FindFileSearchListOptions.TSFindFileSearchListTryDatabaseFilesFolder, false, mSequenceContext.SequenceFile);
 
                         if (success)
