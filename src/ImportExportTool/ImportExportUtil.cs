@@ -279,34 +279,34 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         internal static bool GetErrorStringForErrorProvider(SequenceContext sequenceContext, PropertyObject sourceObject, Operation operation, SequenceFile targetSequenceFile,
             out string completeErrorString)
         {
-            bool containsEmptyPluginOrAliasErrors = false;
+            bool containsErrors = false;
             String errorString = "";
             completeErrorString = string.Empty;
 
             if (PluginContainsError(sequenceContext.Engine, sourceObject, out errorString))
             {
-                containsEmptyPluginOrAliasErrors = true;
+                containsErrors = true;
                 completeErrorString += errorString + System.Environment.NewLine;
             }
 
             if (SourcePathContainsError(sequenceContext, sourceObject, operation, out errorString))
             {
-                containsEmptyPluginOrAliasErrors = true;
+                containsErrors = true;
                 completeErrorString += errorString + System.Environment.NewLine;
             }
 
             if (AliasPathContainsError(sequenceContext, sourceObject, operation, out errorString))
             {
-                containsEmptyPluginOrAliasErrors = true;
+                containsErrors = true;
                 completeErrorString += errorString + System.Environment.NewLine;
             }
 
             if (UniqueStepIdContainsError(sequenceContext, sourceObject, operation, targetSequenceFile, out errorString))
             {
-                containsEmptyPluginOrAliasErrors = true;
+                containsErrors = true;
                 completeErrorString += errorString + System.Environment.NewLine;
             }
-            return containsEmptyPluginOrAliasErrors;
+            return containsErrors;
         }
 
         private static bool PluginContainsError(Engine engine, PropertyObject sourceObject, out string errorString)
