@@ -100,17 +100,17 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
 			int optionalColumnsValues = (int)mPluginSpecificObject.GetValNumber("OptionalColumnsToExport", 0);
 
-			if ((optionalColumnsValues & 1) != 0)
+			if ((optionalColumnsValues & (int)OptionalColumns.Sequence) != 0)
 			{
 				mOptionalColumnsListView.Items[0].Checked = true;
 			}
 
-			if ((optionalColumnsValues & 2) != 0)
+			if ((optionalColumnsValues & (int)OptionalColumns.Type) != 0)
 			{
 				mOptionalColumnsListView.Items[1].Checked = true;
 			}
 
-			if ((optionalColumnsValues & 4) != 0)
+			if ((optionalColumnsValues & (int)OptionalColumns.SequenceFile) != 0)
 			{
 				mOptionalColumnsListView.Items[2].Checked = true;
 			}
@@ -465,18 +465,18 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
 		void mOptionalColumnsListView_ItemChecked(object sender, System.Windows.Forms.ItemCheckedEventArgs e)
 		{
-			int OptionalLabelOption = 0;
+			int optionalColumnsValue = 0;
 
 			foreach (System.Windows.Forms.ListViewItem item in mOptionalColumnsListView.Items)
 			{
 				if (item.Checked)
 				{
 					CSVandTXTExportControl.OptionalColumns col = (CSVandTXTExportControl.OptionalColumns)item.Tag;
-					OptionalLabelOption |= (int)col;
+					optionalColumnsValue |= (int)col;
 				}
 			}
 
-			mPluginSpecificObject.SetValNumber(ExportOptionalColumnValues, 0, (double)OptionalLabelOption);
+			mPluginSpecificObject.SetValNumber(ExportOptionalColumnValues, 0, optionalColumnsValue);
 		}
 
 		void mGroupTable_TextChanged(object sender, EventArgs e)

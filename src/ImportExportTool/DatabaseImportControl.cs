@@ -498,23 +498,23 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 /// <param name="e"></param>
                 private void mFilterErrorProvider_Press(object sender, System.EventArgs e)
                 {
-                        var colmnName = string.Empty;
-                        var numChildern = mFilterObject.GetNumElements();
-                        for (int i = 0; i < numChildern; i++)
+                        var columnName = string.Empty;
+                        var numChildren = mFilterObject.GetNumElements();
+                        for (int i = 0; i < numChildren; i++)
                         {
-                                colmnName = string.Empty;
+                                columnName = string.Empty;
                                 if (mFilterObject.GetPropertyObjectByOffset(i, 0).Exists(ColumnName, 0))
                                 {
-                                        colmnName = mFilterObject.GetPropertyObjectByOffset(i, 0).GetValString(ColumnName, 0);
+                                        columnName = mFilterObject.GetPropertyObjectByOffset(i, 0).GetValString(ColumnName, 0);
                                 }
 
-                                if (NationalInstruments.TestStand.TSUtils.MiscUtil.StringEqualsIgnoreCase("SEQUENCE_NAME", colmnName)
-                                        || NationalInstruments.TestStand.TSUtils.MiscUtil.StringEqualsIgnoreCase("SEQUENCE_FILE_NAME", colmnName))
+                                if (NationalInstruments.TestStand.TSUtils.MiscUtil.StringEqualsIgnoreCase("SEQUENCE_NAME", columnName)
+                                        || NationalInstruments.TestStand.TSUtils.MiscUtil.StringEqualsIgnoreCase("SEQUENCE_FILE_NAME", columnName))
                                 {
                                         mFilterObject.DeleteElements(i, 1, 0);
                                         mWndPropertyPanel.RootObject = new DatabaseFilterData(mFilterObject, mWndPropertyPanel, true);
                                         i--;
-                                        numChildern = mFilterObject.GetNumElements();
+                                        numChildren = mFilterObject.GetNumElements();
                                 }
                         }
 
@@ -574,18 +574,18 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         Cursor = Cursors.Default;
                         if (mTableNames.Count > 0)
                         {
-                                string mResultString = string.Empty;
+                                string resultString = string.Empty;
                                 if (string.IsNullOrEmpty(mGroupTableErrorProvider.GetError(mGroupTable))
                                         && string.IsNullOrEmpty(mPropertyTableErrorProvider.GetError(mPropertiesTable)))
                                 {
-                                        mResultString += NationalInstruments.TestStand.TSUtils.MiscUtil.RString(mEngine, "IMPORT_EXPORT_TOOL", "NO_ERROR_DETECTED");
+                                        resultString += NationalInstruments.TestStand.TSUtils.MiscUtil.RString(mEngine, "IMPORT_EXPORT_TOOL", "NO_ERROR_DETECTED");
                                 }
                                 else
                                 {
-                                        mResultString += NationalInstruments.TestStand.TSUtils.MiscUtil.RString(mEngine, "IMPORT_EXPORT_TOOL", "FOUND_ERROR");
+                                        resultString += NationalInstruments.TestStand.TSUtils.MiscUtil.RString(mEngine, "IMPORT_EXPORT_TOOL", "FOUND_ERROR");
                                 }
 
-                                NationalInstruments.TestStand.TSUtils.TSMessageBox.Show(mEngine, this, mResultString, NationalInstruments.TestStand.TSUtils.MiscUtil.RString(mEngine, "PROPERTY_LOADER_ERROR_PROVIDER", "ERROR"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                                NationalInstruments.TestStand.TSUtils.TSMessageBox.Show(mEngine, this, resultString, NationalInstruments.TestStand.TSUtils.MiscUtil.RString(mEngine, "PROPERTY_LOADER_ERROR_PROVIDER", "ERROR"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                                 return;
                         }
 

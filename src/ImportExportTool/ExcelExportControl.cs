@@ -114,12 +114,12 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             // Resolve file relative to file containing interface definition
             string fileLocationSelected = StringUtility.EvaluateString(mPluginSpecificOptions.Parent.Parent.GetValString("Options.CommonOptions.Source.Location", (int)PropOption.NoOptions), mSequenceContext);
             string fullFilename = null;
-            bool wasFile;
+            bool userCancelled;
 
             bool success = mEngine.FindFile(
                 fileLocationSelected,
                 out fullFilename,
-                out wasFile,
+                out userCancelled,
                 FindFilePromptOptions.FindFile_PromptHonorUserPreference,
                 FindFileSearchListOptions.FindFile_AddDirToSrchList_Ask,
                 false,
@@ -153,10 +153,10 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             categoryListViewItem.Tag = CSVandTXTExportControl.OptionalColumns.Category;
             mOptionalColumnsListView.Items.Add(categoryListViewItem);
 
-            ListViewItem typealistViewItem = new ListViewItem();
-            typealistViewItem.Text = MiscUtil.RString(mEngine, "IMPORT_EXPORT_TOOL", "OPTIONAL_COLUMN_TYPE");
-            typealistViewItem.Tag = CSVandTXTExportControl.OptionalColumns.Type;
-            mOptionalColumnsListView.Items.Add(typealistViewItem);
+            ListViewItem typeListViewItem = new ListViewItem();
+            typeListViewItem.Text = MiscUtil.RString(mEngine, "IMPORT_EXPORT_TOOL", "OPTIONAL_COLUMN_TYPE");
+            typeListViewItem.Tag = CSVandTXTExportControl.OptionalColumns.Type;
+            mOptionalColumnsListView.Items.Add(typeListViewItem);
             mOptionalColumnsListView.Columns[0].Width = mOptionalColumnsListView.Width - 5;
         }
 

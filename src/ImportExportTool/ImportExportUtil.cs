@@ -37,9 +37,9 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             {
                 IPropertyLoaderPlugin plugin = EntryPointsForStepSettingsPane.GetPlugins(sequenceContext).GetPropertyLoaderPluginForPluginId(pluginId);
                 PropertyLoaderContext context = new CPropertyLoaderContext(sequenceContext, true, sourceObject.GetPropertyObject("Options.CommonOptions", 0), operation);
-                COverrideOptions poverrideOptions = null;
-                poverrideOptions = OverrideOptionsManager.GetOverrideOptionsForPluginId(pluginId, context);
-                if ((null != poverrideOptions) && (poverrideOptions.SupportsBrowseSource))
+                COverrideOptions overrideOptions = null;
+                overrideOptions = OverrideOptionsManager.GetOverrideOptionsForPluginId(pluginId, context);
+                if ((null != overrideOptions) && (overrideOptions.SupportsBrowseSource))
                 {
                     string expandedLocationForBrowseSource = StringUtility.StripEscapedString(locationObject.GetValString("", 0));
                     string selectedLocation = plugin.BrowsePropertyLoaderSource(context, expandedLocationForBrowseSource,
@@ -63,7 +63,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         "",
                         "",
                         out string[] filePaths,
-                        out string[] relativeFilePaths,
+                        out string[] absoluteFilePaths,
                         dialogOptions,
                         "",
                         4,
@@ -117,9 +117,9 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     sourceObject.GetPropertyObject("Options.CommonOptions", 
                     0), operation
                     );
-                COverrideOptions poverrideOptions = null;
-                poverrideOptions = OverrideOptionsManager.GetOverrideOptionsForPluginId(pluginId, context);
-                if (null != poverrideOptions && poverrideOptions.SupportsViewSource)
+                COverrideOptions overrideOptions = null;
+                overrideOptions = OverrideOptionsManager.GetOverrideOptionsForPluginId(pluginId, context);
+                if (null != overrideOptions && overrideOptions.SupportsViewSource)
                 {
                     plugin.ViewPropertyLoaderSource(context, sourceObject.GetPropertyObject("Options.PluginSpecific", 0));
                 }
@@ -140,8 +140,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         }
 
                         string absolutePath = null;
-                        bool useDefaultPath = false;
-                        bool found = sequenceContext.Engine.FindFile(path, out absolutePath, out useDefaultPath, FindFilePromptOptions.FFPO_DoNotPromptUserToBrowseIfFileIsMissing,
+                        bool userCancelled = false;
+                        bool found = sequenceContext.Engine.FindFile(path, out absolutePath, out userCancelled, FindFilePromptOptions.FFPO_DoNotPromptUserToBrowseIfFileIsMissing,
                                                             FindFileSearchListOptions.FFSLO_DoNotIncludeFileContainingSequence, false, sequenceContext.SequenceFile);
                         if (found)
                         {
@@ -279,34 +279,34 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         internal static bool GetErrorStringForErrorProvider(SequenceContext sequenceContext, PropertyObject sourceObject, Operation operation, SequenceFile targetSequenceFile,
             out string completeErrorString)
         {
-            bool containsEmptyPluginOrAliasErrors = false;
+            bool containsErrors = false;
             String errorString = "";
             completeErrorString = string.Empty;
 
             if (PluginContainsError(sequenceContext.Engine, sourceObject, out errorString))
             {
-                containsEmptyPluginOrAliasErrors = true;
+                containsErrors = true;
                 completeErrorString += errorString + System.Environment.NewLine;
             }
 
             if (SourcePathContainsError(sequenceContext, sourceObject, operation, out errorString))
             {
-                containsEmptyPluginOrAliasErrors = true;
+                containsErrors = true;
                 completeErrorString += errorString + System.Environment.NewLine;
             }
 
             if (AliasPathContainsError(sequenceContext, sourceObject, operation, out errorString))
             {
-                containsEmptyPluginOrAliasErrors = true;
+                containsErrors = true;
                 completeErrorString += errorString + System.Environment.NewLine;
             }
 
             if (UniqueStepIdContainsError(sequenceContext, sourceObject, operation, targetSequenceFile, out errorString))
             {
-                containsEmptyPluginOrAliasErrors = true;
+                containsErrors = true;
                 completeErrorString += errorString + System.Environment.NewLine;
             }
-            return containsEmptyPluginOrAliasErrors;
+            return containsErrors;
         }
 
         private static bool PluginContainsError(Engine engine, PropertyObject sourceObject, out string errorString)
@@ -359,8 +359,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         if (!File.Exists(sourcePath))
                         {
                             string absolutePath = null;
-                            bool useDefaultPath = false;
-                            bool found = sequenceContext.Engine.FindFile(sourcePath, out absolutePath, out useDefaultPath, FindFilePromptOptions.FFPO_DoNotPromptUserToBrowseIfFileIsMissing,
+                            bool userCancelled = false;
+                            bool found = sequenceContext.Engine.FindFile(sourcePath, out absolutePath, out userCancelled, FindFilePromptOptions.FFPO_DoNotPromptUserToBrowseIfFileIsMissing,
                                 FindFileSearchListOptions.FFSLO_DoNotIncludeFileContainingSequence, false, sequenceContext.SequenceFile);
                             if (!found)
                             {
@@ -397,8 +397,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         if (!File.Exists(aliasPath))
                         {
                             string absolutePath = null;
-                            bool useDefaultPath = false;
-                            bool found = sequenceContext.Engine.FindFile(aliasPath, out absolutePath, out useDefaultPath, FindFilePromptOptions.FFPO_DoNotPromptUserToBrowseIfFileIsMissing,
+                            bool userCancelled = false;
+                            bool found = sequenceContext.Engine.FindFile(aliasPath, out absolutePath, out userCancelled, FindFilePromptOptions.FFPO_DoNotPromptUserToBrowseIfFileIsMissing,
                                 FindFileSearchListOptions.FFSLO_DoNotIncludeFileContainingSequence, false, sequenceContext.SequenceFile);
                             if (!found)
                             {

@@ -113,8 +113,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         {
             mStartOfDataMarker.Text = StringUtility.EvaluateString(mPluginSpecificOptions.GetValString(StartMarkerExpr, 0), mSequenceContext);
             mEndOfDataMarker.Text = StringUtility.EvaluateString(mPluginSpecificOptions.GetValString(EndMarkerExpr, 0), mSequenceContext);
-            int lStartMarker = (int)mPluginSpecificOptions.GetValNumber(StartMarkerMissingAction, 0);
-            mStartMarkerNotFound.SelectedIndex = lStartMarker - 1;
+            int startMarkerMissingAction = (int)mPluginSpecificOptions.GetValNumber(StartMarkerMissingAction, 0);
+            mStartMarkerNotFound.SelectedIndex = startMarkerMissingAction - 1;
             mSkipRowsThatBeginWith.Text = mPluginSpecificOptions.GetValString(Skip, 0);
             mFirstRowOfData.Checked = mPluginSpecificOptions.GetValBoolean(MapColumnsUsingFirstRow, 0);
             if (!mFirstRowOfData.Checked)
@@ -353,8 +353,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         /// <param name="e"></param>
         private void mStartMarkerContextStrip_ItemClicked(object sender, ToolStripItemClickedEventArgs e)
         {
-            string lResult = HandleClickForMarkerContextMenuItem(mStartOfDataMarker, e.ClickedItem.Text);
-            mPluginSpecificOptions.SetValString(StartMarkerExpr, 0, lResult);
+            mPluginSpecificOptions.SetValString(StartMarkerExpr, 0, HandleClickForMarkerContextMenuItem(mStartOfDataMarker, e.ClickedItem.Text));
         }
         /// <summary>
         /// Inserts the selecetd macro selected from the context menu.
@@ -363,8 +362,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         /// <param name="e"></param>
         private void mEndMarkerContextStrip_ItemClicked(object sender, ToolStripItemClickedEventArgs e)
         {
-            string lResult = HandleClickForMarkerContextMenuItem(mEndOfDataMarker, e.ClickedItem.Text);
-            mPluginSpecificOptions.SetValString(EndMarkerExpr, 0, lResult);
+            mPluginSpecificOptions.SetValString(EndMarkerExpr, 0, HandleClickForMarkerContextMenuItem(mEndOfDataMarker, e.ClickedItem.Text));
         }
 
         private static string HandleClickForMarkerContextMenuItem(TextBox textbox, string macro)

@@ -124,8 +124,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             {
                 String pluginId = String.Empty;
                 String pluginExtension = String.Empty;
-                PropertySelectorSourceType propertySelectorSourceType = 0;
-                PropertySelectorSourceType currentPropertySelectorSourceType = 0;
+                PropertySelectorSourceType propertySelectorSourceType = PropertySelectorSourceType.File;
+                PropertySelectorSourceType currentPropertySelectorSourceType = PropertySelectorSourceType.File;
                 bool pluginFound = false;
                 bool pluginSettingsApplied = false;
 
@@ -154,7 +154,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                             ImportExportUtil.UpdatePluginSpecificObject(mPropertyObject.Parent, mSequenceContext, plugin, Operation.Export);
                             mPropertyObject.Parent.SetValString("PluginName", 0, System.IO.Path.GetFileName(pluginModule.PluginPath));
                             pluginSettingsApplied = true;
-                            SetPropertyObjectBaseOnPluginOption(pluginId);
+                            SetPropertyObjectBasedOnPluginOption(pluginId);
                         }
                         if (pluginFound & pluginSettingsApplied)
                             break;
@@ -206,8 +206,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
         public override bool SetObjectValue(TIWValueArgs args, object itemData)
         {
-            var str = itemData.ToString();
-            return SetStringValue(args, str);
+            return SetStringValue(args, itemData.ToString());
         }
 
         public override InputWindow CreateInputWindow(TIWCreate createStruct)
@@ -237,26 +236,25 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                             }
                         }
                     }
-                    ValuePair[] values = dropListValues.ToArray();
-                    return new VariableComboBoxInputWindowEx(createStruct, new TIWDropListArgs(values), new TIWElementArgs(1, 1, 0));
+                    return new VariableComboBoxInputWindowEx(createStruct, new TIWDropListArgs(dropListValues.ToArray()), new TIWElementArgs(1, 1, 0));
                 case PropertyLoaderExportDataType.SourcePath:
                     return new VariableTextInputWindowEx(createStruct, new TIWEditorArgs(false, false), new TIWElementArgs(0, 1, 2));
                 case PropertyLoaderExportDataType.StepUniqueId:
-                    var uniqueIdExpEditor = new VariableExpressionTextInputWindowEx(createStruct, new TIWExpressionEditArgs(mSequenceContext.AsPropertyObject(), (ExpressionEditStyles)1, false, false), new TIWElementArgs(0, 1, 0));
+                    var uniqueIdExpEditor = new VariableExpressionTextInputWindowEx(createStruct, new TIWExpressionEditArgs(mSequenceContext.AsPropertyObject(), ExpressionEditStyles.ExpressionEditStyle_EditCombo, false, false), new TIWElementArgs(0, 1, 0));
                     var uniqueIdExprTextBox = uniqueIdExpEditor.ActiveControl as ExprTextBoxEx;
-                    uniqueIdExprTextBox.TextType = (TextTypes)0;
+                    uniqueIdExprTextBox.TextType = TextTypes.TextTypePlain;
                     ImportExportUtil.AddComboboxItemsForStepUniqueId(uniqueIdExprTextBox, mSequenceContext);
                     return uniqueIdExpEditor;
                 case PropertyLoaderExportDataType.AliasPath:
                     var pluginId = mParentObject.GetValString("PluginId", 0);
                     var pluginInfo = ImportExportUtil.GetPluginInformation(pluginId, mPluginsList);
-                    if (null != pluginInfo && pluginInfo.Type == PropertySelectorSourceType.FileSource)
+                    if (null != pluginInfo && pluginInfo.Type == PropertySelectorSourceType.File)
                         return new VariableTextInputWindowEx(createStruct, new TIWEditorArgs(false, false), new TIWElementArgs(0, 1, 1));
-                    else if (null != pluginInfo && pluginInfo.Type == PropertySelectorSourceType.ModelSource)
+                    else if (null != pluginInfo && pluginInfo.Type == PropertySelectorSourceType.Database)
                     {
-                        var aliasLocationExpEditor = new VariableExpressionTextInputWindowEx(createStruct, new TIWExpressionEditArgs(mSequenceContext.AsPropertyObject(), (ExpressionEditStyles)1, false, false), new TIWElementArgs(0, 1, 0));
+                        var aliasLocationExpEditor = new VariableExpressionTextInputWindowEx(createStruct, new TIWExpressionEditArgs(mSequenceContext.AsPropertyObject(), ExpressionEditStyles.ExpressionEditStyle_EditCombo, false, false), new TIWElementArgs(0, 1, 0));
                         var aliasLocationExprTextBox = aliasLocationExpEditor.ActiveControl as ExprTextBoxEx;
-                        aliasLocationExprTextBox.TextType = (TextTypes)0;
+                        aliasLocationExprTextBox.TextType = TextTypes.TextTypePlain;
                         var aliasTableNames = ImportExportUtil.GetAliasTableNames(mSequenceContext, mParentWindow, mParentObject);
                         for (var ii = 0; ii < aliasTableNames.Length; ii++)
                             aliasLocationExprTextBox.ComboBoxItems.Insert(ii, ((aliasTableNames[ii].Value).ToString()), aliasTableNames[ii].Name, null);
@@ -267,7 +265,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
             return (new TextInputWindow(createStruct, new TIWEditorArgs(false, false)));
         }
 
-        private void SetPropertyObjectBaseOnPluginOption(string pluginId)
+        private void SetPropertyObjectBasedOnPluginOption(string pluginId)
         {
             if (!string.IsNullOrWhiteSpace(pluginId))
             {
@@ -278,18 +276,18 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
                 if (null != overrideOptions)
                 {
-                    PropertyObject commonOptions = mPropertyObject.Parent;
+                    PropertyObject sourceObject = mPropertyObject.Parent;
 
                     if (!String.IsNullOrEmpty(overrideOptions.StepUniqueId))
                     {
-                        commonOptions.SetValString("Options.CommonOptions.StepUniqueIdLookup", 0, overrideOptions.StepUniqueId);
+                        sourceObject.SetValString("Options.CommonOptions.StepUniqueIdLookup", 0, overrideOptions.StepUniqueId);
                         if (StepIdChanged != null)
                             StepIdChanged(this, new SelectedStepId(overrideOptions.StepUniqueId));
                     }
                     if (!String.IsNullOrEmpty(overrideOptions.SourceLocation))
                     {
                         var escapedStr = mSequenceContext.Engine.Utility.Escape(overrideOptions.SourceLocation, 1);
-                        commonOptions.SetValString("Options.CommonOptions.Source.Location", 0, escapedStr);
+                        sourceObject.SetValString("Options.CommonOptions.Source.Location", 0, escapedStr);
                     }
                 }
             }
@@ -326,29 +324,29 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         var pluginInfo = ImportExportUtil.GetPluginInformation(pluginId, mPluginsList);
                         if (null != pluginInfo)
                         {
-                            if (pluginInfo.Type == PropertySelectorSourceType.FileSource)
+                            if (pluginInfo.Type == PropertySelectorSourceType.File)
                             {
-                                string[] dirNamesArray, fileNamesArray;
-                                Object multiSelect = Type.Missing;
-                                Object filesInDirMask = Type.Missing;
-                                Object initialDir = Type.Missing;
+                                string[] selectedPaths, absolutePaths;
+                                Object filterIndex = Type.Missing;
+                                Object sequenceFile = Type.Missing;
+                                Object filterDescription = Type.Missing;
                                 Int32 dialogOptions = 131;
-                                int filterIndex = 4;
+                                int win32Flags = 4;
                                 var initialDirectory = "";
 
                                 var supportedFormats = String.Empty;
                                 supportedFormats += "Alias Files (*.pla) |*.pla|" + "All files (*.*)|*.*" + "||";
 
                                 bool ret = mSequenceContext.Engine.DisplayFileDialog("", "", initialDirectory,
-                                                                                     out dirNamesArray,
-                                                                                     out fileNamesArray,
-                                                                                     dialogOptions, "", filterIndex,
+                                                                                     out selectedPaths,
+                                                                                     out absolutePaths,
+                                                                                     dialogOptions, "", win32Flags,
                                                                                      supportedFormats,
-                                                                                     filesInDirMask, ref multiSelect,
-                                                                                     ref initialDir);
+                                                                                     sequenceFile, ref filterIndex,
+                                                                                     ref filterDescription);
                                 if (ret)
                                 {
-                                    string path = dirNamesArray[0];
+                                    string path = selectedPaths[0];
                                     mPropertyObject.SetValString("", 0, StringUtility.EscapeString(path));
                                 }
                             }
@@ -387,9 +385,9 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     case PropertyLoaderExportDataType.AliasPath:
                         var pluginId = mParentObject.GetValString("PluginId", 0);
                         var pluginInfo = ImportExportUtil.GetPluginInformation(pluginId, mPluginsList);
-                        if (null != pluginInfo && pluginInfo.Type == PropertySelectorSourceType.FileSource)
+                        if (null != pluginInfo && pluginInfo.Type == PropertySelectorSourceType.File)
                             VariableTextInputWindow.GetSink().Message(ref msg, new TIWElementArgs(0, 1, 1));
-                        else if (null != pluginInfo && pluginInfo.Type == PropertySelectorSourceType.ModelSource)
+                        else if (null != pluginInfo && pluginInfo.Type == PropertySelectorSourceType.Database)
                             VariableExpressionTextInputWindow.GetSink().Message(ref msg, new TIWElementArgs(0, 1, 0));
                         else
                             TextInputWindow.GetSink().Message(ref msg);
@@ -420,9 +418,9 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     if (null != pluginInfo)
                     {
                         args.ImageList = TSImages.ImageList;
-                        if (pluginInfo.Type == PropertySelectorSourceType.FileSource)
+                        if (pluginInfo.Type == PropertySelectorSourceType.File)
                             args.ImageIndices.Add(TSImages.ImageList.Images.IndexOfKey("ni_file.ico"));
-                        else if (pluginInfo.Type == PropertySelectorSourceType.ModelSource)
+                        else if (pluginInfo.Type == PropertySelectorSourceType.Database)
                             args.ImageIndices.Add(TSImages.ImageList.Images.IndexOfKey("PropertyLoader\\ViewDatabase.ico"));
                     }
                     else
@@ -484,7 +482,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     if (null != pluginInfo)
                     {
                         args.ImageList = TSImages.ImageList;
-                        if (pluginInfo.Type == PropertySelectorSourceType.FileSource)
+                        if (pluginInfo.Type == PropertySelectorSourceType.File)
                             args.ImageIndices.Add(TSImages.ImageList.Images.IndexOfKey("NI_SequenceEditor\\StepSettings\\ni_Browse.ico"));
                         else if (mDataType == PropertyLoaderExportDataType.AliasPath)
                             args.ImageIndices.Add(TSImages.ImageList.Images.IndexOfKey("PropertyLoader\\NoPluginSelected.ico"));
@@ -527,13 +525,13 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         catch { }
                         if (string.IsNullOrWhiteSpace(sourcePath))
                             return false;
-                        if (pluginInfo.Type == PropertySelectorSourceType.FileSource)
+                        if (pluginInfo.Type == PropertySelectorSourceType.File)
                         {
                             string sourceLocation = null;
-                            bool foundInBase;
+                            bool userCancelled;
                             var sourceFileFound = mSequenceContext.Engine.FindFile(sourcePath,
                                                                                  out sourceLocation,
-                                                                                 out foundInBase,
+                                                                                 out userCancelled,
                                                                                  (FindFilePromptOptions)3,
                                                                                  (FindFileSearchListOptions)3,
                                                                                  false,

@@ -59,57 +59,48 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         {
             if (num == 0)
             {
-                DragonNet.Data newData = new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Format", 0), mPropertyObject, mPropertyLoaderSourcesObject,
+                return new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Format", 0), mPropertyObject, mPropertyLoaderSourcesObject,
                     mSequenceContext, PropertyLoaderImportDataType.PluginFormat, mSelectedSequenceFile, mPluginsList, mImportOptionsPanel);
-                return newData;
             }
             else if (num == 1)
             {
-                DragonNet.Data newData = new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.Source.Location", 0), mPropertyObject,
+                return new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.Source.Location", 0), mPropertyObject,
                     mPropertyLoaderSourcesObject, mSequenceContext, PropertyLoaderImportDataType.SourcePath, mSelectedSequenceFile, mPluginsList, mImportOptionsPanel);
-                return newData;
             }
             else if (num == 2)
             {
-                DragonNet.Data newData = new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.SequenceFile.Sequence", 0), mPropertyObject,
+                return new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.SequenceFile.Sequence", 0), mPropertyObject,
                     mPropertyLoaderSourcesObject, mSequenceContext, PropertyLoaderImportDataType.Sequence, mSelectedSequenceFile, mPluginsList, mImportOptionsPanel);
-                return newData;
             }
             else if (num == 3)
             {
-                DragonNet.Data newData = new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.ImportAllDataInSource", 0), mPropertyObject,
+                return new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.ImportAllDataInSource", 0), mPropertyObject,
                     mPropertyLoaderSourcesObject, mSequenceContext, PropertyLoaderImportDataType.ImportAllData, mSelectedSequenceFile, mPluginsList, mImportOptionsPanel);
-                return newData;
             }
             else if (num == 4)
             {
-                DragonNet.Data newData = new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.PropertiesMissingInSourceAction", 0), mPropertyObject,
+                return new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.PropertiesMissingInSourceAction", 0), mPropertyObject,
                     mPropertyLoaderSourcesObject, mSequenceContext, PropertyLoaderImportDataType.PropertiesNotPresentInSource, mSelectedSequenceFile, mPluginsList, mImportOptionsPanel);
-                return newData;
             }
             else if (num == 5)
             {
-                DragonNet.Data newData = new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.PropertiesMissingInDestinationAction", 0), mPropertyObject,
+                return new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.PropertiesMissingInDestinationAction", 0), mPropertyObject,
                     mPropertyLoaderSourcesObject, mSequenceContext, PropertyLoaderImportDataType.PropertiesNotPresentInDestination, mSelectedSequenceFile, mPluginsList, mImportOptionsPanel);
-                return newData;
             }
             else if (num == 6)
             {
-                DragonNet.Data newData = new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.StepUniqueIdLookup", 0), mPropertyObject,
+                return new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.StepUniqueIdLookup", 0), mPropertyObject,
                     mPropertyLoaderSourcesObject, mSequenceContext, PropertyLoaderImportDataType.StepUniqueId, mSelectedSequenceFile, mPluginsList, mImportOptionsPanel);
-                return newData;
             }
             else if (num == 7)
             {
-                DragonNet.Data newData = new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.Source.AliasLocation", 0), mPropertyObject,
+                return new PropertyLoaderImportData(mParentWindow, mPropertyObject.GetPropertyObject("Options.CommonOptions.Source.AliasLocation", 0), mPropertyObject,
                     mPropertyLoaderSourcesObject, mSequenceContext, PropertyLoaderImportDataType.AliasPath, mSelectedSequenceFile, mPluginsList, mImportOptionsPanel);
-                return newData;
             }
             else if (num == 8)
             {
-                DragonNet.Data newData = new PropertyLoaderImportData(mParentWindow, mPropertyObject, mPropertyObject, mPropertyLoaderSourcesObject,
+                return new PropertyLoaderImportData(mParentWindow, mPropertyObject, mPropertyObject, mPropertyLoaderSourcesObject,
                     mSequenceContext, PropertyLoaderImportDataType.ImportPreview, mSelectedSequenceFile, mPluginsList, mImportOptionsPanel);
-                return newData;
             }
             else
             {
@@ -264,23 +255,23 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 string pluginId = string.Empty;
                 string extension = string.Empty;
                 PropertySelectorSourceType sourceType = PropertySelectorSourceType.File;
-                PropertySelectorSourceType orginalPluginType = PropertySelectorSourceType.File;
+                PropertySelectorSourceType originalPluginType = PropertySelectorSourceType.File;
                 bool matchFound = false;
                 bool pluginFormatFound = false;
                 if (mPluginsList == null)
                 {
                     mPluginsList = EntryPointsForStepSettingsPane.GetPluginsInformation(mSequenceContext, false);
                 }
-                string propExtId = mPropertyObject.Parent.GetValString("PluginId", 0);
+                string currentPluginId = mPropertyObject.Parent.GetValString("PluginId", 0);
 
                 foreach (PluginModuleInformation moduleinfo in mPluginsList)
                 {
                     foreach (PropertyLoaderPluginInformation info in moduleinfo.PluginInformations)
                     {
-                        if (info.Id.Equals(propExtId))
+                        if (info.Id.Equals(currentPluginId))
                         {
                             matchFound = true;
-                            orginalPluginType = info.Type;
+                            originalPluginType = info.Type;
                         }
                         if (info.FormatDescription.Equals(str))
                         {
@@ -295,7 +286,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                             ImportExportUtil.UpdatePluginSpecificObject(mPropertyObject.Parent, mSequenceContext, plugin, Operation.Import);
                             mPropertyObject.Parent.SetValString("PluginName", 0, Path.GetFileName(moduleinfo.PluginPath));
                             pluginFormatFound = true;
-                            SetPropertyObjectBaseOnPluginOption(pluginId);
+                            SetPropertyObjectBasedOnPluginOption(pluginId);
                         }
                         if (matchFound && pluginFormatFound)
                         {
@@ -310,7 +301,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 }
 
                 string pplSourcePath = mPropertyObject.Parent.GetPropertyObject("Options.CommonOptions.Source.Location", 0).GetValString("", 0);
-                string pplNewSourcePath = PropertyLoaderMiscUtil.GetDestinationPath(mSequenceContext.Engine, pplSourcePath, extension, sourceType, orginalPluginType);
+                string pplNewSourcePath = PropertyLoaderMiscUtil.GetDestinationPath(mSequenceContext.Engine, pplSourcePath, extension, sourceType, originalPluginType);
                 mPropertyObject.Parent.GetPropertyObject("Options.CommonOptions.Source.Location", 0).SetValString("", 0, pplNewSourcePath);
 
                 if (!MiscUtil.IsEmpty(pluginId))
@@ -360,7 +351,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
         /// Applies the override options of the selected plugin to the common options.
         /// </summary>
         /// <param name="pluginId"> new plugin id </param>
-        private void SetPropertyObjectBaseOnPluginOption(string pluginId)
+        private void SetPropertyObjectBasedOnPluginOption(string pluginId)
         {
             if (!string.IsNullOrWhiteSpace(pluginId))
             {
@@ -370,16 +361,16 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                 options = OverrideOptionsManager.GetOverrideOptionsForPluginId(pluginId, context);
                 if (options != null)
                 {
-                    PropertyObject commonOptionsObject = mPropertyObject.Parent;
+                    PropertyObject sourceObject = mPropertyObject.Parent;
                     if (!options.SupportsImportAllData)
                     {
-                        commonOptionsObject.SetValBoolean("Options.CommonOptions.ImportAllDataInSource", 0, false);
-                        commonOptionsObject.SetValNumber("Options.CommonOptions.PropertiesMissingInSourceAction", 0, 1);
+                        sourceObject.SetValBoolean("Options.CommonOptions.ImportAllDataInSource", 0, false);
+                        sourceObject.SetValNumber("Options.CommonOptions.PropertiesMissingInSourceAction", 0, (double)PropertyNotPresentInSource.Skip);
 
                     }
                     if (!string.IsNullOrEmpty(options.StepUniqueId))
                     {
-                        commonOptionsObject.SetValString("Options.CommonOptions.StepUniqueIdLookup", 0, options.StepUniqueId);
+                        sourceObject.SetValString("Options.CommonOptions.StepUniqueIdLookup", 0, options.StepUniqueId);
                         if (StepIdChanged != null)
                         {
                             StepIdChanged.Invoke(this, new SelectedStepId(options.StepUniqueId));
@@ -387,30 +378,30 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     }
                     if (!string.IsNullOrEmpty(options.TargetSequenceName))
                     {
-                        commonOptionsObject.SetValString("Options.CommonOptions.SequenceFile.Sequence", 0, options.TargetSequenceName);
+                        sourceObject.SetValString("Options.CommonOptions.SequenceFile.Sequence", 0, options.TargetSequenceName);
                     }
                     if (!options.RequiresPropertySelector)
                     {
-                        commonOptionsObject.SetValBoolean("Options.CommonOptions.ImportAllDataInSource", 0, true);
+                        sourceObject.SetValBoolean("Options.CommonOptions.ImportAllDataInSource", 0, true);
                     }
                     if (options.OverridePropertyNotPresentInSource)
                     {
-                        commonOptionsObject.SetValNumber("Options.CommonOptions.PropertiesMissingInSourceAction", 0,
+                        sourceObject.SetValNumber("Options.CommonOptions.PropertiesMissingInSourceAction", 0,
                             (double)options.PropertyNotPresentInSourceAction);
                     }
                     if (options.OverridePropertyNotPresentInDestination)
                     {
-                        commonOptionsObject.SetValNumber("Options.CommonOptions.PropertiesMissingInDestinationAction", 0,
+                        sourceObject.SetValNumber("Options.CommonOptions.PropertiesMissingInDestinationAction", 0,
                             (double)options.PropertyNotPresentInDestinationAction);
                     }
                     if (!string.IsNullOrEmpty(options.SourceLocation))
                     {
                         string sourceLocation = mSequenceContext.Engine.Utility.Escape(options.SourceLocation, TSEngineEscapeOptions.TSEscapeOptionEntireString);
-                        commonOptionsObject.SetValString("Options.CommonOptions.Source.Location", 0, sourceLocation);
+                        sourceObject.SetValString("Options.CommonOptions.Source.Location", 0, sourceLocation);
                     }
                     if (!options.SupportsGroups)
                     {
-                        PropertyObject groupsContainer = commonOptionsObject.GetPropertyObject("Options.CommonOptions.SequenceFile.PropertyLoaderGroups", 0);
+                        PropertyObject groupsContainer = sourceObject.GetPropertyObject("Options.CommonOptions.SequenceFile.PropertyLoaderGroups", 0);
                         if (groupsContainer.GetNumElements() > 1)
                         {
                             groupsContainer.SetNumElements(1, 0);
@@ -422,8 +413,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
 
         public override bool SetObjectValue(DragonNet.TIWValueArgs args, Object itemData)
         {
-            string value = itemData.ToString();
-            return SetStringValue(args, value);
+            return SetStringValue(args, itemData.ToString());
         }
 
 
@@ -446,7 +436,7 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         mPluginsList = EntryPointsForStepSettingsPane.GetPluginsInformation(mSequenceContext, false);
                     }
 
-                    List<DragonNet.ValuePair> implicitDropList = new List<DragonNet.ValuePair>();
+                    List<DragonNet.ValuePair> dropListValues = new List<DragonNet.ValuePair>();
                     List<DragonNet.ValuePair> legacyDropList = new List<DragonNet.ValuePair>();
 
                     foreach (PluginModuleInformation module in mPluginsList)
@@ -461,16 +451,15 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                                 }
                                 else
                                 {
-                                    implicitDropList.Add(new DragonNet.ValuePair(info.FormatDescription, info.FormatDescription));
+                                    dropListValues.Add(new DragonNet.ValuePair(info.FormatDescription, info.FormatDescription));
                                 }
 
                             }
                         }
                     }
-                    implicitDropList.AddRange(legacyDropList);
-                    DragonNet.ValuePair[] dropList = implicitDropList.ToArray();
+                    dropListValues.AddRange(legacyDropList);
 
-                    return new VariableComboBoxInputWindowEx(createStruct, new DragonNet.TIWDropListArgs(dropList), new DragonNet.TIWElementArgs(1, 1, 0));
+                    return new VariableComboBoxInputWindowEx(createStruct, new DragonNet.TIWDropListArgs(dropListValues.ToArray()), new DragonNet.TIWElementArgs(1, 1, 0));
                 case PropertyLoaderImportDataType.PropertiesNotPresentInSource:
                     DragonNet.ValuePair[] notPresentInSourceDropList = {new DragonNet.ValuePair(MiscUtil.RString(mSequenceContext.Engine, "IMPORT_EXPORT_TOOL", "ERROR"), 0),
                     new DragonNet.ValuePair(MiscUtil.RString(mSequenceContext.Engine, "IMPORT_EXPORT_TOOL", "SKIP"), 1) };
@@ -481,19 +470,18 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     new DragonNet.ValuePair(MiscUtil.RString(mSequenceContext.Engine, "IMPORT_EXPORT_TOOL", "CREATE"), 2) };
                     return new DragonNet.DropDownComboBoxInputWindow(createStruct, new DragonNet.TIWDropListArgs(notPresentInDestDropList));
                 case PropertyLoaderImportDataType.Sequence:
-                    DragonNet.ValuePair[] dropListSeq = GetAllSequences();
-                    return new DragonNet.DropDownComboBoxInputWindow(createStruct, new DragonNet.TIWDropListArgs(dropListSeq));
+                    return new DragonNet.DropDownComboBoxInputWindow(createStruct, new DragonNet.TIWDropListArgs(GetAllSequences()));
                 case PropertyLoaderImportDataType.SourcePath:
                     return new VariableTextInputWindowEx(createStruct, new DragonNet.TIWEditorArgs(false, false), new DragonNet.TIWElementArgs(0, 1, 2));
                 case PropertyLoaderImportDataType.StepUniqueId:
                     {
-                        VariableExpressionTextInputWindowEx exprWindows =
+                        VariableExpressionTextInputWindowEx exprWindow =
                          new VariableExpressionTextInputWindowEx(createStruct, new TIWExpressionEditArgs(mSequenceContext.AsPropertyObject(), ExpressionEditStyles.ExpressionEditStyle_EditCombo, false, false),
                           new DragonNet.TIWElementArgs(0, 1, 0));
-                        ExprTextBoxEx allControls = ((exprWindows.ActiveControl as ExprTextBoxEx));
-                        allControls.TextType = TextTypes.TextTypePlain;
-                        ImportExportUtil.AddComboboxItemsForStepUniqueId(allControls, mSequenceContext);
-                        return exprWindows;
+                        ExprTextBoxEx exprTextBox = ((exprWindow.ActiveControl as ExprTextBoxEx));
+                        exprTextBox.TextType = TextTypes.TextTypePlain;
+                        ImportExportUtil.AddComboboxItemsForStepUniqueId(exprTextBox, mSequenceContext);
+                        return exprWindow;
                     }
                 case PropertyLoaderImportDataType.AliasPath:
                     string pluginId = mParentObject.GetValString("PluginId", 0);
@@ -569,19 +557,19 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         if (pluginInfo != null && pluginInfo.Type == PropertySelectorSourceType.File)
                         {
                             string[] filePathsSelected;
-                            string[] fileNamesSelected;
-                            object titleToUse = Type.Missing;
-                            object resultPathToUse = Type.Missing;
-                            object missingFileNameInParentFolder = Type.Missing;
-                            int curInitialFolder = 2;
-                            int curButtonType = 4;
+                            string[] absolutePathsSelected;
+                            object filterIndex = Type.Missing;
+                            object filterDescription = Type.Missing;
+                            object sequenceFile = Type.Missing;
+                            int dialogOptions = 2;
+                            int win32Flags = 4;
                             string folderPathToUse = "";
-                            string customFilter1 = string.Empty;
-                            customFilter1 += "Alias Files (*.pla) |*.pla|All files (*.*)|*.*||";
+                            string fileFilter = string.Empty;
+                            fileFilter += "Alias Files (*.pla) |*.pla|All files (*.*)|*.*||";
                             bool ok = mSequenceContext.Engine.DisplayFileDialog("", "", folderPathToUse, out filePathsSelected,
-                                                                              out fileNamesSelected, curInitialFolder, "",
-                                                                              curButtonType, customFilter1, missingFileNameInParentFolder,
-                                                                              ref titleToUse, ref resultPathToUse);
+                                                                              out absolutePathsSelected, dialogOptions, "",
+                                                                              win32Flags, fileFilter, sequenceFile,
+                                                                              ref filterIndex, ref filterDescription);
                             if (ok)
                             {
                                 string pathSelected = filePathsSelected[0];
@@ -597,10 +585,10 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                     {
                         try
                         {
-                            using (ImportPreviewSourceInfo pluginInfo = new ImportPreviewSourceInfo(mPropertyObject, mSequenceContext))
+                            using (ImportPreviewSourceInfo previewInfo = new ImportPreviewSourceInfo(mPropertyObject, mSequenceContext))
                             {
                                 List<ImportPreviewSourceInfo> allInfo = new List<ImportPreviewSourceInfo>();
-                                allInfo.Add(pluginInfo);
+                                allInfo.Add(previewInfo);
 
                                 EntryPointsForStepSettingsPane.ImportPreview(allInfo, mSequenceContext);
                             }
@@ -849,8 +837,8 @@ namespace NationalInstruments.TestStand.PropertyLoader.ImportExportTool
                         }
 
                         string resolvedFilePath = null;
-                        bool versionExists;
-                        bool success = mSequenceContext.Engine.FindFile(valueToEvaluate, out resolvedFilePath, out versionExists, (FindFilePromptOptions.TSFindFilePromptTryDatabaseFilesFolder | FindFilePromptOptions.TSFindFilePromptTryWorkingDirectory),
+                        bool userCancelled;
+                        bool success = mSequenceContext.Engine.FindFile(valueToEvaluate, out resolvedFilePath, out userCancelled, (FindFilePromptOptions.TSFindFilePromptTryDatabaseFilesFolder | FindFilePromptOptions.TSFindFilePromptTryWorkingDirectory),
                                                               FindFileSearchListOptions.TSFindFileSearchListTryDatabaseFilesFolder, false, mSequenceContext.SequenceFile);
 
                         if (success)
