@@ -367,7 +367,7 @@ namespace NationalInstruments.TestStand.PropertyLoaderUI
             try
             {
                 object editArgs;
-                return ((IEngine)mEngine).NewEditContext(step.AsPropertyObject(), Type.Missing, out editArgs).AsPropertyObject()
+                return mEngine.NewEditContext(step.AsPropertyObject(), Type.Missing, out editArgs).AsPropertyObject()
                     .EvaluateEx(mStepUniqueId, 0).GetValString("", 0);
             }
             catch (Exception)
