@@ -807,7 +807,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
         {
             if (!File.Exists(mFilePath))
             {
-                object errorArgs = null; errorArgs = errorArgs;
+                object errorArgs = null;
                 string exceptionMessage = StaticProperties.TestStandEngine.GetResourceString("PROPERTY_LOADER", "PLUGIN_FILE_DOES_NOT_EXIST", Type.Missing, out errorArgs);
                 exceptionMessage = string.Format(CultureInfo.CurrentCulture, exceptionMessage, mFilePath);
                 throw new FileNotFoundException(exceptionMessage);
@@ -885,7 +885,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
 
             if (!functionExist)
             {
-                object errorArgs = null; errorArgs = errorArgs;
+                object errorArgs = null;
                 string exceptionMessage = StaticProperties.TestStandEngine.GetResourceString("PROPERTY_LOADER", "FUNCTION_NOT_FOUND_NATIVE_PLUGIN", Type.Missing, out errorArgs);
                 exceptionMessage = string.Format(CultureInfo.CurrentCulture, exceptionMessage, functionName, mFilePath);
                 throw new FormatException(exceptionMessage);
@@ -922,7 +922,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     || !IsValidNumericParameter(mNumFileFormatModule.Parameters[0], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions.Value)
                     || !IsValidNumericParameter(mNumFileFormatModule.Parameters[1], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions.Address))
                 {
-                    object errorArgs = null; errorArgs = errorArgs;
+                    object errorArgs = null;
                     string exceptionMessage = StaticProperties.TestStandEngine.GetResourceString("PROPERTY_LOADER", "INVALID_FUNC_DEF_IN_NATIVE_PLUGIN", Type.Missing, out errorArgs);
                     exceptionMessage = string.Format(CultureInfo.CurrentCulture, exceptionMessage, mNumFileFormatFuncName, mFilePath);
                     throw new System.IO.FileFormatException(exceptionMessage);
@@ -951,7 +951,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     || !IsValidStringBufferParameter(mGetPluginInformationModule.Parameters[3], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes.C_STRING)
                     || !IsValidNumericParameter(mGetPluginInformationModule.Parameters[4], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions.Value))
                 {
-                    object errorArgs = null; errorArgs = errorArgs;
+                    object errorArgs = null;
                     string exceptionMessage = StaticProperties.TestStandEngine.GetResourceString("PROPERTY_LOADER", "INVALID_FUNC_DEF_IN_NATIVE_PLUGIN", Type.Missing, out errorArgs);
                     exceptionMessage = string.Format(CultureInfo.CurrentCulture, exceptionMessage, mGetPluginInformationFuncName, mFilePath);
                     throw new System.IO.FileFormatException(exceptionMessage);
@@ -1004,7 +1004,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     || !IsValidStringBufferParameter(mDefaultPluginSpecificOptionsModule.Parameters[4], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes.C_STRING)
                     || !IsValidNumericParameter(mDefaultPluginSpecificOptionsModule.Parameters[5], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions.Value))
                 {
-                    object errorArgs = null; errorArgs = errorArgs;
+                    object errorArgs = null;
                     string exceptionMessage = StaticProperties.TestStandEngine.GetResourceString("PROPERTY_LOADER", "INVALID_FUNC_DEF_IN_NATIVE_PLUGIN", Type.Missing, out errorArgs);
                     exceptionMessage = string.Format(CultureInfo.CurrentCulture, exceptionMessage, mDefaultPluginSpecificOptionsFuncName, mFilePath);
                     throw new System.IO.FileFormatException(exceptionMessage);
@@ -1060,7 +1060,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     || !IsValidStringBufferParameter(mPluginSpecificOptionsSummaryModule.Parameters[6], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes.C_STRING)
                     || !IsValidNumericParameter(mPluginSpecificOptionsSummaryModule.Parameters[7], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions.Value))
                 {
-                    object errorArgs = null; errorArgs = errorArgs;
+                    object errorArgs = null;
                     string exceptionMessage = StaticProperties.TestStandEngine.GetResourceString("PROPERTY_LOADER", "INVALID_FUNC_DEF_IN_NATIVE_PLUGIN", Type.Missing, out errorArgs);
                     exceptionMessage = string.Format(CultureInfo.CurrentCulture, exceptionMessage, mPluginSpecificOptionsSummaryFuncName, mFilePath);
                     throw new System.IO.FileFormatException(exceptionMessage);
@@ -1124,7 +1124,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     || !IsValidStringBufferParameter(mDisplayPluginSpecificOptionsHelpModule.Parameters[4], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes.C_STRING)
                     || !IsValidNumericParameter(mDisplayPluginSpecificOptionsHelpModule.Parameters[5], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions.Value))
                 {
-                    object errorArgs = null; errorArgs = errorArgs;
+                    object errorArgs = null;
                     string exceptionMessage = StaticProperties.TestStandEngine.GetResourceString("PROPERTY_LOADER", "INVALID_FUNC_DEF_IN_NATIVE_PLUGIN", Type.Missing, out errorArgs);
                     exceptionMessage = string.Format(CultureInfo.CurrentCulture, exceptionMessage, mDisplayPluginSpecificOptionsHelpFuncName, mFilePath);
                     throw new System.IO.FileFormatException(exceptionMessage);
@@ -1178,7 +1178,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     || !IsValidStringBufferParameter(mOverrideOptionsModule.Parameters[4], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes.C_STRING)
                     || !IsValidNumericParameter(mOverrideOptionsModule.Parameters[5], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions.Value))
                 {
-                    object errorArgs = null; errorArgs = errorArgs;
+                    object errorArgs = null;
                     string exceptionMessage = StaticProperties.TestStandEngine.GetResourceString("PROPERTY_LOADER", "INVALID_FUNC_DEF_IN_NATIVE_PLUGIN", Type.Missing, out errorArgs);
                     exceptionMessage = string.Format(CultureInfo.CurrentCulture, exceptionMessage, mOverrideOptionsFuncName, mFilePath);
                     throw new System.IO.FileFormatException(exceptionMessage);
@@ -1233,7 +1233,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     || !IsValidStringBufferParameter(mConfigurePluginSpecificOptionsModule.Parameters[5], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes.C_STRING)
                     || !IsValidNumericParameter(mConfigurePluginSpecificOptionsModule.Parameters[6], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions.Value))
                 {
-                    object errorArgs = null; errorArgs = errorArgs;
+                    object errorArgs = null;
                     string exceptionMessage = StaticProperties.TestStandEngine.GetResourceString("PROPERTY_LOADER", "INVALID_FUNC_DEF_IN_NATIVE_PLUGIN", Type.Missing, out errorArgs);
                     exceptionMessage = string.Format(CultureInfo.CurrentCulture, exceptionMessage, mConfigurePluginSpecificOptionsFuncName, mFilePath);
                     throw new System.IO.FileFormatException(exceptionMessage);
@@ -1294,7 +1294,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                         || !IsValidStringBufferParameter(mImportAliasModule.Parameters[4], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes.C_STRING)
                         || !IsValidNumericParameter(mImportAliasModule.Parameters[5], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions.Value))
                     {
-                        object errorArgs = null; errorArgs = errorArgs;
+                        object errorArgs = null;
                         string exceptionMessage = StaticProperties.TestStandEngine.GetResourceString("PROPERTY_LOADER", "INVALID_FUNC_DEF_IN_NATIVE_PLUGIN", Type.Missing, out errorArgs);
                         exceptionMessage = string.Format(CultureInfo.CurrentCulture, exceptionMessage, mImportAliasFuncName, mFilePath);
                         throw new System.IO.FileFormatException(exceptionMessage);
@@ -1350,7 +1350,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                         || !IsValidStringBufferParameter(mExportAliasModule.Parameters[4], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes.C_STRING)
                         || !IsValidNumericParameter(mExportAliasModule.Parameters[5], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions.Value))
                     {
-                        object errorArgs = null; errorArgs = errorArgs;
+                        object errorArgs = null;
                         string exceptionMessage = StaticProperties.TestStandEngine.GetResourceString("PROPERTY_LOADER", "INVALID_FUNC_DEF_IN_NATIVE_PLUGIN", Type.Missing, out errorArgs);
                         exceptionMessage = string.Format(CultureInfo.CurrentCulture, exceptionMessage, mExportAliasFuncName, mFilePath);
                         throw new System.IO.FileFormatException(exceptionMessage);
@@ -1410,7 +1410,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     || !IsValidStringBufferParameter(mImportModule.Parameters[8], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes.C_STRING)
                     || !IsValidNumericParameter(mImportModule.Parameters[9], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions.Value))
                 {
-                    object errorArgs = null; errorArgs = errorArgs;
+                    object errorArgs = null;
                     string exceptionMessage = StaticProperties.TestStandEngine.GetResourceString("PROPERTY_LOADER", "INVALID_FUNC_DEF_IN_NATIVE_PLUGIN", Type.Missing, out errorArgs);
                     exceptionMessage = string.Format(CultureInfo.CurrentCulture, exceptionMessage, mImportFuncName, mFilePath);
                     throw new System.IO.FileFormatException(exceptionMessage);
@@ -1488,7 +1488,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     || !IsValidStringBufferParameter(mExportModule.Parameters[8], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes.C_STRING)
                     || !IsValidNumericParameter(mExportModule.Parameters[9], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions.Value))
                 {
-                    object errorArgs = null; errorArgs = errorArgs;
+                    object errorArgs = null;
                     string exceptionMessage = StaticProperties.TestStandEngine.GetResourceString("PROPERTY_LOADER", "INVALID_FUNC_DEF_IN_NATIVE_PLUGIN", Type.Missing, out errorArgs);
                     exceptionMessage = string.Format(CultureInfo.CurrentCulture, exceptionMessage, mExportFuncName, mFilePath);
                     throw new System.IO.FileFormatException(exceptionMessage);
@@ -1564,7 +1564,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     || !IsValidStringBufferParameter(mValidateImportModule.Parameters[6], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes.C_STRING)
                     || !IsValidNumericParameter(mValidateImportModule.Parameters[7], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions.Value))
                 {
-                    object errorArgs = null; errorArgs = errorArgs;
+                    object errorArgs = null;
                     string exceptionMessage = StaticProperties.TestStandEngine.GetResourceString("PROPERTY_LOADER", "INVALID_FUNC_DEF_IN_NATIVE_PLUGIN", Type.Missing, out errorArgs);
                     exceptionMessage = string.Format(CultureInfo.CurrentCulture, exceptionMessage, mValidateImportFuncName, mFilePath);
                     throw new System.IO.FileFormatException(exceptionMessage);
@@ -1630,7 +1630,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                     || !IsValidStringBufferParameter(mGetImportPropertyItemsModule.Parameters[7], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes.C_STRING)
                     || !IsValidNumericParameter(mGetImportPropertyItemsModule.Parameters[8], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions.Value))
                 {
-                    object errorArgs = null; errorArgs = errorArgs;
+                    object errorArgs = null;
                     string exceptionMessage = StaticProperties.TestStandEngine.GetResourceString("PROPERTY_LOADER", "INVALID_FUNC_DEF_IN_NATIVE_PLUGIN", Type.Missing, out errorArgs);
                     exceptionMessage = string.Format(CultureInfo.CurrentCulture, exceptionMessage, mGetImportPropertyItemsFuncName, mFilePath);
                     throw new System.IO.FileFormatException(exceptionMessage);
@@ -1700,7 +1700,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                         || !IsValidStringBufferParameter(mViewSourceModule.Parameters[4], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes.C_STRING)
                         || !IsValidNumericParameter(mViewSourceModule.Parameters[5], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions.Value))
                     {
-                        object errorArgs = null; errorArgs = errorArgs;
+                        object errorArgs = null;
                         string exceptionMessage = StaticProperties.TestStandEngine.GetResourceString("PROPERTY_LOADER", "INVALID_FUNC_DEF_IN_NATIVE_PLUGIN", Type.Missing, out errorArgs);
                         exceptionMessage = string.Format(CultureInfo.CurrentCulture, exceptionMessage, mViewSourceFuncName, mFilePath);
                         throw new System.IO.FileFormatException(exceptionMessage);
@@ -1759,7 +1759,7 @@ namespace NationalInstruments.TestStand.PropertyLoader
                         || !IsValidStringBufferParameter(mBrowseSourceModule.Parameters[7], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterTypes.C_STRING)
                         || !IsValidNumericParameter(mBrowseSourceModule.Parameters[8], NationalInstruments.TestStand.Interop.AdapterAPI.CommonCParameterPassOptions.Value))
                     {
-                        object errorArgs = null; errorArgs = errorArgs;
+                        object errorArgs = null;
                         string exceptionMessage = StaticProperties.TestStandEngine.GetResourceString("PROPERTY_LOADER", "INVALID_FUNC_DEF_IN_NATIVE_PLUGIN", Type.Missing, out errorArgs);
                         exceptionMessage = string.Format(CultureInfo.CurrentCulture, exceptionMessage, mBrowseSourceFuncName, mFilePath);
                         throw new System.IO.FileFormatException(exceptionMessage);
